@@ -1,0 +1,10 @@
+using UnityEngine;
+public class UIListView : MonoBehaviour
+{
+    public UIListView() { }
+
+    void Awake()
+    {
+        DontDestroyOnLoad(gameObject);
+    }
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+
+public class MonsterEggData
+{
+    public MonsterEggData()
+    {
+    }
+
+    public int ID { get; set; }
+    public int BirthMonsterID { get; set; }
+    public int Cost { get; set; }
+    public int Cost2 { get; set; }
+    public int CostType { get; set; }
+    public int FunctionType { get; set; }
+    public string TextureName { get; set; }
+    public string PrefabName { get; set; }
+
+    public string NameJ { get; set; }
+    public string NameE { get; set; }
+    public string NameK { get; set; }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+
+public class EffectParameter:MonoBehaviour {
+	public string parentParts = string.Empty;
+}

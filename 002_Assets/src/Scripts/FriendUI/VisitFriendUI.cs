@@ -1,0 +1,6 @@
+using UnityEngine;
+using GameTable;
+
+public class VisitFriendUI : MonoBehaviour
+{
+}

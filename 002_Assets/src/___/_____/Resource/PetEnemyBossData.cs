@@ -1,0 +1,8 @@
+using UnityEngine;
+using GameTables;
+
+public class PetEnemyBossData : PetEnemyData {
+    public PetEnemyBossData()
+    {
+    }
+}

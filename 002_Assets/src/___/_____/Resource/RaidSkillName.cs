@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// レイドスキル名クラス
+public class RaidSkillName : AvatarName
+{
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class TutorialFloorData
+{
+    public string floorId;
+    public int num;
+}
