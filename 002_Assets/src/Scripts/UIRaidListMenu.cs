@@ -54,7 +54,7 @@ public class UIRaidListMenu : UISubController {
 		} else {
 			Constants.ERaidTowerGrade newGrade = manager.CheckTowerUnlock();
 			if(newGrade != Constants.ERaidTowerGrade.eNone
-			&& newGrade != Constants.ERaidTowerGrade.eS) {
+			&& newGrade != Constants.ERaidTowerGrade.eLow) {
 				UIController.Instance.CallPopUp("RaidNewTower", this);
 			}
 			foreach(RaidTowerObject tower in towers) {

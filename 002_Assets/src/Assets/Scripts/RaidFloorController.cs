@@ -1,5 +1,5 @@
 using UnityEngine;
-using Constants;
+using static Constants;
 using System;
 using System.Collections;
 using System.Collections.Generic;

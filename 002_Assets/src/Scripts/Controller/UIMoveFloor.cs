@@ -56,7 +56,7 @@ public class UIMoveFloor : UISubController {
 		close.button.scriptWithMethodToInvoke =  this ;
 		close.button.methodToInvoke = "CloseButton" ;
 		
-		ApplicationDataManager.AppData.GameMode = GameMode.MOVEFLOOR;
+		ApplicationDataManager.AppData.GameMode = (int)Constants.EGameMode.eMoveFloor;
 		InfMobileInputManager.Instance.Disable();
 		
 		//ミッション開くボタンが表示されているか
@@ -100,7 +100,7 @@ public class UIMoveFloor : UISubController {
 		popup.Hide(true);
 		floorCursor = null;
 		FloorManager.Instance.MoveFloorDecide(mFloor, counter);
-		ApplicationDataManager.AppData.GameMode = GameMode.MIAN;
+		ApplicationDataManager.AppData.GameMode = (int)Constants.EGameMode.eNormal;
 		Destroy(gameObject);
 		
 		//ミッション開くボタンが表示されているか
@@ -124,7 +124,7 @@ public class UIMoveFloor : UISubController {
 		{
 			InfMobileInputManager.Instance.Enable();
 		}
-		ApplicationDataManager.AppData.GameMode = GameMode.MIAN;
+		ApplicationDataManager.AppData.GameMode = (int)Constants.EGameMode.eNormal;
 	}
 	
 	/**UPボタン*/
@@ -267,7 +267,7 @@ public class UIMoveFloor : UISubController {
 			}
 		}
 		floorCursor = null;
-		ApplicationDataManager.AppData.GameMode = GameMode.MIAN;
+		ApplicationDataManager.AppData.GameMode = (int)Constants.EGameMode.eNormal;
 		Destroy(gameObject);
 		
 		//ミッション開くボタンが表示されているか

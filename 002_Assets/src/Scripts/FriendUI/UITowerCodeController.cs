@@ -1,4 +1,4 @@
-using GameTable;
+using GameTables;
 using System.Collections;
 using System.Text.RegularExpressions;
 using UnityEngine;

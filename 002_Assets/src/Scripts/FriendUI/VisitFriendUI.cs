@@ -1,5 +1,5 @@
 using UnityEngine;
-using GameTable;
+using GameTables;
 
 public class VisitFriendUI : MonoBehaviour
 {

@@ -244,7 +244,7 @@ public class AvatarController : AvatarPartsController
 		this.gameObject.name = uid;
 
 		// 向き
-		SetDirection((int)Direction.eRight);
+		SetDirection((int)EAvatarDirection.eRight);
 
 		// 初期位置
 		SetPosition(Vector3.zero);
@@ -667,13 +667,13 @@ public class AvatarController : AvatarPartsController
 	/// <param name="_dir"></param>
 	public void SetDirection(int _dir) {
 		// 正常な値を受け取る
-		if (_dir != (int)Direction.eLeft && _dir != (int)Direction.eRight) {
+		if (_dir != (int)EAvatarDirection.eLeft && _dir != (int)EAvatarDirection.eRight) {
 			return;
 		}
 
-		int nowDir = (int)Direction.eLeft;
+		int nowDir = (int)EAvatarDirection.eLeft;
 		if (IsRight()) {
-			nowDir = (int)Direction.eRight;
+			nowDir = (int)EAvatarDirection.eRight;
 		}
 
 		if (nowDir != _dir) {
@@ -983,7 +983,7 @@ public class AvatarController : AvatarPartsController
 		attackAnimSpeed = GetAttackSpeed();
 
 		// 右向きにする
-		SetDirection((int)Direction.eRight);
+		SetDirection((int)EAvatarDirection.eRight);
 
 		// 戦闘中にする
 		isBattle = true;
@@ -1078,19 +1078,19 @@ public class AvatarController : AvatarPartsController
 			if (floorData != null && floorData.IsCommercial()) {
 				switch (floorData.IndustryType) {
 					// 飲食業
-				case (int)ConstructConst.eFloorIndustryType.Food:
+				case (int)Constants.EIndustryType.eFood:
 					workParam = (float)mAvatarData.Food;
 					break;
 					// 娯楽業
-				case (int)ConstructConst.eFloorIndustryType.Entertainment:
+				case (int)Constants.EIndustryType.eEntertainment:
 					workParam = (float)mAvatarData.Entertainment;
 					break;
 					// サービス業
-				case (int)ConstructConst.eFloorIndustryType.Service:
+				case (int)Constants.EIndustryType.eService:
 					workParam = (float)mAvatarData.Service;
 					break;
 					// 小売業
-				case (int)ConstructConst.eFloorIndustryType.Retail:
+				case (int)Constants.EIndustryType.eRetail:
 					workParam = (float)mAvatarData.Retail;
 					break;
 				default:

@@ -119,7 +119,7 @@ public class UnderSpacer : MonoBehaviour
 					if( appData.IsSubJewel( 5 ) == true )
 					{
 						int addValue = 5;
-                		appData.AddJewel(-addValue, (int)eObtainType.Bribe, true, true );
+                		appData.AddJewel(-addValue, (int)PaymentHistory.EReason.eBribe, true, true );
                 		CopWarningLevel.Instance.Bride();
                 		warnLevel.UpdateTrigger();
 		                mPopup = null;

@@ -34,7 +34,7 @@ public class RaidTowerIcon : MonoBehaviour {
 
 	public void SetTower( Constants.ERaidTowerGrade towerGrade ,Constants.EAbilityType abilityType) {
 		towerIcon.spriteId = towerRoof.GetSpriteIdByName( towerSprites[ (int)towerGrade ] );
-		if( ( towerGrade == Constants.ERaidTowerGrade.eVeryEasy )||
+		if( ( towerGrade == Constants.ERaidTowerGrade.eLow      )||
 		    ( towerGrade == Constants.ERaidTowerGrade.eMiddle   )||   //中難易度
 		    ( towerGrade == Constants.ERaidTowerGrade.eHigh     ) )  //高難易度
 		{

@@ -271,16 +271,16 @@ public class AvatarPartsManager : MonoBehaviour
             AddDressingList(parts);
         }
 
-        int logCode = ApplicationData.JewelChange.BUY_HEAD;
+        int logCode = (int)PaymentHistory.EReason.eBuyHead;
         if(isCoworkPart)
         {
             // ã³ã©ãã¼ã·ã§ã³ãã£
-            logCode = ApplicationData.JewelChange.BUY_COWORK_ITEM;
+            logCode = (int)PaymentHistory.EReason.eBuyCoworkItem;
         }
         else if(isQuararixPart)
         {
             // ä½å®ã³ã©ã
-            logCode = ApplicationData.JewelChange.BUY_QUARARIX_ITEM;
+            logCode = (int)PaymentHistory.EReason.eBuyQuararixItem;
         }
 
         if (!isFree)

@@ -2,7 +2,7 @@
 /// Raidタワー撃破メニュー.
 /// </summary>
 using UnityEngine;
-using Constants;
+using static Constants;
 
 public class UIRaidTowerClearMenu : UISubController {
 	/// <summary>

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 
-using GameTable;
+using GameTables;
 
 public class UIEvolvedItem : MonoBehaviour
 {

@@ -41,7 +41,7 @@ public class UIBuyMonsterMenu : MonoBehaviour
 		if(mFrame == null) {
 			mFrame = myTransform.Find("Frame").GetComponent<tk2dSprite>();
 			float x = 0, y = 0;
-			mFrame.GetMeshSize(out x, out y);
+			mFrame.GetMeshSize(ref x, ref y);
 		}
 		if(mEggIcon == null) {
 			mEggIcon = myTransform.Find("EggIcon(Clone)/EggIcon").GetComponent<tk2dSprite>();

@@ -3,7 +3,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using GameTables.Sqlite3.Universal;
+using GameTables;
 
 public class SNSFaceBookController : BriterenSNSConst
 {

@@ -4,7 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using GameTables.Sqlite3.Universal;
+using GameTables;
 
 public class SNSTwitterController : SNSFaceBookController
 {	

@@ -140,16 +140,16 @@ public class UIStoreItemMenu : MonoBehaviour, IPopUpListener
 		        if(isSetClerk && mAvatarData != null) {
 			        int param = 0;
 			        switch(cfd.IndustryType) {
-				    case (int)EnumDefine.EIndustryType.FOOD:
+				    case (int)Constants.EIndustryType.eFood:
 					    param = mAvatarData.Food;
 					    break;
-				    case (int)EnumDefine.EIndustryType.ENTERTAINMENT:
+				    case (int)Constants.EIndustryType.eEntertainment:
 					    param = mAvatarData.Entertainment;
 					    break;
-				    case (int)EnumDefine.EIndustryType.SERVICE:
+				    case (int)Constants.EIndustryType.eService:
 					    param = mAvatarData.Service;
 					    break;
-				    case (int)EnumDefine.EIndustryType.RETAIL:
+				    case (int)Constants.EIndustryType.eRetail:
 					    param = mAvatarData.Retail;
 					    break;
 				    default:

@@ -295,7 +295,7 @@ public class UIStoreMenuController : UISubController
                 ApplicationData appData = ApplicationDataManager.AppData;
                 if (appData.IsSubJewel(price))
                 {
-					appData.AddJewel(-price, ApplicationData.EJewelLog.FloorTensionUp, true, true);
+					appData.AddJewel(-price, (int)PaymentHistory.EReason.eFloorTensionUp, true, true);
                     AvatarManager.FloorTensionUp(mFloor);
                     Reset();
                 }

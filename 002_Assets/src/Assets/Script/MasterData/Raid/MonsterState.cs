@@ -1,0 +1,5 @@
+// The game's own raid monster state (MonsterWork.state).
+public enum MonsterState
+{
+	None,
+}

@@ -1,0 +1,5 @@
+// The game's own raid floor battle state (RaidBattleWork.state).
+public enum RaidState
+{
+	None,
+}

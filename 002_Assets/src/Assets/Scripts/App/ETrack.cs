@@ -1,0 +1,6 @@
+// The game's own BGM track index into ApplicationDataManager.BGMClips.
+public enum ETrack
+{
+	eMainBGM,
+	eBattleBGM,
+}

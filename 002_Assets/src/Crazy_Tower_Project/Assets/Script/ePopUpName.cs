@@ -1,0 +1,7 @@
+// The game's own popup numbers of UnderSpacer and RoofController.
+public enum ePopUpName
+{
+	NextDimension,
+	Bribe,
+	MoveJewelPanel,
+}

@@ -1,0 +1,9 @@
+// Siaqodb entity GameTables.RaidTowerGlobalEntity: one stored row of the save database.
+namespace GameTables
+{
+	public class RaidTowerGlobalEntity
+	{
+		public int OID { get; set; }
+		public int index;
+	}
+}
