@@ -5,5 +5,6 @@ namespace GameTables
 	{
 		public int OID { get; set; }
 		public int floor_seq;
+		public int count;
 	}
 }

@@ -4,5 +4,9 @@ namespace GameTables
 	public class EventEntity
 	{
 		public int OID { get; set; }
+		public string event_id;
+		public string floor_id;
+		public int floor_seq;
+		public int dimension;
 	}
 }

@@ -1,4 +1,6 @@
 // Siaqodb entity GameTables.FloorEntity: one stored row of the save database.
+using System;
+
 namespace GameTables
 {
 	public class FloorEntity
@@ -8,5 +10,13 @@ namespace GameTables
 		public int floor_seq;
 		public int dimension;
 		public int floor_type;
+		public int industry_type;
+		public int level;
+		public int floor_state;
+		public DateTime build_end_time;
+		public int disp_seq;
+		public int[] item_status;
+		public int[] sales;
+		public DateTime[] start_time;
 	}
 }

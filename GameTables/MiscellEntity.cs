@@ -1,4 +1,6 @@
 // Siaqodb entity GameTables.MiscellEntity: one stored row of the save database.
+using System;
+
 namespace GameTables
 {
 	public class MiscellEntity
@@ -26,5 +28,14 @@ namespace GameTables
 		public string user_uid;
 		public string user_name;
 		public string tower_code;
+		public bool config_notification5;
+		public bool config_notification6;
+		public int pet_room_count;
+		public string facebook_id = "";
+		public string facebook_name = "";
+		public string twitter_id = "";
+		public string twitter_name = "";
+		public DateTime next_event_time;
+		public DateTime cop_warning_time;
 	}
 }

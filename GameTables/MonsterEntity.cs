@@ -47,5 +47,9 @@ namespace GameTables
 		public DateTime last_tension_time;
 		public DateTime birth_time;
 		public DateTime break_time;
+		public int egg_id;
+		public bool is_login_bonus;
+		public bool is_degeneration_used;
+		public int[] reserved_skill_ids;
 	}
 }

@@ -5,5 +5,9 @@ namespace GameTables
 	{
 		public int OID { get; set; }
 		public int index;
+		public bool unlocked;
+		public bool cleared;
+		public int next_floor;
+		public int random_seed;
 	}
 }

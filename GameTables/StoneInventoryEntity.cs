@@ -6,5 +6,6 @@ namespace GameTables
 		public int OID { get; set; }
 		public int count;
 		public int used_count;
+		public int stone_id;
 	}
 }

@@ -158,8 +158,29 @@ namespace UnityEngine
 
 	public class AnimationClip : Object
 	{
+		internal readonly List<AnimationEvent> events = new List<AnimationEvent>();
 		public float length;
 		public WrapMode wrapMode;
+
+		public void AddEvent(AnimationEvent evt)
+		{
+			events.Add(new AnimationEvent { time = evt.time, functionName = evt.functionName, stringParameter = evt.stringParameter, floatParameter = evt.floatParameter, intParameter = evt.intParameter, objectReferenceParameter = evt.objectReferenceParameter });
+		}
+	}
+
+	public sealed class AnimationEvent
+	{
+		public float time;
+		public string functionName;
+		public string stringParameter;
+		public float floatParameter;
+		public int intParameter;
+		public Object objectReferenceParameter;
+
+		internal object Parameter
+		{
+			get { return (object)objectReferenceParameter ?? stringParameter; }
+		}
 	}
 
 	public class Mesh : Object
@@ -314,6 +335,8 @@ namespace UnityEngine
 	}
 
 	// Holds the clips and which one plays; playback is not simulated, so a played clip stays "playing" until stopped.
+	// A clip's events are sent to the game object when game time reaches their time after Play. The default clip
+	// (no art names it) belongs to the first state played without a clip of its own.
 	public class Animation : Behaviour, IEnumerable
 	{
 		readonly List<AnimationState> states = new List<AnimationState>();
@@ -327,7 +350,8 @@ namespace UnityEngine
 			AnimationState s = states.FirstOrDefault(x => x.name == name);
 			if (s == null)
 			{
-				s = new AnimationState { name = name, clip = new AnimationClip { name = name }, wrapMode = wrapMode };
+				bool defaultClipFree = clip != null && !states.Any(x => x.clip == clip);
+				s = new AnimationState { name = name, clip = defaultClipFree ? clip : new AnimationClip { name = name }, wrapMode = wrapMode };
 				states.Add(s);
 			}
 			return s;
@@ -369,6 +393,10 @@ namespace UnityEngine
 			AnimationState s = State(animation);
 			s.enabled = true;
 			s.time = 0f;
+			foreach (AnimationEvent evt in s.clip.events)
+			{
+				EngineHost.ScheduleMessage(gameObject, evt.functionName, evt.Parameter, evt.time);
+			}
 			return true;
 		}
 

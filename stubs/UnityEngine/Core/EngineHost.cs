@@ -9,6 +9,7 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<int, Action> levels = new Dictionary<int, Action>();
 		static readonly List<(Object obj, float time)> pendingDestroy = new List<(Object, float)>();
+		static readonly List<(GameObject target, string method, object arg, float time)> pendingMessages = new List<(GameObject, string, object, float)>();
 		static int pendingLevel = -1;
 		static AsyncOperation pendingLevelOperation;
 		public static int ExceptionCount;
@@ -23,6 +24,11 @@ namespace UnityEngine
 		internal static void ScheduleDestroy(Object obj, float delay)
 		{
 			pendingDestroy.Add((obj, Time.time + delay));
+		}
+
+		internal static void ScheduleMessage(GameObject target, string method, object arg, float delay)
+		{
+			pendingMessages.Add((target, method, arg, Time.time + delay));
 		}
 
 		internal static AsyncOperation RequestLevel(int index)
@@ -107,6 +113,14 @@ namespace UnityEngine
 				mb.RunCoroutines(false);
 				mb.RunInvocations();
 			}
+			foreach (var m in pendingMessages.Where(p => p.time <= Time.time).ToList())
+			{
+				pendingMessages.Remove(m);
+				if (m.target != null && m.target.activeInHierarchy)
+				{
+					m.target.SendMessage(m.method, m.arg);
+				}
+			}
 			foreach (MonoBehaviour mb in list)
 			{
 				if (mb.started && Alive(mb))
@@ -176,6 +190,7 @@ namespace UnityEngine
 				}
 			}
 			pendingDestroy.Clear();
+			pendingMessages.Clear();
 			pendingLevel = -1;
 			ExceptionCount = 0;
 			ErrorCount = 0;

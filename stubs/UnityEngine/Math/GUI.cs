@@ -27,6 +27,7 @@ namespace UnityEngine
 		public static void Box(string text, params GUILayoutOption[] options) { }
 		public static string TextField(string text, params GUILayoutOption[] options) { return text; }
 		public static void BeginHorizontal(params GUILayoutOption[] options) { }
+		public static void BeginHorizontal(string style, params GUILayoutOption[] options) { }
 		public static void EndHorizontal() { }
 		public static void BeginVertical(params GUILayoutOption[] options) { }
 		public static void EndVertical() { }

@@ -149,7 +149,7 @@ public class BriterenPatchManager : MonoBehaviour
 		yield return StartCoroutine( loadingPatchList() );
 	}
 
-	public bool LoadAssetBundleObject( GameObject obj, string assetname, bool backgroundLoading, bool endlessRetryFlag = false )
+	public bool LoadAssetBundleObject( GameObject obj, string assetname, bool backgroundLoading = false, bool endlessRetryFlag = false )
 	{
 		BriterenAssetBundleRequest request = null;
 		if(obj)

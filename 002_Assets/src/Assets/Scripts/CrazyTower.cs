@@ -58,7 +58,7 @@ public class CrazyTower : MonoBehaviour {
 		return 0;
 	}
 
-	static public void StopAudio(int soundid,float fadetime)
+	static public void StopAudio(int soundid,float fadetime = 0f)
 	{
 		if( null != Instance ){
 			BriterenSoundManager.stop(soundid,fadetime);

@@ -101,7 +101,7 @@ public class Notice : MonoBehaviour {
     Instance = this;
 
     if (Constants.URLs.ServerURL != "http://release-server.example/")
-      noticeURL = "https://notice.example/info_test.txt";
+      noticeURL = Constants.URLs.ServerURL + "notice/info_test.txt";
 
     if (TutorialManager.IsFinishBusinessTutorial())
     {

@@ -30,7 +30,7 @@ public class RaidFloorController : MonoBehaviour
 	private int preStayMax = -1;
 	
 	/** Shop Data */
-	public ShopData mShopData = null;
+	public ShopData mShopData = default(ShopData);
 	/** Temporary Floor from Raid dungeon(into visual object) */
 	protected int mFloor = 0;
 	/** Display this floor on the game screen */

@@ -239,8 +239,8 @@ public class UICoworkAvatarPanel : UISubController
 		{
 			UIController.Instance.CallMenu("JewelMenuPanel",
 										   0,
-										   isAddMenu:true,
-										   isHideFooter:false, isEnqueue:true);
+										   isAdd:true,
+										   isCloseBtn:false, isSePlay:true);
 		}
 	}
 

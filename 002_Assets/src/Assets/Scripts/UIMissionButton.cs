@@ -32,7 +32,7 @@ public class UIMissionButton : Layout2D
 	// call tap button from menu panel object
 	void TapButton()
 	{
-		UIController.Instance.CallMenu("HelpMenuPanel", mHelpDataId, isAddMenu:true, isHideFooter:false, isEnqueue:true);
+		UIController.Instance.CallMenu("HelpMenuPanel", mHelpDataId, isAdd:true, isCloseBtn:false, isSePlay:true);
 	}
 	
 	public void Enable()

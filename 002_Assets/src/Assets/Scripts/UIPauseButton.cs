@@ -70,9 +70,9 @@ public class UIPauseButton : Layout2D, IPopUpListener
 			// Open on pause popup menu
 			popup = UIController.Instance.CallPopUp("BattlePause",
 													this,
-													isHideMenu:true,
-													isHideFooter:0,
-													isEnqueue:true);
+													isBackButton:true,
+													no:0,
+													isAdd:true);
 
 			// Hide this on pause button if popup menu created
 			if(popup != null)

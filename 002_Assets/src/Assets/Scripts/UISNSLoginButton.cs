@@ -4,6 +4,8 @@ public class UISNSLoginButton : MonoBehaviour
 {
 	const int TypeTwitter = 0;
 	const int TypeFacebook = 1;
+	public const int TWITTER = TypeTwitter, FACEBOOK = TypeFacebook;
+	public enum SNSType { eTwitter = TypeTwitter, eFacebook = TypeFacebook }
 
 	tk2dSprite frame;
 	tk2dSprite icon;

@@ -97,9 +97,9 @@ public class UIUpgradeButton : MonoBehaviour, IPopUpListener
 					
 				popup = UIController.Instance.CallPopUp(title, text, pud.Icon,
 				                                        this,
-				                                        isHideMenu:true,
-				                                        isHideFooter:0,
-				                                        isEnqueue:true);	
+				                                        isBackButton:true,
+				                                        no:0,
+				                                        isAdd:true);	
 			}
 		}
 		// opposite case,
@@ -114,9 +114,9 @@ public class UIUpgradeButton : MonoBehaviour, IPopUpListener
 					
 				popup = UIController.Instance.CallPopUp(title, text, pud.Icon,
 				                                        this,
-				                                        isHideMenu:false,
-				                                        isHideFooter:2,
-				                                        isEnqueue:true);
+				                                        isBackButton:false,
+				                                        no:2,
+				                                        isAdd:true);
 			}
 		}
 	}
@@ -183,8 +183,8 @@ public class UIUpgradeButton : MonoBehaviour, IPopUpListener
 			{
 				UIController.Instance.CallMenu("JewelMenuPanel",
 											   0,
-											   isAddMenu:true,
-											   isHideFooter:false, isEnqueue:true);
+											   isAdd:true,
+											   isCloseBtn:false, isSePlay:true);
 			}
 		}
 	}

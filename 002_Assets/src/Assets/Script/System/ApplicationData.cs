@@ -270,7 +270,7 @@ public class ApplicationData
 	 * @param jewelId 商品ID どこで得たジュエルか
 	 * @param isAddEffect ジュエル増減を表示するかどうか(true デフォルトは表示する）
 	 */
-	public int AddJewel(int val, int jewelId, bool isAddEffect = true, bool isSave = true)
+	public int AddJewel(int val, int jewelId = 0, bool isAddEffect = true, bool isSave = true)
 	{
 		int sub = 0;	// 計算後にマイナスになっていたらマイナスの値
 

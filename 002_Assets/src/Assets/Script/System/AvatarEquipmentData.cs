@@ -10,6 +10,7 @@ public class AvatarEquipmentData : AvatarPartsData
 		eWeaponR	= 3,
 		eWeaponL	= 4,
 	}
+	public static class ATTACH_TYPE { public const int eHEAD = (int)EAttachParts.eDecoH, eBODY = (int)EAttachParts.eDecoB, eHAND_RIGHT = (int)EAttachParts.eWeaponR, eHAND_LEFT = (int)EAttachParts.eWeaponL; }
 	
 	private int attach;
 	private string idReverse;

@@ -2,6 +2,8 @@ using UnityEngine;
 
 public class AvatarPartsData
 {
+	public static class PARTS_TYPE { public const int eHEAD = 1, eBODY = 2, eDECO = 3, eWEAPON = 4; }
+	public static class SALE_TYPE { public const int eBASIC = 0, ePUKAPUKA = 1; }
 	protected int type;
 	protected string key;
 	protected string nameEn;

@@ -25,6 +25,8 @@ public static class Constants
 		public static readonly string accept_friend_request_url = ServerURL + "friend/accept?ctid=";
 		public static readonly string friend_delete_url = ServerURL + "friend/delete?ctid=";
 		public static readonly string visit_friend_url = ServerURL + "friend/visit?ctid=";
+		public static readonly string tower_info_url = ServerURL + "tower/info";
+		public static readonly string purchase_inquiry_url = ServerURL + "purchase/inquiry?ctid=";
 
 		static string BaseAddress()
 		{

@@ -5,6 +5,7 @@ using System.Collections;
 /// バトル管理クラス
 /// </summary>
 public class BattleController : MonoBehaviour, IPopUpListener {
+		public static class BattleMode { public const int BossBattle = 4; }
 		
 		/// <summary> やりすぎボムのダメージ </summary>
 		private const int BombFixedDamage = 100;

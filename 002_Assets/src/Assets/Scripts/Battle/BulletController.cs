@@ -24,6 +24,7 @@ public class EffectColor {
 /// 弾制御クラス
 /// </summary>
 public class BulletController : MonoBehaviour {
+		public enum BULLET_TYPE { eNORMAL }
 	
 		/// <summary>パラメータカラーパターン</summary>
 		public EffectColor[] industryEffectColor = new EffectColor[5];	

@@ -30,7 +30,7 @@ public class BulletSpawner : MonoBehaviour {
 		}
 	
 		//弾生成
-		public static GameObject Create (int type, int lv)
+		public static GameObject Create (int type, int lv = 0)
 		{
 				//生成
 				GameObject obj = ObjectPoolManager.CreatePooled(Instance.prefab);

@@ -660,7 +660,7 @@ public class UIController : MonoBehaviour, IPopUpListener
 		isOpenMenu = false;
 	}
 
-	public void EndMenu( int id, bool isClearButton = true )
+	public void EndMenu( int id = -1, bool isClearButton = true )
 	{
 		menuSystem.Dismiss();
 
@@ -898,7 +898,7 @@ public class UIController : MonoBehaviour, IPopUpListener
 		return null;
 	}
 
-	public UIPopUpMenu CallPopUp( string title, string message, string iconPath, MonoBehaviour src, bool isBackButton, int no, bool isAdd = true, bool isWaitingOnly = false )
+	public UIPopUpMenu CallPopUp( string title, string message, string iconPath, MonoBehaviour src, bool isBackButton = false, int no = 0, bool isAdd = true, bool isWaitingOnly = false )
 	{
 		if( !popup.IsHidden && isAdd )
 		{
@@ -913,7 +913,7 @@ public class UIController : MonoBehaviour, IPopUpListener
 		return popup;
 	}
 
-	public UIPopUpMenu CallPopUp( string key, MonoBehaviour src, bool isBackButton, int no, bool isAdd = true )
+	public UIPopUpMenu CallPopUp( string key, MonoBehaviour src, bool isBackButton = false, int no = 0, bool isAdd = true )
 	{
 		PopUpData popupData = PopUpLibrary.GetData( key );
 		if( popupData != null )

@@ -53,7 +53,7 @@ public class UIMissionItem : MonoBehaviour
 		}
 	}
 
-	public void InitSetting(int index, MissionData data, MonoBehaviour script)
+	public void InitSetting(int index, MissionData data, MonoBehaviour script = null)
 	{
 		if( data == null )
 			return;

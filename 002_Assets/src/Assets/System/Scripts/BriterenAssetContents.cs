@@ -124,7 +124,7 @@ public class BriterenAssetContents : MonoBehaviour {
 		
 		resultCode = BriterenPatchManager.ResultCode.Download;
 		
-		if( BriterenPatchManager.Instance.patchListResult == BriterenPatchManager.PatchListResult.None )
+		if( BriterenPatchManager.Instance.patchListResult == BriterenPatchManager.PatchListResult.Wait )
 			BriterenPatchManager.Instance.LoadPatchList();
 		
 		bool checkpatchlist = true;

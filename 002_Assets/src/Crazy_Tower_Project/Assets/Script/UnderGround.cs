@@ -1,6 +1,4 @@
 using UnityEngine;
-using UI;
-using Util;
 public class UnderGround : MonoBehaviour
 {
 	public tk2dSprite sprite;

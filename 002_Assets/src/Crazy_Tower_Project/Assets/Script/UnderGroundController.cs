@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using UI;
 
 /// 地下
 public class UnderGroundController : MonoBehaviour

@@ -107,7 +107,7 @@ public class UIPopUpMenu : MonoBehaviour
 	/// <summary>
 	/// セットアップ
 	/// </summary>
-	public void Setup(string title, string mes, string iconPath, MonoBehaviour src, bool isNextButton, int no = 0, bool isWaitingOnly = false) {
+	public void Setup(string title, string mes, string iconPath, MonoBehaviour src, bool isNextButton = false, int no = 0, bool isWaitingOnly = false) {
 		if ( indicator != null ) {
 			indicator.Stop();
 		}
@@ -255,7 +255,7 @@ public class UIPopUpMenu : MonoBehaviour
 	/// <summary>
 	/// ポップアップ表示非表示
 	/// </summary>
-	public void Hide(bool isHidden) {
+	public void Hide(bool isHidden = true) {
         // カメラが有効になっていたら一旦無効にする
         Camera scrollCamera = null;
 

@@ -71,7 +71,7 @@ public class UITradeMenu : MonoBehaviour
 					string title = LanguageLibrary.GetText(data.Title);
 					string text = LanguageLibrary.GetText(data.Text);
 					text = string.Format(text, rate.jewel, rate.coin);
-					this.popup = UIController.Instance.CallPopUp(title, text, data.Icon, this);
+					this.popup = UIController.Instance.CallPopUp(title, text, data.Icon, this, true);
 				}
 			}
 			else

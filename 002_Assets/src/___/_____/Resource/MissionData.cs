@@ -6,6 +6,7 @@ using UnityEngine;
 // ミッションデータクラス
 public class MissionData
 {
+    public enum TYPE { EMERGENCY = 2, JEWEL = 3 }
     private int		  id; //ID 15070602
     private string	   nameJp; //内部的なミッション名(日本語) 一日100人お出迎え
     private string	   nameEn; //内部的なミッション名(英語) 100 Arrivals a day

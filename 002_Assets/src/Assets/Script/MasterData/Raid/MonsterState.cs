@@ -2,4 +2,8 @@
 public enum MonsterState
 {
 	None,
+	Wait,
+	Attack,
+	Spell,
+	Dead,
 }

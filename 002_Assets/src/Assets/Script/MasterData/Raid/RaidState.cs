@@ -2,4 +2,11 @@
 public enum RaidState
 {
 	None,
+	Ready,
+	Fight,
+	GameOver,
+	Lose,
+	FloorClear,
+	TowerClear,
+	Return,
 }

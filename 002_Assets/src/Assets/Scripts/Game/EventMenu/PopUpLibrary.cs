@@ -7,6 +7,7 @@ using System.Collections.Generic;
 /// </summary>
 public class PopUpLibrary : MonoBehaviour
 {
+	public static class PopUpConst { public const int BackButtonMode_NoAction = 0; }
 	/// <summary>
 	/// 構造体リスト
 	/// </summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using UI;
 
 public class InitController : MonoBehaviour {
 	private UIPopUpMenu popup;
@@ -34,7 +33,7 @@ public class InitController : MonoBehaviour {
             text.Color = new Color(255.0f, 0.0f, 0.0f);
 			text.Text = BriterenPatchManager.Instance.BriterenDebugUrl + BriterenPatchManager.Instance.AndroidVersionName;
             text.SetCharacterSize(0.1f);
-		} else if (BriterenPatchManager.Instance.urlType != BriterenPatchManager.UrlType.Normal) {
+		} else if (BriterenPatchManager.Instance.urlType != BriterenPatchManager.UrlType.Sale) {
             GameObject obj = new GameObject("DebugText");
             obj.transform.localPosition = new Vector3(19.69209f, -0.7060576f, -2.0f);
             obj.transform.localScale = new Vector3(0.8f, 0.8f, 0.8f);

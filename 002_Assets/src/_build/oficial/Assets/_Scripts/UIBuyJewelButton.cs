@@ -203,7 +203,7 @@ public class UIBuyJewelButton : MonoBehaviour
 	private void TapButton()
 	{
 		if( this.mParent != null ) {
-			this.mParent.StartCoroutine("BuyJewel", this.mIndex);
+			this.mParent.SendMessage("BuyJewel", this.mIndex);
 		}
 	}
 

@@ -2,6 +2,8 @@ using UnityEngine;
 
 public class MonsterEggData
 {
+    public enum EPriceType { eCoin = (int)MonsterEggLibrary.EGG_COST_TYPE.ECT_COIN, eJewel = (int)MonsterEggLibrary.EGG_COST_TYPE.ECT_JEWEL, eFree = (int)MonsterEggLibrary.EGG_COST_TYPE.ECT_TUTORIAL, eAny = (int)MonsterEggLibrary.EGG_COST_TYPE.ECT_JEWEL_COIN }
+    public enum EFunctionType { eQuararixeg = (int)MonsterEggLibrary.EGG_FUNCTION_TYPE.EFT_QUARARIX }
     public MonsterEggData()
     {
     }

@@ -5,6 +5,7 @@ using UnityEngine;
 
 public class MonsterSkill
 {
+    public static class Category { public const int Support = 2; }
     public int id;
     public int category;
     public int type;

@@ -13,6 +13,7 @@ public class UIJewelMenuController : UISubController
 	}
 
 	public string TermsOfUseUrl;
+	public bool isDebug = false;
 
 	// Prefab
 	public GameObject termsPopupConfirmPrefab;

@@ -253,7 +253,7 @@ public class UIStoreMenuController : UISubController
                 {
                     string title = LanguageLibrary.GetText(popData.Title);
                     string text = LanguageLibrary.GetText(popData.Text);
-                    popup = UIController.Instance.CallPopUp(title, text, popData.Icon, this);
+                    popup = UIController.Instance.CallPopUp(title, text, popData.Icon, this, true);
                 }
             }
             else

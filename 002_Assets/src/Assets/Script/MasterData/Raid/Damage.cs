@@ -1,0 +1,6 @@
+// レイドでモンスターが与えるダメージ
+public class Damage
+{
+	public float volume;
+	public bool isCritical;
+}
