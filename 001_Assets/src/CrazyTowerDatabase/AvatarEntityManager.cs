@@ -26,7 +26,7 @@ public class AvatarEntityManager
             entities = lists.ToList();
         }
         catch(Exception e){
-            entities = GetRecoveredAvatar();
+            entities = GetRecoveredAvatar().FindAll(avatar => (avatar.avatar_name_id != string.Empty) && avatar.dimension == dim);
             didRecovery     = (entities != null)? true: false;
         }
     

@@ -355,7 +355,7 @@ public class Reel : MonoBehaviour
 		{
 			Move();
 			deltaTime += Time.deltaTime;
-			if(deltaTime < stepTime)
+			if(deltaTime > stepTime)
 			{
 				if(reelNo == 2)	// 最後のリール停止時に
 				{

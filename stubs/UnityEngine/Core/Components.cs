@@ -222,9 +222,28 @@ namespace UnityEngine
 		public bool receiveShadows;
 		public int sortingOrder;
 
+		internal bool seen;
+
 		public bool isVisible
 		{
-			get { return enabled && gameObject.activeInHierarchy; }
+			get { return seen; }
+		}
+
+		// Culling, not drawing: a renderer is visible while its position lies in an enabled camera's orthographic view.
+		// A change is sent as OnBecameVisible / OnBecameInvisible, once a frame.
+		internal static void UpdateVisibility()
+		{
+			Camera[] cameras = Camera.allCameras;
+			foreach (Renderer r in FindObjectsOfType<Renderer>())
+			{
+				Vector3 p = r.transform.position;
+				bool now = r.enabled && cameras.Any(c => c.Sees(p));
+				if (now != r.seen)
+				{
+					r.seen = now;
+					r.gameObject.SendMessage(now ? "OnBecameVisible" : "OnBecameInvisible", SendMessageOptions.DontRequireReceiver);
+				}
+			}
 		}
 	}
 
@@ -263,6 +282,14 @@ namespace UnityEngine
 		public static Camera[] allCameras
 		{
 			get { return FindObjectsOfType<Camera>().Where(c => c.enabled).ToArray(); }
+		}
+
+		internal bool Sees(Vector3 p)
+		{
+			Vector3 c = transform.position;
+			float halfHeight = orthographicSize;
+			float halfWidth = orthographicSize * pixelWidth / pixelHeight;
+			return Mathf.Abs(p.x - c.x) <= halfWidth && Mathf.Abs(p.y - c.y) <= halfHeight;
 		}
 
 		public float pixelWidth
@@ -327,6 +354,13 @@ namespace UnityEngine
 		public WrapMode wrapMode;
 		public int layer;
 		public AnimationBlendMode blendMode;
+		internal float endTime = float.MaxValue;
+
+		// A clip played once ends when game time has passed its length (a placeholder clip has none: the next frame).
+		internal bool Playing
+		{
+			get { return enabled && Time.time <= endTime; }
+		}
 
 		public float length
 		{
@@ -334,7 +368,8 @@ namespace UnityEngine
 		}
 	}
 
-	// Holds the clips and which one plays; playback is not simulated, so a played clip stays "playing" until stopped.
+	// Holds the clips and which one plays; playback is not simulated, so a played clip stays "playing" until stopped,
+	// but one played with WrapMode.Once, which ends after its clip's length.
 	// A clip's events are sent to the game object when game time reaches their time after Play. The default clip
 	// (no art names it) belongs to the first state played without a clip of its own.
 	public class Animation : Behaviour, IEnumerable
@@ -344,6 +379,7 @@ namespace UnityEngine
 		public WrapMode wrapMode;
 		public bool playAutomatically = true;
 		public bool animatePhysics;
+		[SerializeField] AnimationClip[] animations = new AnimationClip[0];	// the inspector's clip list; a state takes the clip of its name
 
 		AnimationState State(string name)
 		{
@@ -351,7 +387,8 @@ namespace UnityEngine
 			if (s == null)
 			{
 				bool defaultClipFree = clip != null && !states.Any(x => x.clip == clip);
-				s = new AnimationState { name = name, clip = defaultClipFree ? clip : new AnimationClip { name = name }, wrapMode = wrapMode };
+				AnimationClip c = animations.FirstOrDefault(x => x != null && x.name == name) ?? (defaultClipFree ? clip : new AnimationClip { name = name });
+				s = new AnimationState { name = name, clip = c, wrapMode = c.wrapMode != WrapMode.Default ? c.wrapMode : wrapMode };
 				states.Add(s);
 			}
 			return s;
@@ -364,12 +401,12 @@ namespace UnityEngine
 
 		public bool isPlaying
 		{
-			get { return states.Any(s => s.enabled); }
+			get { return states.Any(s => s.Playing); }
 		}
 
 		public bool IsPlaying(string name)
 		{
-			return states.Any(s => s.name == name && s.enabled);
+			return states.Any(s => s.name == name && s.Playing);
 		}
 
 		public bool Play()
@@ -393,6 +430,7 @@ namespace UnityEngine
 			AnimationState s = State(animation);
 			s.enabled = true;
 			s.time = 0f;
+			s.endTime = s.wrapMode == WrapMode.Once ? Time.time + s.length : float.MaxValue;
 			foreach (AnimationEvent evt in s.clip.events)
 			{
 				EngineHost.ScheduleMessage(gameObject, evt.functionName, evt.Parameter, evt.time);
@@ -599,7 +637,7 @@ namespace UnityEngine
 
 		public T Call<T>(string methodName, params object[] args)
 		{
-			return default(T);
+			return Empty<T>();
 		}
 
 		public void Call(string methodName, params object[] args)
@@ -613,16 +651,22 @@ namespace UnityEngine
 
 		public T GetStatic<T>(string fieldName)
 		{
-			return default(T);
+			return Empty<T>();
 		}
 
 		public T CallStatic<T>(string methodName, params object[] args)
 		{
-			return default(T);
+			return Empty<T>();
 		}
 
 		public void CallStatic(string methodName, params object[] args)
 		{
+		}
+
+		// The device answers empty: a Java object asked for is an empty one, any other answer is the default.
+		static T Empty<T>()
+		{
+			return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(string.Empty) : default(T);
 		}
 
 		public void Dispose()

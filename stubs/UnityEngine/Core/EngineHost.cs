@@ -129,6 +129,7 @@ namespace UnityEngine
 					Messenger.Send(mb, "OnGUI", null);
 				}
 			}
+			Renderer.UpdateVisibility();
 			foreach (MonoBehaviour mb in Behaviours(false))
 			{
 				mb.RunCoroutines(true);

@@ -88,7 +88,15 @@ namespace UnityEngine
 		public bool active
 		{
 			get { return activeInHierarchy; }
-			set { SetActive(value); }
+			// Unity 4's legacy setter leaves a loaded prefab asset as it is: the game deactivates its bundle assets
+			// (AvatarManager, UIPictureBookMonsterList) and uses their copies at once, as active objects.
+			set
+			{
+				if (!isAsset)
+				{
+					SetActive(value);
+				}
+			}
 		}
 
 		public void SetActive(bool value)

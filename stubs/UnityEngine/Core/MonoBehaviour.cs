@@ -220,8 +220,9 @@ namespace UnityEngine
 				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
 				return null;
 			}
-			IEnumerator routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
-			return StartCoroutine(routine, methodName);
+			// as in Unity, a method by name that is no coroutine is just called
+			object result = m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
+			return result is IEnumerator routine ? StartCoroutine(routine, methodName) : null;
 		}
 
 		public Coroutine StartCoroutine_Auto(IEnumerator routine)

@@ -213,11 +213,15 @@ public class TutorialManager : MonoBehaviour, IPopUpListener
 	#endregion
 
 	#region running step
-	// Forgets the running step of the scene left behind.
+	// Forgets the running step of the scene left behind (its mark went with that scene); a step that this scene's objects
+	// started on a mark of theirs before InitController.Start (the entrance's slot step) keeps running.
 	public void Init()
 	{
-		Drop();
-		WhenPopupClose = null;
+		if (markTarget == null)
+		{
+			Drop();
+			WhenPopupClose = null;
+		}
 		isBattleTutorial = false;
 		isItemLesson = false;
 	}

@@ -349,9 +349,11 @@ public partial class CrazyTowerDatabaseHelper
 		UpdateMiscell(miscell => miscell.next_event_time = startTime);
 	}
 
+	// None stored yet (a new save): the next event is due now.
 	public DateTime SelectNextEventTime()
 	{
-		return LoadMiscell().next_event_time;
+		DateTime next = LoadMiscell().next_event_time;
+		return next == default(DateTime) ? DateTime.Now : next;
 	}
 
 	public int GetTotalEventCount()

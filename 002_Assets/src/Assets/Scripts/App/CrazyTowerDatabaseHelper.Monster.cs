@@ -250,7 +250,8 @@ public partial class CrazyTowerDatabaseHelper
 	public void InitMonsterTable()
 	{
 		List<OpenMonsterEntity> entities = OpenMonsterEntityManager.GetEntities() ?? new List<OpenMonsterEntity>();
-		List<OpenMonsterEntity> added = new List<OpenMonsterEntity>();
+		// rows that an unreadable table gave back from the PlayerPrefs backup are not in the table yet (no OID)
+		List<OpenMonsterEntity> added = entities.Where(entity => entity.OID == 0).ToList();
 		foreach (int monsterId in MonsterLibrary.dataList.Keys)
 		{
 			if (!entities.Any(entity => entity.monster_id == monsterId))
@@ -258,12 +259,12 @@ public partial class CrazyTowerDatabaseHelper
 				OpenMonsterEntity entity = new OpenMonsterEntity();
 				entity.monster_id = monsterId;
 				added.Add(entity);
+				entities.Add(entity);
 			}
 		}
 		if (added.Count > 0)
 		{
 			OpenMonsterEntityManager.SaveEntities(added);
-			entities.AddRange(added);
 		}
 
 		foreach (OpenMonsterEntity entity in entities)

@@ -140,6 +140,8 @@ public partial class CrazyTowerDatabaseHelper : MonoBehaviour
 		appData.BattleItemLevel = new int[] { miscell.weapon_level_damage, miscell.weapon_level_poison, miscell.weapon_level_sink, miscell.weapon_level_slower };
 		appData.IsReview = miscell.is_reviewed;
 		appData.LuckyTime = miscell.is_lucky_time_running ? miscell.lucky_time_duration : 0f;
+		// Auto-play tickets are not stored: a run starts with none.
+		appData.AutoPlaySlotCount = 0;
 
 		bool[] options = { miscell.config_notification1, miscell.config_notification2, miscell.config_notification3,
 			miscell.config_notification4, miscell.config_notification5, miscell.config_notification6 };

@@ -82,7 +82,7 @@ public class EventManager : MonoBehaviour {
 					System.TimeSpan span = stTime - DateTime.Now;
 					if((int)span.TotalSeconds < 0)
 					{
-						int count = (int)span.TotalSeconds/GameParameter.Instance.EventLotterySecond + 1;
+						int count = (int)-span.TotalSeconds/GameParameter.Instance.EventLotterySecond + 1;
 						for (int i = 0; (i < Mathf.Abs(count) && eventCount < 5); i++)
 						{
 							StartEvent();
@@ -183,7 +183,7 @@ public class EventManager : MonoBehaviour {
 			System.TimeSpan lapTime = Instance.StartTime - DateTime.Now;
 			if((int)lapTime.TotalSeconds < 0)
 			{
-				int count = (int)lapTime.TotalSeconds/GameParameter.Instance.EventLotterySecond + 1;
+				int count = (int)-lapTime.TotalSeconds/GameParameter.Instance.EventLotterySecond + 1;
 				for (int i = 0; (i < System.Math.Abs(count) && eventCount < MAX_EVENT); i++)
 				{
 					Instance.StartEvent();

@@ -59,6 +59,7 @@ public class RaidEnemyManager : MonoBehaviour
 		if(null == myObject) {
 			return null;
 		}
+		myObject.active = true;
 		RaidEnemyController enemyController = myObject.AddComponent<RaidEnemyController>();
 		this.AddLifeGauge(enemyController);
 		return enemyController;
