@@ -84,7 +84,7 @@ public static class Scenes
 		Cameras();
 		if (UIController.Instance == null)
 		{
-			Root("CrazyTower", typeof(CrazyTower)).SetActive(true);
+			Root("CrazyTower", typeof(CrazyTower), typeof(AndroidBackButton)).SetActive(true);
 			Parameters().SetActive(true);
 			Scene("UIController").SetActive(true);
 		}

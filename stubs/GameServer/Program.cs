@@ -8,6 +8,7 @@
 //   saves/<ctid>.zip  the last uploaded save: sent by friend/visit, account/change (take over) and account/renew
 //   renew.json        tower code -> target tower code whose save it may take (set by the operator, used up once taken)
 //   gift/ and assist/ all.json (everyone) + <ctid>.json: arrays;  jewelbox/<ctid>.json  [{_id, gift_type, message, point}]
+//   gift/done/<ctid>.json  the gift ids already listed to a tower: listed again with "done": true
 //   min_version.txt   optional: older app versions get {"status":"version"} from friend/visit and account/change
 //   analytics/<tower code>.jsonl, visits.log   what was posted / visited
 //   purchase/inquiry  the purchase server's inquiry: the shop is open;  tower/info  a tower's summary (a new tower gets its ctid and code)
@@ -25,6 +26,7 @@ using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 
 static class Program
@@ -50,7 +52,7 @@ static class Program
 		{ "save/upload", Upload },
 		{ "account/change", AccountChange },
 		{ "account/renew", AccountRenew },
-		{ "gift/all", c => Lists("gift", c["ctid"]) },
+		{ "gift/all", GiftAll },
 		{ "avatar/assist", c => Lists("assist", c["ctid"]) },
 		{ "jewelbox/get", JewelGet },
 		{ "jewelbox/commit", JewelCommit },
@@ -110,8 +112,9 @@ static class Program
 			Console.WriteLine(request.Method + " " + path + request.QueryString + " -> " + context.Response.StatusCode + ", " + body.Length + " bytes");
 			await context.Response.Body.WriteAsync(body);
 		});
+		app.Start();
 		Console.WriteLine("GameServer on http://127.0.0.1:" + baseUri.Port + baseUri.AbsolutePath + ", data " + root);
-		app.Run();
+		app.WaitForShutdown();
 	}
 
 	// Ids and codes name files: only letters, digits, '-' and '_' pass.
@@ -150,7 +153,9 @@ static class Program
 	{
 		string file = Path.Combine(root, name);
 		Directory.CreateDirectory(Path.GetDirectoryName(file));
-		File.WriteAllText(file, node.ToJsonString(new JsonSerializerOptions { WriteIndented = true }));
+		// Written aside, then moved in place: a reader of the data folder never sees a half-written file.
+		File.WriteAllText(file + ".new", node.ToJsonString(new JsonSerializerOptions { WriteIndented = true }));
+		File.Move(file + ".new", file, true);
 	}
 
 	static string Text(JsonNode node, string key)
@@ -366,6 +371,32 @@ static class Program
 			}
 		}
 		return all.ToJsonString();
+	}
+
+	// A gift is delivered once: a tower's later lists show it done (the game then looks in its own record of opened gifts).
+	static object GiftAll(Call c)
+	{
+		JsonArray gifts = JsonNode.Parse(Lists("gift", c["ctid"]).ToString()).AsArray();
+		if (Safe(c["ctid"]) == null)
+		{
+			return gifts.ToJsonString();
+		}
+		string name = Path.Combine("gift", "done", c["ctid"] + ".json");
+		JsonArray done = Arr(name);
+		foreach (JsonNode gift in gifts)
+		{
+			string id = Text(gift, "giftid");
+			if (done.Any(d => d?.ToString() == id))
+			{
+				gift["done"] = true;
+			}
+			else
+			{
+				done.Add(id);
+			}
+		}
+		Store(name, done);
+		return gifts.ToJsonString();
 	}
 
 	static object JewelGet(Call c)

@@ -42,6 +42,8 @@ namespace CrazyTower.Tests
 			MonsterEggLibrary.dataList.Clear();
 			URLSchemeLibrary.dataList.Clear();
 			URLSchemeFwdLibrary.dataList.Clear();
+			ApplicationDataManager.AppData = new ApplicationData();
+			SaveFileManager.exportZipFileName0WithPath = string.Empty;
 			string path = Path.Combine(Path.GetTempPath(), "crazytower-tests", Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(path);
 			Environment.SetEnvironmentVariable("CRAZYTOWER_DATA_PATH", path);

@@ -227,11 +227,12 @@ public class TutorialManager : MonoBehaviour, IPopUpListener
 	}
 
 	// Runs a step: its popup first, then the guide mark on markObject until EndTutorial (no mark: the step ends with the popup).
-	// whenEnd runs when the step ends. With isInputLock no menu opens while the step runs.
+	// whenEnd runs when the step ends. With isInputLock no menu opens while the step runs. A step already done does not run
+	// again (the apartment menu starts t_Neet each time once t_JewelB is done): as an unknown step, it only runs whenEnd.
 	public void StartTutorial(string key, GameObject markObject = null, bool isInputLock = false, Action whenEnd = null)
 	{
 		TutorialData data = TutorialLibrary.GetData(key);
-		if (data == null)
+		if (data == null || IsFinish(data.Id))
 		{
 			if (whenEnd != null)
 			{

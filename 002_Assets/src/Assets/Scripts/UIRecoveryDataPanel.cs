@@ -160,7 +160,7 @@ public class UIRecoveryDataPanel : UISubController
 		string time = string.Empty;
 		if(isJPN)
 		{
-			time = saveDataDateTime[index].Hour+":"+saveDataDateTime[index].Minute;
+			time = saveDataDateTime[index].Hour+":"+saveDataDateTime[index].Minute.ToString("00");
 		}
 		else
 		{
@@ -172,7 +172,7 @@ public class UIRecoveryDataPanel : UISubController
 				if(displayHour > 12) displayHour -= 12;
 			}
 			if(displayHour == 0) displayHour = 12;
-			time = displayHour+":"+saveDataDateTime[index].Minute+" "+space;
+			time = displayHour+":"+saveDataDateTime[index].Minute.ToString("00")+" "+space;
 		}
 		
 		// ポップアップ

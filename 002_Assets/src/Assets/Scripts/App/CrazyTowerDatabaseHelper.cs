@@ -297,9 +297,36 @@ public partial class CrazyTowerDatabaseHelper : MonoBehaviour
 		StartCoroutine(SendTowerInfoCoroutine());
 	}
 
+	// After a sign-in: when another tower already holds one of the user's SNS ids, the login panel asks whether to take
+	// that tower over (AlertSwitchSNS); otherwise the ids go to the server with the tower info. Ends the sign-in's loading.
 	public void SynchUserSNSInfo()
 	{
-		SendTowerInfo();
+		StartCoroutine(SynchUserSNSInfoCoroutine());
+	}
+
+	private IEnumerator SynchUserSNSInfoCoroutine()
+	{
+		MiscellEntity miscell = LoadMiscell();
+		foreach (bool isFacebook in new[] { true, false })
+		{
+			string id = isFacebook ? miscell.facebook_id : miscell.twitter_id;
+			if (string.IsNullOrEmpty(id) || UISNSLoginUIPanelController.Instance == null)
+			{
+				continue;
+			}
+			WWWForm form = new WWWForm();
+			form.AddField("f", "{\"ctid\":\"" + miscell.user_uid + "\",\"snstype\":\"" + (isFacebook ? "Facebook" : "Twitter") + "\",\"idlist\":[\"" + id + "\"]}");
+			WWW request = new WWW(Constants.URLs.sns_friend_request_url, form);
+			yield return request;
+			if (request.error == null && request.text.Contains("\"ctid\""))
+			{
+				UILoadingIndicator.Instance.Stop();
+				UISNSLoginUIPanelController.Instance.AlertSwitchSNS(isFacebook, id);
+				yield break;
+			}
+		}
+		yield return StartCoroutine(SendTowerInfoCoroutine());
+		UILoadingIndicator.Instance.Stop();
 	}
 
 	// Posts the tower's summary; a new user gets its ctid and tower code in the answer.

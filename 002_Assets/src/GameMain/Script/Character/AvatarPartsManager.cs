@@ -422,7 +422,7 @@ public class AvatarPartsManager : MonoBehaviour
             AvatarPartsData b = (AvatarPartsData)y;
 
             //ç©ºç©å¤å®
-            if(a.Id == "none" || b.Id == "none") { return -1; }
+            if(a.Id == "none" || b.Id == "none") { return b.Id == "none" ? 1 : -1; }
 
             int xSalePrice = a.Price;
             int ySalePrice = b.Price;

@@ -1298,6 +1298,7 @@ public class MonsterController : MonoBehaviour {
 				cleaningCount = Mathf.Abs(fecesCount);
 				fecesCount = 0;
 			} else {
+				cleaningCount = 0;
 				if (fecesCount > 20) {
 					fecesCount = 20;
 				}

@@ -813,7 +813,7 @@ public class AnalyticManager : MonoBehaviour
 	{
 		if(jewelValue >= jewelCBalance)
 		{
-			chargeVal = jewelCBalance;
+			chargeVal += jewelCBalance;
 			freeVal = freeVal + (jewelValue - jewelCBalance);
 		}
 		else

@@ -41,16 +41,35 @@ public class SNSController : SNSTwitterController
 		}
 		SetEventFaceBook();
 		SetEventTwitter();
+		FacebookManager.sessionOpenedEvent += SignInReturned;
+		FacebookManager.loginFailedEvent += SignInReturned;
+		TwitterAndroidManager.loginDidSucceedEvent += SignInReturned;
+		TwitterAndroidManager.loginDidFailEvent += SignInReturned;
 	}
 
 	void OnDestroy()
 	{
 		RemoveEventFaceBook();
 		RemoveEventTwitter();
+		FacebookManager.sessionOpenedEvent -= SignInReturned;
+		FacebookManager.loginFailedEvent -= SignInReturned;
+		TwitterAndroidManager.loginDidSucceedEvent -= SignInReturned;
+		TwitterAndroidManager.loginDidFailEvent -= SignInReturned;
 		if (self == this)
 		{
 			self = null;
 		}
+	}
+
+	// A sign-in leaves the game for the SNS screen (InitController then skips the pause); once it answers, pauses count again.
+	void SignInReturned()
+	{
+		InitController.DoNotSuspendForSNS = false;
+	}
+
+	void SignInReturned(string answer)
+	{
+		SignInReturned();
 	}
 
 	// Shares the feed text. The plugin has no feed dialog, and a graph post would come back to SNSFaceBookController's
