@@ -14,8 +14,8 @@ namespace CrazyTower.Tests
 {
 	public static class GameData
 	{
-		// A new, empty data folder (the device's storage); the open databases of an earlier test are closed and the
-		// master tables an earlier start loaded into the libraries' statics are emptied, as TitleMove does before a restart.
+		// A new, empty data folder (the device's storage), and the game's statics as a new process has them: the open
+		// databases closed, the libraries' master tables emptied (as TitleMove does), the app data and counters anew.
 		public static string NewFolder()
 		{
 			EngineHost.Reset();
@@ -44,6 +44,7 @@ namespace CrazyTower.Tests
 			URLSchemeFwdLibrary.dataList.Clear();
 			ApplicationDataManager.AppData = new ApplicationData();
 			SaveFileManager.exportZipFileName0WithPath = string.Empty;
+			typeof(EventManager).GetField("eventCount", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0);
 			string path = Path.Combine(Path.GetTempPath(), "crazytower-tests", Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(path);
 			Environment.SetEnvironmentVariable("CRAZYTOWER_DATA_PATH", path);

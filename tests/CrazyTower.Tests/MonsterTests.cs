@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using CrazyTowerDatabase;
 using GameTables;
@@ -89,6 +88,7 @@ namespace CrazyTower.Tests
 
 		// J21: a first breeding, as the tutorial leads it: the first room opens for free, the free tutorial egg is taken
 		// from the egg shop, hatched with a tap and named; the monster then helps at the food floor and earns its exp.
+		// A tap on a room is what its floor button delivers (the button stays disabled here: the rooms lie out of view).
 		[Fact]
 		public void TheFirstEggHatchesAndItsMonsterHelps()
 		{
@@ -276,13 +276,16 @@ namespace CrazyTower.Tests
 		}
 
 		// The breeding menu's jewel services: doping (10 jewels) fills the tension, but not twice (the error popup, no charge);
-		// the cleaner robot (10 jewels) gets 10 cleanings; with no jewels left the shortfall popup comes instead.
+		// the cleaner robot (10 jewels) gets 10 cleanings; with no jewels left the shortfall popup comes instead. A monster
+		// walks as its tension level goes (150 points: normal, walk_1).
 		[Fact]
 		public void DopingAndTheCleanerCostJewels()
 		{
 			MonsterStatus status = Hatched(0);
 			status.tensionPoint = 150;
 			MonsterRoomController room = StartWithRoom(status);
+			Assert.True(EngineHost.RunUntil(() => MonsterManager.GetMonster(9).GetAnimation().isPlaying, 30));
+			Assert.True(MonsterManager.GetMonster(9).GetAnimation().IsPlaying("walk_1"));
 			ApplicationData app = ApplicationDataManager.AppData;
 			app.AddJewel(20 - app.CurrentJewel);
 			room.TapFloorButton();

@@ -1020,7 +1020,7 @@ public class MonsterController : MonoBehaviour {
 	/// 待機状態のアニメーション
 	/// </summary>
 	public void PlayWaitAnimation() {
-		PlayWaitAnimation(mStatus.tensionPoint);
+		PlayWaitAnimation(Tension);
 	}
 
 	public void PlayWaitAnimation(int tension) {
@@ -1035,7 +1035,7 @@ public class MonsterController : MonoBehaviour {
 	/// 移動状態のアニメーション
 	/// </summary>
 	public void PlayWalkAnimation() {
-		PlayWalkAnimation(mStatus.tensionPoint);
+		PlayWalkAnimation(Tension);
 	}
 
 	public void PlayWalkAnimation(int tension) {

@@ -59,7 +59,6 @@ public class RaidEnemyManager : MonoBehaviour
 		if(null == myObject) {
 			return null;
 		}
-		myObject.active = true;
 		RaidEnemyController enemyController = myObject.AddComponent<RaidEnemyController>();
 		this.AddLifeGauge(enemyController);
 		return enemyController;
