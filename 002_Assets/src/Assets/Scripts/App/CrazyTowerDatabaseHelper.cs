@@ -424,20 +424,30 @@ public partial class CrazyTowerDatabaseHelper : MonoBehaviour
 		RestoreLuckyTime();
 	}
 
-	// Lets a lucky time that was running when the game was left go on.
+	// Lets a lucky time that was running when the game was left go on, from the next frame: the scene's controller and
+	// its button (which starts hidden) have started by then.
 	private void RestoreLuckyTime()
 	{
 		MiscellEntity miscell = LoadMiscell();
-		LuckyTimeController controller = LuckyTimeController.Instance;
-		if (!miscell.is_lucky_time_running || miscell.lucky_time_duration <= 0f || controller == null)
+		if (!miscell.is_lucky_time_running || miscell.lucky_time_duration <= 0f || LuckyTimeController.Instance == null)
 		{
 			return;
 		}
 		ApplicationDataManager.AppData.LuckyTime = miscell.lucky_time_duration;
-		controller.Pause(false);
-		if (!controller.IsPlay)
+		StartCoroutine(ResumeLuckyTime());
+	}
+
+	private IEnumerator ResumeLuckyTime()
+	{
+		yield return null;
+		LuckyTimeController controller = LuckyTimeController.Instance;
+		if (controller != null)
 		{
-			controller.Play();
+			controller.Pause(false);
+			if (!controller.IsPlay)
+			{
+				controller.Play();
+			}
 		}
 	}
 	#endregion

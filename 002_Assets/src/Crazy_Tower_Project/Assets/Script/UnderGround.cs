@@ -1,4 +1,6 @@
 using UnityEngine;
+using UI;
+using Util;
 public class UnderGround : MonoBehaviour
 {
 	public tk2dSprite sprite;

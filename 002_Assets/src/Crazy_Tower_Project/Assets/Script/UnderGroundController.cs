@@ -1,5 +1,6 @@
 using UnityEngine;
 
+using UI;
 
 /// 地下
 public class UnderGroundController : MonoBehaviour

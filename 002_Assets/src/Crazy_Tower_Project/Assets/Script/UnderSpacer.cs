@@ -1,5 +1,6 @@
 using UnityEngine;
 
+using UI;
 
 public class UnderSpacer : MonoBehaviour
 {

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UI;
 
 /// <summary>
 /// 最上階の挙動管理クラス

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using UI;
 
 public class InitController : MonoBehaviour {
 	private UIPopUpMenu popup;
