@@ -57,25 +57,10 @@ namespace CrazyTower.Tests
 			MonsterTests.Tap(UIBreedingModeMenu.Instance.menuGroups.First(g => g.name == "RaidButton").button);
 		}
 
-		// Frames of the raid until the condition holds. The enemies' one-shot clips (their entrance "visit" and their attack
-		// motion) end as their art makes them end; the engine stand-in keeps a clip playing until it is stopped.
+		// Frames of the raid until the condition holds.
 		static bool Fight(Func<bool> until, int maxFrames = 3000)
 		{
-			return EngineHost.RunUntil(() =>
-			{
-				foreach (RaidEnemyController enemy in RaidEnemyManager.Instance.EnemyList)
-				{
-					if (enemy.enemyWork.state == RaidEnemyState.Visit)
-					{
-						enemy.GetComponent<Animation>().Stop("visit");
-					}
-					else if (enemy.enemyWork.state == RaidEnemyState.Attack)
-					{
-						enemy.GetComponent<Animation>().Stop(enemy.EnemyData.Motion);
-					}
-				}
-				return until();
-			}, maxFrames);
+			return EngineHost.RunUntil(until, maxFrames);
 		}
 
 		// J24: the raid button of a monster's breeding menu leads to the tower list and the small food tower's detail; "go"
@@ -148,7 +133,7 @@ namespace CrazyTower.Tests
 			Assert.Equal("Raid Continue Title", MonsterTests.Read());
 			Assert.Equal(5, ApplicationDataManager.AppData.CurrentJewel);
 			Assert.False(Raid.IsGameOver());
-			Assert.Equal(RaidManager.monsterWork.lifeMax, RaidManager.monsterWork.life);
+			Assert.InRange(RaidManager.monsterWork.life, RaidManager.monsterWork.lifeMax * 0.9f, RaidManager.monsterWork.lifeMax);	// the enemies beside it strike again at once
 
 			Assert.True(Fight(() => !MonsterTests.Popup.IsHidden));
 			Assert.NotEmpty(RaidManager.totalResultSeed.earnedMushroomRewards);
