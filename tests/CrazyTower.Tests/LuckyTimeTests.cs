@@ -46,8 +46,9 @@ namespace CrazyTower.Tests
 
 		// J14: the lucky-time tutorial step gives 10 s of lucky time: its button comes down showing "10:00" while the step's
 		// popup is read; a tap on it brings the camera to the entrance and starts lucky time: the step is done, the next step's
-		// popup holds the clock, the menu bar turns gold and the database keeps it running. Once read, the clock runs out in
-		// its 10 s of game time; then lucky time ends: the button goes, the bar is plain, the database keeps it ended.
+		// popup holds the clock, the menu bar turns gold and the database keeps it running. Once it and the two steps after it
+		// are read, the clock runs out in its 10 s of game time; then lucky time ends: the button goes, the bar is plain,
+		// the database keeps it ended.
 		[Fact]
 		public void ATapStartsTheGivenLuckyTimeWhichRunsOut()
 		{
@@ -71,7 +72,10 @@ namespace CrazyTower.Tests
 			EngineHost.RunFrames(60);
 			Assert.Equal(10f, app.LuckyTime);
 
-			ReadPopup();
+			for (int i = 0; i < 3; i++)
+			{
+				ReadPopup();
+			}
 			float start = Time.time;
 			Assert.True(EngineHost.RunUntil(() => !LuckyTimeController.Instance.IsPlay, 2000));
 			Assert.Equal(10f, Time.time - start, 0);

@@ -51,5 +51,42 @@ namespace CrazyTower.Tests
 			Assert.True(TutorialManager.IsFinish("t_Slothowto"));
 			Assert.Equal(exceptions, EngineHost.ExceptionCount);
 		}
+
+		// The business tutorial's end as its steps lead on (the table's Next): the lucky-time step's popup read and its button
+		// tapped, lucky time starts with its second step; each popup read ends its step and starts the next, the fourth's end
+		// opening the end panel, which marks the business tutorial done.
+		[Fact]
+		public void TheLuckyTimeStepsLeadToTheBusinessTutorialsEnd()
+		{
+			SlotTests.StartAtTheTower("t_Battle01", "t_Sellstart", "t_Slothowto");
+			Assert.True(FloorManager.Instance.BuildFloor("food01", false));
+			Assert.True(EngineHost.RunUntil(() => ApplicationDataManager.AppData.IsPlaySlot, 60));
+			int exceptions = EngineHost.ExceptionCount;
+
+			TutorialManager.Instance.StartTutorial("t_LuckyTime1");
+			EngineHost.RunFrames(10);
+			ReadPopup();
+			Object.FindObjectOfType<UILuckyTimeButton>().transform.Find("Button").GetComponent<UIButton>().Tap();
+			Assert.True(EngineHost.RunUntil(() => LuckyTimeController.Instance.IsPlay, 600));
+			foreach (string step in new[] { "t_LuckyTime2", "t_LuckyTime3", "t_LuckyTime4" })
+			{
+				Assert.True(TutorialManager.Instance.IsCurrentHelp(step));
+				Assert.False(TutorialManager.IsFinishBusinessTutorial());
+				ReadPopup();
+				Assert.True(TutorialManager.IsFinish(step));
+			}
+
+			Assert.Equal("TutorialEndMenuPanel", UIController.Instance.CurrentPanel);
+			Assert.True(TutorialManager.IsFinishBusinessTutorial());
+			Assert.False(TutorialManager.Instance.IsTutorial);
+			Assert.Equal(exceptions, EngineHost.ExceptionCount);
+		}
+
+		static void ReadPopup()
+		{
+			Assert.False(UIController.Instance.popup.IsHidden);
+			UIController.Instance.popup.nextButton.button.Tap();
+			EngineHost.RunFrames(2);
+		}
 	}
 }
