@@ -64,7 +64,8 @@ public static class Scenes
 		go.SetActive(true);
 	}
 
-	// A root described under Resources/Scenes/ (a big tree: its children and fields are in the description), inactive until the caller activates it.
+	// A root described in Player/Scenes/ (a big tree: its children and fields are in the description; the build copies
+	// the descriptions to Resources/Scenes beside the game's), inactive until the caller activates it.
 	static GameObject Scene(string name)
 	{
 		GameObject go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Scenes/" + name));
