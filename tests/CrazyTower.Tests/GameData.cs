@@ -42,6 +42,10 @@ namespace CrazyTower.Tests
 			MonsterEggLibrary.dataList.Clear();
 			URLSchemeLibrary.dataList.Clear();
 			URLSchemeFwdLibrary.dataList.Clear();
+			FloorManager.FloorDataList?.Clear();
+			FloorManager.FloorList?.Clear();
+			AvatarManager.AvatarDataList?.Clear();
+			AvatarManager.AvatarList?.Clear();
 			ApplicationDataManager.AppData = new ApplicationData();
 			SaveFileManager.exportZipFileName0WithPath = string.Empty;
 			typeof(EventManager).GetField("eventCount", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0);

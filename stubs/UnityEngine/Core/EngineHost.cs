@@ -193,6 +193,7 @@ namespace UnityEngine
 			pendingDestroy.Clear();
 			pendingMessages.Clear();
 			pendingLevel = -1;
+			Application.loadedLevelIndex = -1;
 			ExceptionCount = 0;
 			ErrorCount = 0;
 		}
