@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
-using System.Threading;
 using GameTables;
 using UnityEngine;
 using Xunit;
@@ -15,11 +14,6 @@ namespace CrazyTower.Tests
 		{
 			button.Tap();
 			EngineHost.RunFrames(2);
-		}
-
-		static bool RunUntilAnswered(Func<bool> condition)
-		{
-			return EngineHost.RunUntil(() => { Thread.Sleep(5); return condition(); }, 1000);
 		}
 
 		// The player buys the shop's row as billing reports paid (AccountTests: UIJewelMenuController.BuyJewel).
@@ -65,7 +59,7 @@ namespace CrazyTower.Tests
 
 			PlayerPrefs.DeleteKey("LastAnalyticTime");
 			AnalyticManager.Instance.SendAnalyticData();
-			Assert.True(RunUntilAnswered(() => PlayerPrefs.HasKey("LastAnalyticTime")), "the analytics were not posted");
+			Assert.True(GameServer.RunUntilAnswered(() => PlayerPrefs.HasKey("LastAnalyticTime")), "the analytics were not posted");
 
 			string code = string.IsNullOrEmpty(CrazyTowerDatabaseHelper.UserTowerCode) ? "unknown" : CrazyTowerDatabaseHelper.UserTowerCode;
 			JsonNode posted = JsonNode.Parse(File.ReadAllLines(Path.Combine(GameServer.DataPath, "analytics", code + ".jsonl")).Last());

@@ -80,6 +80,12 @@ namespace CrazyTower.Tests
 			Environment.SetEnvironmentVariable("CRAZYTOWER_SERVER_URL", "http://127.0.0.1:" + port + "/");
 		}
 
+		// Frames go by faster than the server answers: each frame waits a little for it.
+		public static bool RunUntilAnswered(Func<bool> condition)
+		{
+			return EngineHost.RunUntil(() => { System.Threading.Thread.Sleep(5); return condition(); }, 1000);
+		}
+
 		public static void EnsureStarted()
 		{
 			if (process != null)

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using CrazyTowerDatabase;
 using GameTables;
 using UnityEngine;
@@ -60,11 +59,6 @@ namespace CrazyTower.Tests
 			return MiscellEntityManager.GetEntity();
 		}
 
-		static bool RunUntilAnswered(Func<bool> condition)
-		{
-			return EngineHost.RunUntil(() => { Thread.Sleep(5); return condition(); }, 1000);
-		}
-
 		// A backup as the game makes one (SaveFileManager.UploadSaveFile zips the database, the older zips move down).
 		static void Backup(double coin)
 		{
@@ -72,7 +66,7 @@ namespace CrazyTower.Tests
 			CrazyTowerDatabaseHelper.Instance.UpdateCoinJewel(0, 0);
 			bool done = false;
 			SaveFileManager.Instance.StartCoroutine(Upload(() => done = true));
-			Assert.True(RunUntilAnswered(() => done));
+			Assert.True(GameServer.RunUntilAnswered(() => done));
 		}
 
 		static IEnumerator Upload(Action done)

@@ -11,22 +11,16 @@ namespace CrazyTower.Tests
 {
 	public class PatchTests
 	{
-		// Frames go by faster than the server answers: each frame waits a little for it.
-		static bool RunUntilAnswered(Func<bool> condition)
-		{
-			return EngineHost.RunUntil(() => { Thread.Sleep(5); return condition(); }, 1000);
-		}
-
 		// Loads a bundle object as the game's callers do (LoadAssetBundleObject, then wait for IsDoneAssetBundleObject).
 		static Result Load(BriterenPatchManager patch, GameObject holder, string path)
 		{
 			Assert.True(patch.LoadAssetBundleObject(holder, path));
-			Assert.True(RunUntilAnswered(() => patch.IsDoneAssetBundleObject(path)), path + " did not finish");
+			Assert.True(GameServer.RunUntilAnswered(() => patch.IsDoneAssetBundleObject(path)), path + " did not finish");
 			return patch.CheckAssetBundleObject(path);
 		}
 
-		// The main scene past the battle tutorial, started once the server answers: EnsureStarted returns before the server
-		// listens, and the title's patch list gives up after 20 s of game time, which frames run through in a moment.
+		// The main scene past the battle tutorial, started once the server has answered a first request: that first answer
+		// can take longer than the 20 s of game time the title's patch list waits, which frames run through in a moment.
 		internal static void StartAtTheTower()
 		{
 			GameServer.EnsureStarted();
@@ -179,18 +173,18 @@ namespace CrazyTower.Tests
 				EngineHost.Pause(true);
 				EngineHost.Pause(false);
 				UIPopUpMenu popup = UIController.Instance.popup;
-				Assert.True(RunUntilAnswered(() => !popup.IsHidden));
+				Assert.True(GameServer.RunUntilAnswered(() => !popup.IsHidden));
 				Assert.Equal(LanguageLibrary.GetText("PatchMinorUpdate_Title"), popup.titleLabel.Text);
 
 				popup.nextButton.button.Tap();
 				Assert.True(EngineHost.RunUntil(() => Application.loadedLevel == 6, 10));
-				Assert.True(RunUntilAnswered(() => Application.loadedLevel == 2 && FloorManager.GetFloorController(11) != null));
+				Assert.True(GameServer.RunUntilAnswered(() => Application.loadedLevel == 2 && FloorManager.GetFloorController(11) != null));
 				Assert.Equal("food01", FloorManager.GetFloorData(11).FloorId);
 				Assert.Equal("1", PlayerPrefs.GetString("MinorVersion"));
 
 				EngineHost.Pause(true);
 				EngineHost.Pause(false);
-				Assert.True(RunUntilAnswered(() => !BriterenPatchManager.Instance.CheckPathList));
+				Assert.True(GameServer.RunUntilAnswered(() => !BriterenPatchManager.Instance.CheckPathList));
 				EngineHost.RunFrames(5);
 				Assert.True(UIController.Instance.popup.IsHidden);
 				Assert.Equal(exceptions, EngineHost.ExceptionCount);

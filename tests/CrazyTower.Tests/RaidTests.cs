@@ -57,6 +57,14 @@ namespace CrazyTower.Tests
 			MonsterTests.Tap(UIBreedingModeMenu.Instance.menuGroups.First(g => g.name == "RaidButton").button);
 		}
 
+		// From the room's raid button to the small food tower's detail, whose "go" starts the raid.
+		static void GoToTheSmallFoodTower(MonsterRoomController room)
+		{
+			TapRaidButton(room);
+			MonsterTests.Tap(Button("RaidListPanel/Grade0/TowerS1"));
+			MonsterTests.Tap(MonsterTests.Panel<UIRaidDetailMenu>("RaidDetailPanel").goButton.button);
+		}
+
 		// Frames of the raid until the condition holds.
 		static bool Fight(Func<bool> until, int maxFrames = 3000)
 		{
@@ -161,9 +169,7 @@ namespace CrazyTower.Tests
 			MonsterRoomController room = Start();
 			Debugger("enemyCount", 3);
 			int exceptions = EngineHost.ExceptionCount;
-			TapRaidButton(room);
-			MonsterTests.Tap(Button("RaidListPanel/Grade0/TowerS1"));
-			MonsterTests.Tap(MonsterTests.Panel<UIRaidDetailMenu>("RaidDetailPanel").goButton.button);
+			GoToTheSmallFoodTower(room);
 			UIButton pause = UIController.Instance.PauseButton.GetComponent<UIButton>();
 			Assert.True(Fight(() => !pause.IsHidden()
 				&& RaidEnemyManager.Instance.EnemyList.Any(e => e.enemyWork.state == RaidEnemyState.Move)));
@@ -205,9 +211,7 @@ namespace CrazyTower.Tests
 			Debugger("mushroomRatio", 100);
 			int exceptions = EngineHost.ExceptionCount;
 
-			TapRaidButton(room);
-			MonsterTests.Tap(Button("RaidListPanel/Grade0/TowerS1"));
-			MonsterTests.Tap(MonsterTests.Panel<UIRaidDetailMenu>("RaidDetailPanel").goButton.button);
+			GoToTheSmallFoodTower(room);
 			Assert.Equal(9, Raid.CurrentFloor);
 			Assert.Equal(2, Raid.GetEnemyLeft());
 			Constants.EIndustryType industry = (Constants.EIndustryType)Raid.GetCurrentFloorData().IndustryType;
@@ -295,9 +299,7 @@ namespace CrazyTower.Tests
 			MonsterRoomController room = Start();
 			Debugger("enemyCount", 3);
 			int exceptions = EngineHost.ExceptionCount;
-			TapRaidButton(room);
-			MonsterTests.Tap(Button("RaidListPanel/Grade0/TowerS1"));
-			MonsterTests.Tap(MonsterTests.Panel<UIRaidDetailMenu>("RaidDetailPanel").goButton.button);
+			GoToTheSmallFoodTower(room);
 			MonsterWork monster = RaidManager.monsterWork;
 			UIButton skillButton = UIController.Instance.SkillPanel.GetSkillButton(0).button;
 

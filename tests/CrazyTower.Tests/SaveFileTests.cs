@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using CrazyTowerDatabase;
 using ICSharpCode.SharpZipLib.Zip;
 using UnityEngine;
@@ -29,18 +28,12 @@ namespace CrazyTower.Tests
 			helper.UpdateCoinJewel(0, 0);
 		}
 
-		// Frames go by faster than the server answers: each frame waits a little for it.
-		static bool RunUntilAnswered(Func<bool> condition)
-		{
-			return EngineHost.RunUntil(() => { Thread.Sleep(5); return condition(); }, 1000);
-		}
-
 		// As UITutorialEndMenuController and AnalyticManager do; done when the game notes the upload time.
 		static void Upload()
 		{
 			PlayerPrefs.DeleteKey("LastUploadTime");
 			SaveFileManager.Instance.StartCoroutine(SaveFileManager.Instance.UploadSaveFile());
-			Assert.True(RunUntilAnswered(() => PlayerPrefs.HasKey("LastUploadTime")), "the upload did not finish");
+			Assert.True(GameServer.RunUntilAnswered(() => PlayerPrefs.HasKey("LastUploadTime")), "the upload did not finish");
 		}
 
 		// J5: each upload zips the database into outputFiles_0.zip (the older ones move to _1, _2) and posts it to the
@@ -53,7 +46,7 @@ namespace CrazyTower.Tests
 			CrazyTowerDatabaseHelper helper = Run();
 			int exceptions = EngineHost.ExceptionCount;
 			helper.SendTowerInfo();
-			Assert.True(RunUntilAnswered(() => CrazyTowerDatabaseHelper.UserGUID != string.Empty), "no ctid from the server");
+			Assert.True(GameServer.RunUntilAnswered(() => CrazyTowerDatabaseHelper.UserGUID != string.Empty), "no ctid from the server");
 			StoreCoins(helper, 100);
 			Upload();
 			StoreCoins(helper, 200);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -18,10 +17,9 @@ namespace CrazyTower.Tests
 			EngineHost.RunFrames(2);
 		}
 
-		// Frames go by faster than the server answers: each frame waits a little for it.
 		internal static void WaitFor(Func<bool> condition, string what)
 		{
-			Assert.True(EngineHost.RunUntil(() => { Thread.Sleep(5); return condition(); }, 1000), what);
+			Assert.True(GameServer.RunUntilAnswered(condition), what);
 		}
 
 		internal static void Answered()
