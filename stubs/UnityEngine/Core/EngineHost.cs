@@ -13,8 +13,6 @@ namespace UnityEngine
 		static int pendingLevel = -1;
 		static AsyncOperation pendingLevelOperation;
 		public static int ExceptionCount;
-		public static int ErrorCount;
-		public static bool Quiet;
 
 		public static void RegisterLevel(int index, Action createSceneObjects)
 		{
@@ -195,7 +193,6 @@ namespace UnityEngine
 			pendingLevel = -1;
 			Application.loadedLevelIndex = -1;
 			ExceptionCount = 0;
-			ErrorCount = 0;
 		}
 	}
 }

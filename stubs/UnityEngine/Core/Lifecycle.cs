@@ -174,11 +174,6 @@ namespace UnityEngine
 			}
 			return true;
 		}
-
-		internal static bool Has(Component target, string name)
-		{
-			return Methods(target.GetType(), name).Length > 0;
-		}
 	}
 
 	internal static class TypeFinder

@@ -39,10 +39,7 @@ namespace UnityEngine
 		{
 			string text = message == null ? "Null" : message.ToString();
 			Logged?.Invoke(type, text);
-			if (!EngineHost.Quiet)
-			{
-				Console.WriteLine((type == LogType.Log ? "" : "[" + type + "] ") + text);
-			}
+			Console.WriteLine((type == LogType.Log ? "" : "[" + type + "] ") + text);
 		}
 
 		public static void Log(object message)
@@ -67,7 +64,6 @@ namespace UnityEngine
 
 		public static void LogError(object message)
 		{
-			EngineHost.ErrorCount++;
 			Write(LogType.Error, message);
 		}
 
@@ -142,11 +138,6 @@ namespace UnityEngine
 		}
 
 		public static bool isEditor
-		{
-			get { return false; }
-		}
-
-		public static bool isLoadingLevel
 		{
 			get { return false; }
 		}

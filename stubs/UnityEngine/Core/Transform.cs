@@ -208,21 +208,11 @@ namespace UnityEngine
 			return position + rotation * Vector3.Scale(lossyScale, p);
 		}
 
-		public Vector3 TransformPoint(float x, float y, float z)
-		{
-			return TransformPoint(new Vector3(x, y, z));
-		}
-
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			Vector3 s = lossyScale;
 			Vector3 v = Quaternion.Inverse(rotation) * (p - position);
 			return new Vector3(Div(v.x, s.x), Div(v.y, s.y), Div(v.z, s.z));
-		}
-
-		public Vector3 InverseTransformPoint(float x, float y, float z)
-		{
-			return InverseTransformPoint(new Vector3(x, y, z));
 		}
 
 		public Vector3 TransformDirection(Vector3 d)
