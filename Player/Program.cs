@@ -1,5 +1,7 @@
 // The start: does the host's part of Unity. It sets the data folder and the server address (unless the environment
-// already does), registers each level's scene roots, loads level 0 and runs frames, printing what the game logs.
+// already does), registers each level's scene roots, loads level 0 and runs frames, printing what the game logs. It
+// hands the game the device's input: the commands typed on its standard input (Commands); at their end it runs the
+// frames of its argument.
 using System;
 using System.IO;
 using UnityEngine;
@@ -10,9 +12,12 @@ public static class Program
 	{
 		int frames = args.Length > 0 ? int.Parse(args[0]) : 900;
 		Start();
-		for (int i = 0; i < frames && !Application.Quitting; i++)
+		if (!Commands.Run(Console.In, !Console.IsInputRedirected))
 		{
-			EngineHost.Frame();
+			for (int i = 0; i < frames && !Application.Quitting; i++)
+			{
+				EngineHost.Frame();
+			}
 		}
 		Console.WriteLine("Player: ran " + Time.frameCount + " frames, level " + Application.loadedLevel + ", " + EngineHost.ExceptionCount + " exceptions logged");
 		return 0;

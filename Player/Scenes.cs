@@ -87,7 +87,9 @@ public static class Scenes
 		{
 			Root("CrazyTower", typeof(CrazyTower), typeof(AndroidBackButton)).SetActive(true);
 			Parameters().SetActive(true);
-			Scene("UIController").SetActive(true);
+			GameObject ui = Scene("UIController");
+			ui.transform.position = UIPosition;
+			ui.SetActive(true);
 		}
 		GameObject tutorial = Root("TutorialManager", typeof(TutorialManager));
 		tutorial.GetComponent<TutorialManager>().tutorialFloors = new[] { Floors("residential001", 2), Floors("food01", 1), Floors("enter01", 1), Floors("service01", 1), Floors("retail01", 1) };
@@ -104,11 +106,14 @@ public static class Scenes
 		Root("InitController", typeof(InitController)).SetActive(true);
 	}
 
+	// Where the UI stands, beside the tower: a shown popup window comes to x 20 and a hidden one goes to x -20 (UIWindow).
+	static readonly Vector3 UIPosition = new Vector3(20f, 0f, 0f);
+
 	// The main camera and the UI cameras of a tower scene (UIController and the menus find the UI ones by name).
 	static void Cameras()
 	{
 		Camera();
-		new GameObject("UICamera", typeof(Camera));
+		new GameObject("UICamera", typeof(Camera)).transform.position = UIPosition + new Vector3(0f, 0f, -10f);
 		new GameObject("UIScrollViewCamera", typeof(Camera));
 	}
 

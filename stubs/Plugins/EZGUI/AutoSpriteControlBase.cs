@@ -41,7 +41,7 @@ public abstract class AutoSpriteControlBase : SpriteRoot, IUIObject
 	}
 
 	// A touch reaches only a control that a player could hit: active, enabled, shown, with its collider on, input not locked.
-	protected bool Responds
+	public bool Responds
 	{
 		get
 		{

@@ -146,6 +146,7 @@ namespace UnityEngine
 				op.SetDone();
 			}
 			Input.EndFrame();
+			GUI.EndFrame();
 		}
 
 		public static void RunFrames(int count)

@@ -1,4 +1,7 @@
-// Stand-in for UnityEngine's immediate-mode GUI (GUI, GUILayout): nothing is drawn and no button is ever pressed.
+// Stand-in for UnityEngine's immediate-mode GUI (GUI, GUILayout): nothing is drawn. The buttons drawn in a frame are kept
+// (label, in draw order) for the host to list, and the one that the host pressed answers true in the next frame.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
 	public sealed class GUILayoutOption
@@ -10,7 +13,39 @@ namespace UnityEngine
 
 	public static class GUI
 	{
-		public static bool Button(Rect position, string text) { return false; }
+		static List<string> drawing = new List<string>();
+		static int pressed = -1;
+		static string pressedLabel;
+
+		// Host side: the labels of the buttons drawn in the last frame, in draw order.
+		public static IReadOnlyList<string> DrawnButtons { get; private set; } = new List<string>();
+
+		// Host side: a touch on the button drawn index-th in the last frame; the next frame's button there answers true.
+		public static void PressButton(int index)
+		{
+			pressed = index;
+			pressedLabel = DrawnButtons[index];
+		}
+
+		internal static bool DrawButton(string text)
+		{
+			drawing.Add(text);
+			return drawing.Count - 1 == pressed && text == pressedLabel;
+		}
+
+		internal static void EndFrame()
+		{
+			DrawnButtons = drawing;
+			drawing = new List<string>();
+			pressed = -1;
+		}
+
+		// A button drawn outside the screen can't be touched.
+		public static bool Button(Rect position, string text)
+		{
+			return position.xMin < Screen.width && position.yMin < Screen.height && position.xMax > 0f && position.yMax > 0f && DrawButton(text);
+		}
+
 		public static void Box(Rect position, string text) { }
 		public static void Label(Rect position, string text) { }
 		public static string TextField(Rect position, string text) { return text; }
@@ -22,7 +57,7 @@ namespace UnityEngine
 	{
 		public static GUILayoutOption Width(float width) { return new GUILayoutOption(); }
 		public static GUILayoutOption Height(float height) { return new GUILayoutOption(); }
-		public static bool Button(string text, params GUILayoutOption[] options) { return false; }
+		public static bool Button(string text, params GUILayoutOption[] options) { return GUI.DrawButton(text); }
 		public static void Label(string text, params GUILayoutOption[] options) { }
 		public static void Box(string text, params GUILayoutOption[] options) { }
 		public static string TextField(string text, params GUILayoutOption[] options) { return text; }

@@ -1,0 +1,181 @@
+// The device's input and display, as typed commands (one a line): what a touch reaches now (show), a tap on it, a drag
+// across the screen, a key, frames, quit. Frames run between commands; while a person types at a terminal, game time
+// goes on at the game's pace.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using UnityEngine;
+
+public static class Commands
+{
+	// What the last `show` listed, by number: an EZ GUI control, an object with a collider, or a GUI button (its draw index).
+	static readonly List<object> shown = new List<object>();
+
+	// Runs the commands of input until its end (false) or `quit` (true). typed: a person at a terminal, who types while
+	// the game runs; otherwise each line is taken at once.
+	public static bool Run(TextReader input, bool typed)
+	{
+		while (!Application.Quitting)
+		{
+			string line;
+			if (typed)
+			{
+				Task<string> read = Task.Run(input.ReadLine);
+				while (!read.IsCompleted)
+				{
+					EngineHost.Frame();
+					Thread.Sleep((int)(Time.FrameStep * 1000f));
+				}
+				line = read.Result;
+			}
+			else
+			{
+				line = input.ReadLine();
+			}
+			if (line == null)
+			{
+				return false;
+			}
+			if (!Execute(line.Trim()))
+			{
+				return true;
+			}
+			EngineHost.Frame();
+		}
+		return true;
+	}
+
+	// One command; false for `quit`.
+	static bool Execute(string line)
+	{
+		string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0)
+		{
+			return true;
+		}
+		string rest = line.Substring(words[0].Length).Trim();
+		switch (words[0])
+		{
+			case "show":
+				Show();
+				break;
+			case "tap":
+				Tap(rest);
+				break;
+			case "drag":
+				float[] p = words.Skip(1).Select(float.Parse).ToArray();
+				Drag(new Vector2(p[0], p[1]), new Vector2(p[2], p[3]));
+				break;
+			case "key":
+				Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest));
+				break;
+			case "frames":
+				EngineHost.RunFrames(int.Parse(rest));
+				break;
+			case "quit":
+				return false;
+			default:
+				Console.WriteLine("commands: show | tap <number or scene path> | drag <x1> <y1> <x2> <y2> | key <KeyCode> | frames <n> | quit");
+				break;
+		}
+		return true;
+	}
+
+	// A numbered list of what a touch reaches now, then the texts of the visible labels.
+	static void Show()
+	{
+		shown.Clear();
+		shown.AddRange(UnityEngine.Object.FindObjectsOfType<UIButton>().Where(b => b.Responds && OnScreen(b)));
+		Camera main = Camera.main;
+		shown.AddRange(UnityEngine.Object.FindObjectsOfType<Collider>().Where(c => c.enabled && c.GetComponent<UIButton>() == null && main != null && InView(main, c.transform.position)));
+		for (int i = 0; i < GUI.DrawnButtons.Count; i++)
+		{
+			shown.Add(i);
+		}
+		for (int i = 0; i < shown.Count; i++)
+		{
+			object o = shown[i];
+			string what = o is UIButton b ? PathOf(b.transform) + "  \"" + b.Text + "\"" : o is Collider c ? PathOf(c.transform) + "  (object)" : "GUI  \"" + GUI.DrawnButtons[(int)o] + "\"";
+			Console.WriteLine((i + 1) + ". " + what);
+		}
+		foreach (SpriteText label in UnityEngine.Object.FindObjectsOfType<SpriteText>().Where(t => !t.IsHidden() && t.Text.Trim().Length > 0 && OnScreen(t)))
+		{
+			Console.WriteLine("   " + PathOf(label.transform) + ": " + label.Text.Replace("\n", " / "));
+		}
+	}
+
+	// Inside the view of a camera that is on: what a window moved out of view (a hidden popup) holds is not on the screen.
+	static bool OnScreen(Component c)
+	{
+		return Camera.allCameras.Any(camera => InView(camera, c.transform.position));
+	}
+
+	static bool InView(Camera camera, Vector3 position)
+	{
+		Vector3 v = camera.WorldToViewportPoint(position);
+		return v.x >= 0f && v.x <= 1f && v.y >= 0f && v.y <= 1f;
+	}
+
+	static string PathOf(Transform t)
+	{
+		return t.parent == null ? "/" + t.name : PathOf(t.parent) + "/" + t.name;
+	}
+
+	// A tap on a control (the kit's own Tap), a touch on an object at its screen point, or a press of a GUI button.
+	static void Tap(string target)
+	{
+		object o;
+		int number;
+		if (int.TryParse(target, out number))
+		{
+			o = number >= 1 && number <= shown.Count ? shown[number - 1] : null;
+		}
+		else
+		{
+			GameObject go = GameObject.Find(target);
+			o = go == null ? null : go.GetComponent<UIButton>() ?? (object)go.GetComponent<Collider>();
+		}
+		if (o is UIButton button)
+		{
+			button.Tap();
+		}
+		else if (o is Collider c)
+		{
+			Vector2 at = Camera.main.WorldToScreenPoint(c.transform.position);
+			Touch(TouchPhase.Began, at, Vector2.zero);
+			Touch(TouchPhase.Stationary, at, Vector2.zero);
+			Touch(TouchPhase.Ended, at, Vector2.zero);
+		}
+		else if (o is int index)
+		{
+			GUI.PressButton(index);
+		}
+		else
+		{
+			Console.WriteLine("nothing to tap at " + target + " (show lists what a touch reaches)");
+		}
+	}
+
+	// One finger moved from a to b over ten frames.
+	static void Drag(Vector2 a, Vector2 b)
+	{
+		const int steps = 10;
+		Touch(TouchPhase.Began, a, Vector2.zero);
+		for (int i = 1; i <= steps; i++)
+		{
+			Vector2 delta = (b - a) / steps;
+			Touch(TouchPhase.Moved, a + delta * i, delta);
+		}
+		Touch(TouchPhase.Ended, b, Vector2.zero);
+	}
+
+	// A frame with one finger on the screen.
+	static void Touch(TouchPhase phase, Vector2 at, Vector2 delta)
+	{
+		Input.SetTouches(new UnityEngine.Touch { fingerId = 0, phase = phase, position = at, deltaPosition = delta, deltaTime = Time.FrameStep, tapCount = 1 });
+		EngineHost.Frame();
+	}
+}
