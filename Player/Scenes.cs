@@ -122,6 +122,7 @@ public static class Scenes
 	static GameObject Tower()
 	{
 		Root("InputManipulation", typeof(InfMobileInputManager), typeof(InputManipulation)).SetActive(true);
+		Root("FingerGestures", typeof(FingerGestures)).SetActive(true);
 		GameObject ground = Scene("UnderGround");
 		GameObject spacer = Scene("UnderSpacer");
 		GameObject floors = Scene("FloorManager");

@@ -73,17 +73,27 @@ namespace CrazyTower.Tests
 			return (MonsterRoomController)FloorManager.GetFloorController(9);
 		}
 
-		// A monster of the table as a hatched one is stored: named, at the given level, rested, tension high, with the
-		// support skill (4) that the table gives monsters 0-3.
+		// A monster of the table as a hatched one is stored: named, at the given level, rested, tension high, with no support
+		// skill (0: only an evolution gives one).
 		internal static MonsterStatus Hatched(int id, int level = 1)
 		{
 			MonsterStatus status = new MonsterStatus(id);
 			status.name = "Mochi";
 			status.level = level;
 			status.tensionPoint = 299;
-			status.supportSkillId = 4;
 			status.restTime = DateTime.Now.AddMinutes(-1);
 			return status;
+		}
+
+		// A finger put on the object and lifted where the screen shows it (the breeding menu picks what lies under it).
+		static void Touch(Component target)
+		{
+			Vector2 at = Camera.main.WorldToScreenPoint(target.transform.position);
+			foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Ended })
+			{
+				Input.SetTouches(new Touch { phase = phase, position = at });
+				EngineHost.RunFrames(1);
+			}
 		}
 
 		// J21: a first breeding, as the tutorial leads it: the first room opens for free, the free tutorial egg is taken
@@ -231,9 +241,9 @@ namespace CrazyTower.Tests
 			Assert.Equal(exceptions, EngineHost.ExceptionCount);
 		}
 
-		// Feces left for 48 hours turn into a coin: wiping it away (what a swipe over it delivers, then the end of its clip,
-		// whose event the art sends) pays 100 coins; plain feces pay nothing; each raises the tension by 5. Closing the
-		// breeding menu stores which feces are gone.
+		// Feces left for 48 hours turn into a coin: a touch wipes it away and pays 100 coins; plain feces pay nothing and are
+		// left to the cleaner robot bought for jewels; each cleaning raises the tension by 5. Closing the breeding menu stores
+		// which feces are gone.
 		[Fact]
 		public void CleaningRaisesTensionAndCoinFecesPay()
 		{
@@ -247,6 +257,7 @@ namespace CrazyTower.Tests
 				old.birth_date = DateTime.Now.AddHours(-49);
 				MonsterFecesEntityManager.SaveEntity(old);
 			});
+			int exceptions = EngineHost.ExceptionCount;
 			MonsterController monster = MonsterManager.GetMonster(9);
 			double coins = ApplicationDataManager.AppData.CurrentCoin;
 			MonsterFeces plain = room.FecesPointObject[0];
@@ -256,23 +267,24 @@ namespace CrazyTower.Tests
 
 			room.TapFloorButton();
 			EngineHost.RunFrames(3);
-			coin.GetComponentInChildren<MonsterFecesCollider>().Cleaning(room.toilet);
-			coin.SendMessage("EndPoint");
-			EngineHost.RunFrames(2);
+			Touch(coin);
+			Assert.True(EngineHost.RunUntil(() => coin == null, 60));
 			Assert.Equal(coins + 100, ApplicationDataManager.AppData.CurrentCoin);
 			Assert.Equal(205, monster.TensionPoint);
 
-			plain.GetComponentInChildren<MonsterFecesCollider>().Cleaning(room.toilet);
-			plain.SendMessage("EndPoint");
-			plain.SendMessage("EndPoint");
-			EngineHost.RunFrames(2);
+			ApplicationDataManager.AppData.AddJewel(10);
+			Tap(UIBreedingModeMenu.Instance.menuGroups[2].button);
+			Assert.Equal("Auto Cleaning Title", Read());
+			Assert.True(EngineHost.RunUntil(() => plain == null, 300));
 			Assert.Equal(coins + 100, ApplicationDataManager.AppData.CurrentCoin);
 			Assert.Equal(210, monster.TensionPoint);
+			Assert.Equal(9, room.AutoCleaningCount);
 			Assert.Equal(0, room.CountFeces());
 
 			Tap(UIController.Instance.CloseButtonObject.GetComponent<UIButton>());
 			Assert.False(ApplicationDataManager.AppData.IsFeedingMode());
 			Assert.Empty(CrazyTowerDatabaseHelper.Instance.SelectMonsterFeces(9, false));
+			Assert.Equal(exceptions, EngineHost.ExceptionCount);
 		}
 
 		// The breeding menu's jewel services: doping (10 jewels) fills the tension, but not twice (the error popup, no charge);
@@ -313,7 +325,7 @@ namespace CrazyTower.Tests
 		}
 	
 		// J22: a level-5 Puchimon that helped most at food may evolve into Grandmon with 2 green and 1 yellow small sweets:
-		// the breeding menu shows the evolution button; its popup lists the sweets needed and held; without them the player
+		// its status shows no support skill yet; the breeding menu shows the evolution button; its popup lists the sweets needed and held; without them the player
 		// is told so and nothing changes; with them Yes uses them up and the monster becomes Grandmon at level 1, opened in
 		// the picture book, stored, and the evolution popup names both races.
 		[Fact]
@@ -326,6 +338,10 @@ namespace CrazyTower.Tests
 			MonsterController monster = MonsterManager.GetMonster(9);
 			room.TapFloorButton();
 			EngineHost.RunFrames(3);
+			Tap(UIBreedingModeMenu.Instance.menuGroups[0].button);
+			Assert.Equal("なし", Panel<UIMonsterStatus>("MonsterMenuPanel/Base/Status").transform.Find("Skill/SupportName").GetComponent<SpriteText>().Text);
+			Assert.Equal("Mochi", Panel<UIMonsterMenuController>("MonsterMenuPanel").textField.Text);
+			Tap(UIController.Instance.CloseButtonObject.GetComponent<UIButton>());
 			UIBreedingModeMenu menu = UIBreedingModeMenu.Instance;
 			Assert.False(menu.evolButton.button.IsHidden());
 
@@ -407,6 +423,7 @@ namespace CrazyTower.Tests
 		{
 			MonsterStatus status = Hatched(3, 4);
 			status.industry = new[] { 3, 0, 1, 0 };
+			status.supportSkillId = 4;
 			MonsterRoomController room = StartWithRoom(status, () => CrazyTowerDatabaseHelper.Instance.AddEvolutionStone(5, 3));
 			int exceptions = EngineHost.ExceptionCount;
 			MonsterController monster = MonsterManager.GetMonster(9);

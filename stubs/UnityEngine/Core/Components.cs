@@ -573,6 +573,18 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 		public bool isTrigger;
+
+		// The world box of the collider from its transform (position and scale; rotation left out); a unit box but for a BoxCollider's own.
+		internal void Box(out Vector3 min, out Vector3 max)
+		{
+			BoxCollider box = this as BoxCollider;
+			Vector3 scale = transform.lossyScale;
+			Vector3 c = transform.position + Vector3.Scale(box != null ? box.center : Vector3.zero, scale);
+			Vector3 half = Vector3.Scale(box != null ? box.size : Vector3.one, scale) / 2f;
+			half = new Vector3(Mathf.Abs(half.x), Mathf.Abs(half.y), Mathf.Abs(half.z));
+			min = c - half;
+			max = c + half;
+		}
 	}
 
 	public class BoxCollider : Collider

@@ -98,6 +98,7 @@ namespace UnityEngine
 					Messenger.Send(mb, "Start", null);
 				}
 			}
+			Physics.UpdateTriggers();
 			foreach (MonoBehaviour mb in list)
 			{
 				if (mb.started && Alive(mb))

@@ -1,5 +1,7 @@
-// Stand-in for UnityEngine's Ray, RaycastHit, Physics and LayerMask: no physics world, so ray casts hit nothing.
+// Stand-in for UnityEngine's Ray, RaycastHit, Physics and LayerMask: no simulation; ray casts and trigger overlaps are
+// found against the colliders' boxes.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -32,31 +34,96 @@ namespace UnityEngine
 	public static class Physics
 	{
 		public const int DefaultRaycastLayers = ~(1 << 2);
+		static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo)
 		{
 			return Raycast(ray, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers);
 		}
 
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance)
-		{
-			return Raycast(ray, out hitInfo, distance, DefaultRaycastLayers);
-		}
-
+		// The nearest enabled collider that the ray crosses (its box from the transform, rotation left out).
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
 		{
 			hitInfo = default;
-			return false;
+			foreach (Collider c in Colliders())
+			{
+				float d;
+				if ((layerMask & (1 << c.gameObject.layer)) != 0 && Crosses(ray, c, out d) && d <= distance)
+				{
+					distance = d;
+					hitInfo = new RaycastHit { point = ray.GetPoint(d), distance = d, collider = c };
+				}
+			}
+			return hitInfo.collider != null;
 		}
 
-		public static bool Raycast(Ray ray, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+		static List<Collider> Colliders()
 		{
-			return false;
+			return Object.FindObjectsOfType<Collider>().Where(c => c.enabled).ToList();
 		}
 
-		public static RaycastHit[] RaycastAll(Ray ray, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+		// Slab test of the ray against the collider's box; d is where it enters (0 from inside).
+		static bool Crosses(Ray ray, Collider c, out float d)
 		{
-			return new RaycastHit[0];
+			Vector3 min, max;
+			c.Box(out min, out max);
+			float near = 0f, far = float.PositiveInfinity;
+			for (int i = 0; i < 3; i++)
+			{
+				float o = ray.origin[i], dir = ray.direction[i];
+				if (Mathf.Abs(dir) < 1e-6f)
+				{
+					if (o < min[i] || o > max[i])
+					{
+						d = 0f;
+						return false;
+					}
+					continue;
+				}
+				float t1 = (min[i] - o) / dir, t2 = (max[i] - o) / dir;
+				near = Mathf.Max(near, Mathf.Min(t1, t2));
+				far = Mathf.Min(far, Mathf.Max(t1, t2));
+			}
+			d = near;
+			return near <= far;
+		}
+
+		// Once a frame: OnTriggerEnter to both objects when an enabled trigger starts to overlap another enabled collider.
+		internal static void UpdateTriggers()
+		{
+			List<Collider> all = Colliders();
+			if (!all.Any(c => c.isTrigger))
+			{
+				touching.Clear();
+				return;
+			}
+			HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
+			foreach (Collider trigger in all.Where(c => c.isTrigger))
+			{
+				foreach (Collider other in all.Where(c => c != trigger && c.gameObject != trigger.gameObject && Overlap(trigger, c)))
+				{
+					now.Add((trigger, other));
+				}
+			}
+			List<(Collider, Collider)> entered = now.Where(pair => !touching.Contains(pair)).ToList();
+			touching.Clear();
+			touching.UnionWith(now);
+			foreach ((Collider trigger, Collider other) in entered)
+			{
+				trigger.gameObject.SendMessage("OnTriggerEnter", other, SendMessageOptions.DontRequireReceiver);
+				if (other != null && trigger != null)
+				{
+					other.gameObject.SendMessage("OnTriggerEnter", trigger, SendMessageOptions.DontRequireReceiver);
+				}
+			}
+		}
+
+		static bool Overlap(Collider a, Collider b)
+		{
+			Vector3 amin, amax, bmin, bmax;
+			a.Box(out amin, out amax);
+			b.Box(out bmin, out bmax);
+			return amin.x <= bmax.x && bmin.x <= amax.x && amin.y <= bmax.y && bmin.y <= amax.y && amin.z <= bmax.z && bmin.z <= amax.z;
 		}
 	}
 

@@ -225,7 +225,8 @@ public class RaidManager : MonoBehaviour
 		{
 			return MonsterSkillLibrary.GetData(debugId);
 		}
-		return monster.Skill(slot);
+		MonsterSkill skill = monster.Skill(slot);
+		return skill != null && skill.id != 0 ? skill : null;	// skill 0 is the table's "none"
 	}
 
 	public MonsterSkill[] SupportSkills()
@@ -235,7 +236,7 @@ public class RaidManager : MonoBehaviour
 		{
 			int debugId = RaidDebugger.SupportSkills[i];
 			MonsterSkill skill = debugId != -1 ? MonsterSkillLibrary.GetData(debugId) : (i == 0 ? monster.SupportSkill() : null);
-			if (skill != null)
+			if (skill != null && skill.id != 0)
 			{
 				skills.Add(skill);
 			}
