@@ -62,8 +62,8 @@ namespace CrazyTower.Tests
 		}
 
 		// The menu button opens the main menu only once the business tutorial is over (before, a popup says it is locked), as
-		// the menu bar's jewel button the jewel shop; an open menu swaps the menu and upper buttons for the close button, which
-		// closes it and swaps them back.
+		// the menu bar's jewel button the jewel shop; the main menu's buttons show their labels; an open menu swaps the menu
+		// and upper buttons for the close button, which closes it and swaps them back.
 		[Fact]
 		public void TheMenuButtonOpensTheMainMenuAfterTheBusinessTutorialAndTheCloseButtonClosesIt()
 		{
@@ -79,6 +79,11 @@ namespace CrazyTower.Tests
 			TutorialManager.Finish("t_FinishBusiness");
 			Tap(menu.button);
 			Assert.Equal("MainMenuPanel", UI.CurrentPanel);
+			foreach (UIMenuButton button in UnityEngine.Object.FindObjectOfType<UIMainMenuController>().buttons)
+			{
+				string label = button.transform.Find("Label").GetComponent<SpriteText>().Text;
+				Assert.False(label.StartsWith("Missing Key") || label.Contains("{"), button.name + " shows " + label);
+			}
 			Assert.True(menu.IsHidden());
 			Assert.True(UI.upperButon.GetComponent<UIButton>().IsHidden());
 			Assert.False(UI.IsHiddenCloseButton());

@@ -27,12 +27,12 @@ namespace CrazyTower.Tests
 			EngineHost.RunFrames(2);
 		}
 
-		// The option menu as its menu button opens it (UIMenuButton.callPanel "OptionMenuPanel").
+		// The option menu as the player opens it: the HUD's menu button (open once the business tutorial is over), then the
+		// main menu's option button.
 		static UIOptionMenuController OpenOptions()
 		{
-			UIController.Instance.CallMenu("OptionMenuPanel");
-			EngineHost.RunFrames(2);
-			return (UIOptionMenuController)UnityEngine.Object.FindObjectOfType(typeof(UIOptionMenuController));
+			TutorialManager.Finish("t_FinishBusiness");
+			return SocialTests.OpenMenu<UIOptionMenuController>("OptionButton");
 		}
 
 		static bool Checked(UISpriteGroupButton group)

@@ -13,12 +13,16 @@ namespace CrazyTower.Tests
 			return item.transform.Find("Label").GetComponent<SpriteText>().Text;
 		}
 
-		// The picture book's monster list, opened from its top panel (which the main menu's picture-book button calls).
+		// Puchimon hatched in the first room, past the business tutorial (the main menu opens).
+		static void StartWithPuchimon()
+		{
+			StartWithRoom(Hatched(0), () => TutorialManager.Finish("t_FinishBusiness"));
+		}
+
+		// The picture book's monster list, opened from its top panel, which the main menu's picture-book button opens.
 		static UIScrollList OpenList()
 		{
-			UIController.Instance.CallMenu("PictureBookTopPanel");
-			EngineHost.RunFrames(3);
-			Tap(Panel<UIPictureBookTop>("PictureBookTopPanel").monster.button);
+			Tap(SocialTests.OpenMenu<UIPictureBookTop>("PictureBookButton").monster.button);
 			UIScrollList list = Panel<UIPictureBookMonsterList>("PictureBookMonsterListPanel").uiScrollList;
 			Assert.True(EngineHost.RunUntil(() => list.Count > 0, 300));
 			EngineHost.RunFrames(2);
@@ -31,7 +35,7 @@ namespace CrazyTower.Tests
 		[Fact]
 		public void AHatchedMonsterHasItsPageAndHintsForSale()
 		{
-			StartWithRoom(Hatched(0));
+			StartWithPuchimon();
 			int exceptions = EngineHost.ExceptionCount;
 			ApplicationData app = ApplicationDataManager.AppData;
 			app.AddJewel(6 - app.CurrentJewel);
@@ -73,7 +77,7 @@ namespace CrazyTower.Tests
 		[Fact]
 		public void AnUnmetMonsterStaysHidden()
 		{
-			StartWithRoom(Hatched(0));
+			StartWithPuchimon();
 			ApplicationData app = ApplicationDataManager.AppData;
 			app.AddJewel(4 - app.CurrentJewel);
 			UIScrollList list = OpenList();
