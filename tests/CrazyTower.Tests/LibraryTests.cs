@@ -22,7 +22,7 @@ namespace CrazyTower.Tests
 			Assert.Equal(LibraryManager.LANGUAGE_TYPE.LT_JP, LibraryManager.Instance.LanguageType);
 			Assert.Equal("おかえりなさい", LanguageLibrary.GetText("ResumeSale_Title"));
 			Assert.Equal("ResumeSale_Text", PopUpLibrary.GetData("ResumeSale").Text);
-			Assert.Equal("HelpBuild_Title", HelpLibrary.dataList["HelpBuild"].Title);
+			Assert.Equal("HelpBuild_Title", HelpLibrary.dataList[0].Title);
 
 			ShopData food = ShopLibrary.GetData("food01");
 			Assert.Equal(1, food.IndustryType);
@@ -84,7 +84,7 @@ namespace CrazyTower.Tests
 					}
 				}
 			}
-			foreach (KeyValuePair<string, PopUpData> pair in HelpLibrary.dataList)
+			foreach (KeyValuePair<int, PopUpData> pair in HelpLibrary.dataList)
 			{
 				if (LanguageLibrary.GetText(pair.Value.Title).StartsWith("Missing Key"))
 				{

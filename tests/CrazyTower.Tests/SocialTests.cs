@@ -58,6 +58,23 @@ namespace CrazyTower.Tests
 			return (T)Object.FindObjectOfType(typeof(T));
 		}
 
+		// The pages that the action opens (Application.OpenURL logs each).
+		internal static List<string> OpenedURLs(Action action)
+		{
+			List<string> opened = new List<string>();
+			Action<LogType, string> log = (type, text) => { if (text.StartsWith("OpenURL: ")) opened.Add(text.Substring(9)); };
+			Debug.Logged += log;
+			try
+			{
+				action();
+			}
+			finally
+			{
+				Debug.Logged -= log;
+			}
+			return opened;
+		}
+
 		// The server's notice file replaced for the time of the action, as its operator would.
 		internal static void WithNotice(string json, Action action)
 		{
@@ -151,35 +168,41 @@ namespace CrazyTower.Tests
 			return Enumerable.Range(0, list.Count).Select(i => list.GetItem(i).GetComponent<FriendTowerController>().nameLabel.Text).ToList();
 		}
 
-		// J37: the main menu's support list holds its eight items; a link item asks first and opens its page on YES.
+		// J37: the main menu's support list holds its eight items; a link item asks first and opens its page on YES; "how to
+		// play" lists the help entries, a tapped entry shows its title and text, and the close button goes back to the list.
 		[Fact]
 		public void TheSupportMenuOpensItsLinks()
 		{
 			Device();
-			List<string> opened = new List<string>();
-			Action<LogType, string> log = (type, text) => { if (text.StartsWith("OpenURL: ")) opened.Add(text.Substring(9)); };
 			int exceptions = EngineHost.ExceptionCount;
 			UISupportController support = Support();
 			string[] keys = { "OfficialSiteLabel", "FAQLabel", "ContactLabel", "JewelBoxLabel", "NoticeBoxTitle", "DNSaveFileLabel", "TermsTitle", "HowToPlayLabel" };
 			Assert.Equal(keys.Select(LanguageLibrary.GetText), Enumerable.Range(0, 8).Select(i => support.uiScrollList.GetItem(i).transform.Find("Label").GetComponent<SpriteText>().Text));
 			Assert.EndsWith(CrazyTowerDatabaseHelper.ApplicationVersion, support.versionLabel.Text);
 
-			Debug.Logged += log;
-			try
+			List<string> opened = OpenedURLs(() =>
 			{
 				Tap(support.uiScrollList.GetItem(0));
 				Assert.Equal(LanguageLibrary.GetText("OffSiteMsg"), Popup.messageLabel.Text);
 				Tap(Popup.backButton.button);
 				Tap(support.uiScrollList.GetItem(6));
 				Tap(Popup.nextButton.button);
-			}
-			finally
-			{
-				Debug.Logged -= log;
-			}
+			});
 
 			Assert.Equal(new[] { "http://mobile.publisher.example/reg/rules/je.html" }, opened);
 			Assert.True(Popup.IsHidden);
+
+			Tap(support.uiScrollList.GetItem(7));
+			UIHelpListController help = (UIHelpListController)Object.FindObjectOfType(typeof(UIHelpListController));
+			Assert.Equal(new[] { "HelpBuild_Title", "HelpShop_Title" }.Select(LanguageLibrary.GetText),
+				Enumerable.Range(0, help.uiScrollList.Count).Select(i => help.uiScrollList.GetItem(i).transform.Find("Label").GetComponent<SpriteText>().Text));
+			Tap(help.uiScrollList.GetItem(1));
+			UIHelpMenuController entry = (UIHelpMenuController)Object.FindObjectOfType(typeof(UIHelpMenuController));
+			Assert.Equal(LanguageLibrary.GetText("HelpShop_Title"), entry.titleLabel.Text);
+			Assert.Equal(LanguageLibrary.GetText("HelpShop_Text"), entry.textLabel.Text);
+			Tap(GameObject.Find("/UIController/CloseButton").GetComponent<UIButton>());
+			Assert.Equal("HelpListPanel", UIController.Instance.CurrentPanel);
+			Assert.Equal(2, help.uiScrollList.Count);
 			Assert.Equal(exceptions, EngineHost.ExceptionCount);
 		}
 

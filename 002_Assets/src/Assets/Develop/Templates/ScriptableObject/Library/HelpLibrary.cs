@@ -2,10 +2,10 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-// ヘルプ項目 (HelpTable): タイトルと本文は LanguageTable のキー
+// ヘルプ項目 (HelpTable): ヘルプIDごとのタイトルと本文 (LanguageTable のキー)
 public class HelpLibrary : MonoBehaviour
 {
-	public static Dictionary<string, PopUpData> dataList = new Dictionary<string, PopUpData>();
+	public static Dictionary<int, PopUpData> dataList = new Dictionary<int, PopUpData>();
 
 	public void Load()
 	{
@@ -16,7 +16,7 @@ public class HelpLibrary : MonoBehaviour
 			data.Title = record["mTitle"].ToString();
 			data.Text = record["mText"].ToString();
 			data.Icon = record["mIcon"].ToString();
-			dataList.Add(record["mID"].ToString(), data);
+			dataList.Add(int.Parse(record["mID"].ToString()), data);
 		}
 	}
 
