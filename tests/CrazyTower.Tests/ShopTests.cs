@@ -181,25 +181,37 @@ namespace CrazyTower.Tests
 			Assert.Equal(exceptions, EngineHost.ExceptionCount);
 		}
 
-		// The slot menu's auto-play ticket panel (opened as UISlotMenuController does) trades jewels for tickets, not coins:
-		// a run starts with none, so 5 jewels give exactly 6 tickets.
+		// J26: the slot menu's ticket button opens the auto-play ticket panel, which trades jewels for tickets, not coins (a
+		// run starts with none, so 5 jewels give exactly 6); back at the tower, the entrance spins the slot on a ticket.
 		[Fact]
-		public void JewelsAreTradedForAutoPlayTickets()
+		public void AutoPlayTicketsSpinTheSlot()
 		{
-			SocialTests.Device();
+			SocialTests.Device(() => { TutorialManager.Finish("t_Sellstart"); TutorialManager.Finish("t_Slothowto"); });
+			Assert.True(FloorManager.Instance.BuildFloor("food01", false));
 			ApplicationData app = ApplicationDataManager.AppData;
 			int jewel = app.CurrentJewel;
 			double coin = app.CurrentCoin;
-			UIController.Instance.CallMenu("AutoPlayTicketMenuPanel", 0, true, false, true, null);
-			EngineHost.RunFrames(2);
+			int exceptions = EngineHost.ExceptionCount;
+			UISlotMenuController slotMenu = SocialTests.OpenMenu<UISlotMenuController>("SlotButton");
+			SocialTests.Tap(slotMenu.transform.Find("AutoPlayButton").GetComponent<UIButton>());
 			UIAutoPlayTicketController tickets = (UIAutoPlayTicketController)Object.FindObjectOfType(typeof(UIAutoPlayTicketController));
 
 			SocialTests.Tap(tickets.menus[1].button);
 			SocialTests.Tap(UIController.Instance.popup.nextButton.button);
-
 			Assert.Equal(6, app.AutoPlaySlotCount);
 			Assert.Equal(jewel - 5, app.CurrentJewel);
 			Assert.Equal(coin, app.CurrentCoin);
+			Assert.False(Slot.Instance.IsStart);
+
+			// The close button steps back through the ticket panel, the slot menu and the main menu.
+			for (int i = 0; i < 3; i++)
+			{
+				SocialTests.Tap(GameObject.Find("/UIController/CloseButton").GetComponent<UIButton>());
+			}
+			Assert.False(UIController.IsOpenMenu);
+			Assert.True(EngineHost.RunUntil(() => Slot.Instance.IsStart, 60));
+			Assert.Equal(5, app.AutoPlaySlotCount);
+			Assert.Equal(exceptions, EngineHost.ExceptionCount);
 		}
 	}
 }
