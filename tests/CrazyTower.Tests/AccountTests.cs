@@ -6,12 +6,21 @@ namespace CrazyTower.Tests
 {
 	public class AccountTests
 	{
-		// The jewel shop of the main scene, open and past its consent: its controller, to which a price row's tap sends
-		// BuyJewel(row) (UIBuyJewelButton.TapButton) and a paid purchase comes back as AddJewel.
+		// The jewel shop as the player opens it (the menu bar's jewel button) once its consents are given, with its products
+		// shown: a price row's tap sends BuyJewel(row) (UIBuyJewelButton.TapButton) and a paid purchase comes back as AddJewel.
 		static UIJewelMenuController OpenShop()
 		{
-			SlotTests.StartAtTheTower("t_Battle01");
-			return new GameObject("JewelMenuPanel").AddComponent<UIJewelMenuController>();
+			SocialTests.Device();
+			PlayerPrefs.SetInt("ConsentTermsOfUse", 1);
+			PlayerPrefs.SetInt("ConsentAge", 1);
+			SocialTests.Tap(UIMenuBar.Instance.jewelButton);
+			SocialTests.Answered();
+			return UIJewelMenuController.Instance;
+		}
+
+		static void TapRow(UIJewelMenuController shop, int row)
+		{
+			SocialTests.Tap(shop.buttons[row].transform.Find("TransparentButton").GetComponent<UIButton>());
 		}
 
 		// J25: billing answers unpaid (cancelled): no jewels, in the wallet or the save, the invalid-purchase popup shows and the
@@ -23,8 +32,7 @@ namespace CrazyTower.Tests
 			int jewel = ApplicationDataManager.AppData.CurrentJewel;
 			int exceptions = EngineHost.ExceptionCount;
 
-			shop.BuyJewel(2);
-			EngineHost.RunFrames(2);
+			TapRow(shop, 2);
 			shop.AddJewel();
 			EngineHost.RunFrames(2);
 
@@ -48,13 +56,11 @@ namespace CrazyTower.Tests
 			int exceptions = EngineHost.ExceptionCount;
 
 			GoogleIAB.TestPayNext = true;
-			shop.BuyJewel(2);
-			EngineHost.RunFrames(2);
+			TapRow(shop, 2);
 			Assert.Equal(jewel + 100, ApplicationDataManager.AppData.CurrentJewel);
 
 			shop.AddJewel();
-			shop.BuyJewel(2);
-			EngineHost.RunFrames(2);
+			TapRow(shop, 2);
 
 			Assert.Equal(jewel + 100, ApplicationDataManager.AppData.CurrentJewel);
 			DatabaseFactory.CloseDatabase();

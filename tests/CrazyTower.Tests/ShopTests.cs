@@ -30,18 +30,23 @@ namespace CrazyTower.Tests
 			SocialTests.Tap(row.transform.Find("TransparentButton").GetComponent<UIButton>());
 		}
 
-		// J25: the first opening asks for the terms of use, then the age; both consents are kept, the shop reads the notice,
-		// asks the purchase server and shows its five products with the default amounts and prices.
+		// J25: the first opening (the main menu's jewel button) asks for the terms of use, whose button opens the rules page
+		// that the support menu links; then the age; both consents are kept, the shop reads the notice, asks the purchase
+		// server and shows its five products with the default amounts and prices.
 		[Fact]
 		public void TheShopOpensAfterConsentWithItsProducts()
 		{
 			SocialTests.Device();
 			int exceptions = EngineHost.ExceptionCount;
 
-			UIJewelMenuController shop = OpenShop();
+			UIJewelMenuController shop = SocialTests.OpenMenu<UIJewelMenuController>("JewelButton");
 			UIPopUpTermsOfUseConfirm terms = Terms();
 			Assert.Equal(LanguageLibrary.GetText("TermsofuseConfirmLabel"), terms.messageLabel.Text);
 			Assert.True(shop.buttons.All(b => b.transform.Find("Price").GetComponent<SpriteText>().IsHidden()));
+			SocialTests.Tap(terms.termsButton.button);
+			Assert.Equal(LanguageLibrary.GetText("TermsofuseOpenConfirmLabel"), terms.messageLabel.Text);
+			Assert.Equal(new[] { "http://mobile.publisher.example/reg/rules/je.html" }, SocialTests.OpenedURLs(() => SocialTests.Tap(terms.nextButton.button)));
+			Assert.Equal(LanguageLibrary.GetText("TermsofuseConfirmLabel"), terms.messageLabel.Text);
 			SocialTests.Tap(terms.nextButton.button);
 			Assert.Equal(LanguageLibrary.GetText("AgeConfirmLabel"), terms.messageLabel.Text);
 			SocialTests.Tap(terms.nextButton.button);
