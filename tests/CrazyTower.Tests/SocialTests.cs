@@ -621,8 +621,8 @@ namespace CrazyTower.Tests
 			Assert.Equal(exceptions, EngineHost.ExceptionCount);
 		}
 
-		// The Quararix event's panels: the top shows the event's end and keeps its hunts locked before the battles are open;
-		// its guest panel names its guests, and a bought one moves into the apartment.
+		// The Quararix event's panels: the top shows the event's end, keeps its hunts locked before the battles are open and
+		// opens its second outfit panel; its guest panel names its guests, and a bought one moves into the apartment.
 		[Fact]
 		public void QuararixGuestsMoveIn()
 		{
@@ -630,6 +630,7 @@ namespace CrazyTower.Tests
 			int floor = ResidentialFloor();
 			ApplicationData app = ApplicationDataManager.AppData;
 			int jewel = app.CurrentJewel;
+			int exceptions = EngineHost.ExceptionCount;
 			UIController.Instance.CallMenu("QuararixTopPanel", 0, true, false, false);
 			EngineHost.RunFrames(2);
 			UIQuararixTopPanel top = (UIQuararixTopPanel)Object.FindObjectOfType(typeof(UIQuararixTopPanel));
@@ -637,6 +638,8 @@ namespace CrazyTower.Tests
 			Tap(top.DFEasyMode.button);
 			Assert.Equal(LanguageLibrary.GetText("LockBattleLabel_Title"), Popup.titleLabel.Text);
 			Tap(Popup.nextButton.button);
+			Tap(top.OutfitPanelButton2);
+			Assert.Equal("QuararixOutfitPanel2", UIController.Instance.CurrentPanel);
 			UIController.Instance.EndMenu();
 
 			UIController.Instance.CallMenu("QuararixAvatarPanel", floor, true, false, true, null);
@@ -649,6 +652,8 @@ namespace CrazyTower.Tests
 
 			Assert.Equal(jewel - 10, app.CurrentJewel);
 			Assert.Equal(floor, AvatarManager.AvatarDataList["COWORK_1ZrzolovsMen"].InvolvedFloor);
+
+			Assert.Equal(exceptions, EngineHost.ExceptionCount);
 		}
 	}
 }
