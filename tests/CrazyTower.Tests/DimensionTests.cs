@@ -53,6 +53,7 @@ namespace CrazyTower.Tests
 			Assert.False(Dimension.IsDimMovable);
 			Assert.False(popup.IsHidden);
 			Assert.Equal("Wait Tower Load Title", popup.titleLabel.Text);
+			Assert.Equal("Wait Tower Load Text", popup.messageLabel.Text);
 			Assert.True(EngineHost.RunUntil(() => Dimension.IsDimMovable, 600));
 			EngineHost.RunFrames(2);
 

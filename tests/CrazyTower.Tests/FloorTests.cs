@@ -262,7 +262,7 @@ namespace CrazyTower.Tests
 			Assert.True(shop.IsDelivering(0));
 			Assert.Equal(coins - price, App.CurrentCoin);
 			Assert.Equal(jewels - 5, App.CurrentJewel);
-			Assert.Equal(PopupText("AutoDeliveryFinish", price, 1, 0, 0), Popup.nowData.mes);
+			Assert.Equal("Auto Delivery Finish Text " + price + " 1 0 0", Popup.nowData.mes);
 			Assert.Equal(FloorData.FLOORITEM_DELIVERING, Stored(shop).item_status[0]);
 			Assert.True(button.IsHidden());
 			Assert.Equal(exceptions, EngineHost.ExceptionCount);

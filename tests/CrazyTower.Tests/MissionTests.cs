@@ -146,7 +146,7 @@ namespace CrazyTower.Tests
 			Assert.Equal(jewel + 5, app.CurrentJewel);
 			Assert.True(app.IsReview);
 			Assert.True(CrazyTowerDatabase.MiscellEntityManager.GetEntity().is_reviewed);
-			Assert.StartsWith("Later Review Label", rankUp.reviewLabel.Text);
+			Assert.Equal("Later Review Label", rankUp.reviewLabel.Text);
 			Assert.Equal(new[] { "market://details?id=com.example.tower", "market://details?id=com.example.tower" }, urls);
 
 			Tap(rankUp.next.button);

@@ -103,6 +103,7 @@ namespace CrazyTower.Tests
 			Assert.False(clear.yesButton.button.IsHidden());
 			Assert.True(clear.okButton.button.IsHidden());
 			MonsterTests.Tap(clear.yesButton.button);
+			Assert.Equal("Raid Next Floor Text", UIController.Instance.popup.nowData.mes);
 			MonsterTests.Read();
 
 			Assert.Equal(1, Raid.CurrentFloor);
