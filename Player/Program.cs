@@ -23,7 +23,8 @@ public static class Program
 		return 0;
 	}
 
-	// Settings, scenes and level 0: what Unity does before the first frame. Tests start the game through this too.
+	// Settings, scenes and level 0: what Unity does before the first frame. Tests start the game through this too. A
+	// development start (CRAZYTOWER_DEBUG=1) holds the debug menu, as a development build does; a release start has none.
 	public static void Start()
 	{
 		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("CRAZYTOWER_DATA_PATH")))
@@ -35,6 +36,10 @@ public static class Program
 			Environment.SetEnvironmentVariable("CRAZYTOWER_SERVER_URL", "http://127.0.0.1:5080/");
 		}
 		Scenes.Register();
+		if (Environment.GetEnvironmentVariable("CRAZYTOWER_DEBUG") == "1")
+		{
+			Scenes.DebugTools();
+		}
 		EngineHost.LoadLevelNow(0);
 	}
 }

@@ -91,6 +91,7 @@ public static class Scenes
 			ui.transform.position = UIPosition;
 			ui.SetActive(true);
 		}
+		Root("UIManager", typeof(UIManager)).SetActive(true);
 		GameObject tutorial = Root("TutorialManager", typeof(TutorialManager));
 		tutorial.GetComponent<TutorialManager>().tutorialFloors = new[] { Floors("residential001", 2), Floors("food01", 1), Floors("enter01", 1), Floors("service01", 1), Floors("retail01", 1) };
 		tutorial.SetActive(true);
@@ -137,6 +138,24 @@ public static class Scenes
 		Root("AvatarPartsManager", typeof(AvatarPartsManager)).SetActive(true);
 		Root("MoveTowerDimension", typeof(MoveTowerDimension)).SetActive(true);
 		return floors;
+	}
+
+	// The debug menu of a development build (kept across loads): DebugManager and its pages, each registered under its label.
+	public static void DebugTools()
+	{
+		Page<FloorDebugger>("Floor");
+		Page<MonsterDebugger>("Monster");
+		Page<RaidDebugger>("Raid");
+		Page<TutorialDebugger>("Tutorial");
+		Page<LuckyTimeDebugger>("LuckyTime");
+		Page<EventDebugger>("Event");
+	}
+
+	static void Page<T>(string label) where T : ZDDebugger
+	{
+		T page = DebugManager.Instance.gameObject.AddComponent<T>();
+		page.LabelName = label;
+		DebugManager.Instance.EntryDebugger(page);
 	}
 
 	static TutorialFloorData Floors(string floorId, int num)

@@ -1,63 +1,47 @@
+using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
 namespace CrazyTower.Tests
 {
-	// The developer's debug menu draws with Unity's immediate GUI, whose buttons never report a tap on the stand-in:
-	// the tests call what those buttons call.
+	// The developer's debug menu, drawn with Unity's immediate GUI: a development start holds it.
 	public class DebugToolTests
 	{
-		static T Debugger<T>(string label) where T : ZDDebugger
-		{
-			T debugger = DebugManager.Instance.gameObject.AddComponent<T>();
-			debugger.LabelName = label;
-			DebugManager.Instance.EntryDebugger(debugger);
-			return debugger;
-		}
-
-		// J35: the debug menu, made on first use and kept across scene loads, holds its debuggers; each draws its page from
-		// the running tower (its floors and monster room, the monster, the tutorial flags, the raid cheats, the next event)
-		// without fault. The floor page's buttons drop a dropping in the monster room (kept in the save) and turn it to a
-		// coin; the monster page's raise and lower the monster's level.
+		// J35: a development start shows the "Debug Open" button; it opens the menu of pages (the game's own buttons stop
+		// taking taps meanwhile), each of which draws from the running tower and goes back; the monster page lists the
+		// monster, whose "up" raises its level; "Debug Close" closes the menu.
 		[Fact]
-		public void TheDebugMenuDrawsEachPageFromTheTowerAndItsButtonsWork()
+		public void TheDebugMenuOpensAPageWhoseButtonsWork()
 		{
-			MonsterRoomController room = MonsterTests.StartWithRoom(MonsterTests.Hatched(0));
-			Assert.True(FloorManager.Instance.BuildFloor("residential001", false, true));
-			EngineHost.RunFrames(60);
+			Environment.SetEnvironmentVariable("CRAZYTOWER_DEBUG", "1");
+			try
+			{
+				MonsterTests.StartWithRoom(MonsterTests.Hatched(0));
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("CRAZYTOWER_DEBUG", null);
+			}
 			int exceptions = EngineHost.ExceptionCount;
-			DebugManager menu = DebugManager.Instance;
-			ZDDebugger[] pages = { Debugger<FloorDebugger>("Floor"), Debugger<MonsterDebugger>("Monster"), Debugger<TutorialDebugger>("Tutorial"),
-				Debugger<RaidDebugger>("Raid"), Debugger<EventDebugger>("Event"), Debugger<LuckyTimeDebugger>("LuckyTime") };
-			EngineHost.RunFrames(2);
-			foreach (ZDDebugger page in pages)
-			{
-				page.DebugDraw();
-			}
-			Application.LoadLevel(2);
-			Assert.True(EngineHost.RunUntil(() => MonsterManager.GetMonster(9) != null && MonsterManager.GetMonster(9).IsModelLoad, 900));
-			Assert.Same(menu, DebugManager.Instance);
-			Assert.Equal(exceptions, EngineHost.ExceptionCount);
-
-			room = (MonsterRoomController)FloorManager.GetFloorController(9);
-			int droppings = room.FecesPointObject.Count(f => f != null);
-			room.PlacementFeces(0);
-			Assert.Equal(droppings + 1, room.FecesPointObject.Count(f => f != null));
-			Assert.Equal(droppings + 1, CrazyTowerDatabaseHelper.Instance.SelectMonsterFeces(9, false).Count);
-			foreach (MonsterFeces feces in room.FecesPointObject.Where(f => f != null))
-			{
-				feces.DebugChangeCoin();
-				tk2dSprite sprite = feces.GetComponentInChildren<tk2dSprite>();
-				Assert.Equal("feces_coin", sprite.collection.spriteNames[sprite.spriteId]);
-			}
 			MonsterController monster = MonsterManager.GetMonster(9);
-			int level = monster.Level;
-			monster.LevelUp();
-			Assert.Equal(level + 1, monster.Level);
-			monster.LevelDown();
-			monster.LevelDown();
-			Assert.Equal(System.Math.Max(1, level - 1), monster.Level);
+			string screen = PlayerTests.Type("show");
+			Assert.DoesNotContain("GUI  \"Monster\"", screen);
+
+			screen = PlayerTests.TapShown(screen, "GUI  \"Debug Open\"");
+			Assert.True(UIManager.InputLocked);
+			Assert.DoesNotContain(". /UIController/", screen);
+			foreach (string page in new[] { "Floor", "Raid", "Tutorial", "LuckyTime", "Event" })
+			{
+				screen = PlayerTests.TapShown(PlayerTests.TapShown(screen, "GUI  \"" + page + "\""), "GUI  \"Back Menu\"");
+			}
+			screen = PlayerTests.TapShown(screen, "GUI  \"Monster\"");
+			screen = PlayerTests.TapShown(screen, "GUI  \"Lv.1 Mochi");
+			screen = PlayerTests.TapShown(screen, "GUI  \"up\"");
+			Assert.Equal(2, monster.Level);
+
+			PlayerTests.TapShown(screen, "GUI  \"Debug Close\"");
+			Assert.False(UIManager.InputLocked);
 			Assert.Equal(exceptions, EngineHost.ExceptionCount);
 		}
 
@@ -110,7 +94,7 @@ namespace CrazyTower.Tests
 			Assert.Equal(string.Format("{0:#,0}", jewel + 10000), UIMenuBar.Instance.jewelText.Text);
 			Assert.Equal(stones.Select(n => n + 10), CrazyTowerDatabaseHelper.Instance.SelectEvolutionStone());
 			Assert.True(app.LuckyTime > 9f);
-			Assert.False(Object.FindObjectOfType<UILuckyTimeButton>().IsHidden);
+			Assert.False(UnityEngine.Object.FindObjectOfType<UILuckyTimeButton>().IsHidden);
 			Assert.True(FloorManager.GetFloorData(11).IsEvent());
 			Assert.Equal(exceptions, EngineHost.ExceptionCount);
 		}

@@ -28,7 +28,7 @@ namespace CrazyTower.Tests
 		}
 
 		// The lines go through Player's reader; what it prints comes back.
-		static string Type(params string[] lines)
+		internal static string Type(params string[] lines)
 		{
 			TextWriter console = Console.Out;
 			StringWriter output = new StringWriter();
@@ -42,6 +42,13 @@ namespace CrazyTower.Tests
 				Console.SetOut(console);
 			}
 			return output.ToString();
+		}
+
+		// A tap on what the last `show` listed with that text (the first of its kind).
+		internal static string TapShown(string screen, string text)
+		{
+			string line = screen.Split('\n').First(l => l.Contains(text));
+			return Type("tap " + line.Substring(0, line.IndexOf('.')), "frames 2", "show");
 		}
 	}
 }
