@@ -89,8 +89,9 @@ namespace CrazyTower.Tests
 		}
 
 		// J4: the tables that cannot be read come back from the PlayerPrefs backups, read in the boot's order (application
-		// data, picture book, monster rooms); application data and picture book are written anew, so that the run after
-		// reads them without the backups.
+		// data, picture book, monster rooms); they are written anew, so that later saves and the run after read them
+		// without the backups. When the backups are refused (the tutorial table cannot be read either), the application
+		// data starts anew in a table that takes saves again.
 		[Fact]
 		public void UnreadableTablesAreRebuiltFromThePlayerPrefsBackups()
 		{
@@ -114,14 +115,25 @@ namespace CrazyTower.Tests
 			Assert.Equal((12345d, 67), (ApplicationDataManager.AppData.CurrentCoin, ApplicationDataManager.AppData.CurrentJewel));
 			Assert.Equal((3, 4, "Pochi", 9), (monster.id, monster.level, monster.name, rooms[0]));
 			Assert.Equal(new[] { 3 }, helper.SelectOpenMonsters().Keys);
+			StoreMonster(helper, 3, 5, "Pochi", 9);
 			Assert.Equal(exceptions, EngineHost.ExceptionCount);
 
 			PlayerPrefs.DeleteAll();
 			helper = Run();
 			helper.InitMonsterTable();
 			Assert.Equal(12345d, ApplicationDataManager.AppData.CurrentCoin);
+			Assert.Equal(5, Assert.Single(helper.SelectMonsterStatusDataList(ref rooms, false)).level);
 			Assert.Equal(new[] { 3 }, helper.SelectOpenMonsters().Keys);
 			Assert.Equal(new[] { 3, 5 }, helper.SelectInfoOpenMonsters().Keys.OrderBy(id => id));
+
+			DatabaseFactory.CloseDatabase();
+			File.WriteAllText(TableFile<MiscellEntity>(), "\0\0\0");
+			File.WriteAllText(TableFile<TutorialEntity>(), "\0\0\0");
+			helper = Run();
+			StoreCoins(helper, 7, 1);
+			Assert.Equal(0, EngineHost.ExceptionCount);
+			helper = Run();
+			Assert.Equal((7d, 1), (ApplicationDataManager.AppData.CurrentCoin, ApplicationDataManager.AppData.CurrentJewel));
 		}
 
 		// J4: a backup that the device wrote (DES with the first 8 bytes of the 16-byte IV, as Mono used them) is read,

@@ -16,9 +16,22 @@ public partial class CrazyTowerDatabaseHelper
 	}
 
 	#region Monster rooms
+	// Rows without an OID came from the PlayerPrefs backup of an unreadable table (or there are none): the table is dropped
+	// and they are stored anew, as the picture book's manager does, so that later saves find a readable table.
+	private static List<MonsterEntity> GetMonsterEntities()
+	{
+		List<MonsterEntity> entities = MonsterEntityManager.GetEntities();
+		if (entities.All(entity => entity.OID == 0))
+		{
+			DatabaseFactory.GetInstance().DropType<MonsterEntity>();
+			MonsterEntityManager.SaveEntities(entities);
+		}
+		return entities;
+	}
+
 	public List<int> SelectOpenMonsterRoom(bool isFriendInstance)
 	{
-		List<MonsterEntity> entities = isFriendInstance ? MonsterEntityManager.GetFriendEntities() : MonsterEntityManager.GetEntities();
+		List<MonsterEntity> entities = isFriendInstance ? MonsterEntityManager.GetFriendEntities() : GetMonsterEntities();
 		List<int> rooms = new List<int>();
 		foreach (MonsterEntity entity in entities)
 		{
@@ -184,7 +197,7 @@ public partial class CrazyTowerDatabaseHelper
 
 	public List<MonsterStatus> SelectMonsterStatusDataList(ref List<int> floorList, bool isFriendInstance)
 	{
-		List<MonsterEntity> entities = isFriendInstance ? MonsterEntityManager.GetFriendEntities() : MonsterEntityManager.GetEntities();
+		List<MonsterEntity> entities = isFriendInstance ? MonsterEntityManager.GetFriendEntities() : GetMonsterEntities();
 		List<MonsterStatus> list = new List<MonsterStatus>();
 		foreach (MonsterEntity entity in entities)
 		{

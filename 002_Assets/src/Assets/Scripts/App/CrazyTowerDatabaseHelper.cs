@@ -83,6 +83,8 @@ public partial class CrazyTowerDatabaseHelper : MonoBehaviour
 		}
 		if (miscell == null)
 		{
+			// no row, or an unreadable table whose backup was refused: the new row goes into a new table
+			DatabaseFactory.GetInstance().DropType<MiscellEntity>();
 			miscell = new MiscellEntity();
 			miscell.config_music = true;
 			miscell.config_se = true;
