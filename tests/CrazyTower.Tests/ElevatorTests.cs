@@ -29,7 +29,8 @@ namespace CrazyTower.Tests
 		}
 
 		// J13: a customer sent by the slot rides up to the only floor, a shop, and pays the ride when getting off: one floor's
-		// worth of coins; nobody moves in.
+		// worth of coins; nobody moves in. A cat after it sends nobody, and the slot can be played again once the customer
+		// has walked off.
 		[Fact]
 		public void ACustomerRidesUpAndPaysTheFloors()
 		{
@@ -42,8 +43,10 @@ namespace CrazyTower.Tests
 			Assert.True(EngineHost.RunUntil(() => ElevatorController.Instance.MoveDirection == 2, 300));
 			Assert.Equal(GameParameter.ElevatorCoin, AppData.CurrentCoin);
 			Assert.True(EngineHost.RunUntil(() => !ElevatorController.Instance.IsMove, 600));
-
 			Assert.Equal(0, AvatarManager.AvatarCount);
+
+			Spin("cat");
+			Assert.True(EngineHost.RunUntil(() => AppData.IsPlaySlot, 600));
 			Assert.Equal(exceptions, EngineHost.ExceptionCount);
 		}
 

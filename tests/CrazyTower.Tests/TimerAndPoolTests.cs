@@ -37,9 +37,10 @@ namespace CrazyTower.Tests
 		}
 
 		// The pool that visitors and bullets come from (ObjectPoolManager): each request gets its own active copy, never the
-		// prefab; a copy given back goes inactive under the pool and is the one handed out next.
+		// prefab; a copy given back is gone, as the game expects of what it still holds (it equals null), and the next
+		// request gets another copy.
 		[Fact]
-		public void APooledCopyIsHandedOutOnceAndReusedWhenGivenBack()
+		public void APooledCopyIsHandedOutOnceAndGoneWhenGivenBack()
 		{
 			GameData.NewFolder();
 			GameObject prefab = new GameObject("Bullet");
@@ -53,10 +54,11 @@ namespace CrazyTower.Tests
 			Assert.True(first.activeSelf && second.activeSelf);
 
 			ObjectPoolManager.DestroyPooled(first, true);
-			Assert.False(first.activeInHierarchy);
-			Assert.Same(first, ObjectPoolManager.CreatePooled(prefab));
-			Assert.True(first.activeInHierarchy);
-			Assert.NotSame(second, ObjectPoolManager.CreatePooled(prefab));
+			EngineHost.RunFrames(1);
+			Assert.True(first == null);
+			GameObject third = ObjectPoolManager.CreatePooled(prefab);
+			Assert.True(third.activeInHierarchy);
+			Assert.NotSame(second, third);
 		}
 	}
 }

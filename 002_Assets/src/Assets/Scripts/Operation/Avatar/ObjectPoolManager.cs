@@ -1,4 +1,4 @@
-// The game's own object pool: copies of a prefab are handed out active and taken back inactive, to be reused instead of instantiated and destroyed each time.
+// The game's own object pool: copies of a prefab are made ahead and handed out active; a copy given back is destroyed and a new inactive one made ready in its place.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -12,7 +12,7 @@ public static class ObjectPoolManager
 	private static readonly Dictionary<GameObject, GameObject> prefabOf =
 		new Dictionary<GameObject, GameObject>(ReferenceEqualityComparer.Instance);
 
-	// Parent of the copies given back with isResetParent, so that they outlive their old parent.
+	// Parent of the copies standing ready, so that they are kept inactive.
 	private static GameObject root = null;
 
 	public static void EnablePoolManager()
@@ -73,16 +73,11 @@ public static class ObjectPoolManager
 			Object.Destroy(obj);
 			return;
 		}
-		obj.SetActive(false);
-		if (isResetParent)
-		{
-			obj.transform.parent = Root();
-		}
-		Stack<GameObject> free = Free(prefab);
-		if (!free.Contains(obj))
-		{
-			free.Push(obj);
-		}
+		// The copy given back is gone for the game, which may still hold it and expects it destroyed (it then equals null);
+		// a new copy takes its place in the pool.
+		prefabOf.Remove(obj);
+		Object.Destroy(obj);
+		PrePooled(prefab, 1);
 	}
 
 	public static void DeleteAll()
