@@ -73,8 +73,8 @@ namespace CrazyTower.Tests
 
 		// J24: the raid button of a monster's breeding menu leads to the tower list and the small food tower's detail; "go"
 		// sends the monster up the tower (raid mode, the police warning rises by two hours). The floor's one enemy (the
-		// debugger's enemy count) is beaten, the floor-clear menu shows, and the tower's record now continues at floor 2
-		// (the list would show its continue mark); "next floor" starts floor 2 with a new enemy.
+		// debugger's enemy count) is beaten, the floor-clear menu shows floor 2 next, and the tower's record now continues
+		// at floor 2 (the list would show its continue mark); "next floor" starts floor 2 with a new enemy.
 		[Fact]
 		public void AClearedFloorAdvancesTheTower()
 		{
@@ -100,6 +100,7 @@ namespace CrazyTower.Tests
 			Assert.Equal(1, record.nextFloorNumber);
 			Assert.True(record.HasContinue());
 			UIRaidFloorClearMenu clear = MonsterTests.Panel<UIRaidFloorClearMenu>("RaidFloorClearPanel");
+			Assert.Equal("2", clear.nextFloor.Text);
 			Assert.False(clear.yesButton.button.IsHidden());
 			Assert.True(clear.okButton.button.IsHidden());
 			MonsterTests.Tap(clear.yesButton.button);

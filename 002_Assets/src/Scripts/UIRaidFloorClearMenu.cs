@@ -69,7 +69,7 @@ public class UIRaidFloorClearMenu : UISubController {
 		} else {
 			nextFloorRoot.SetActiveRecursively(true);
 			towerClearRoot.SetActiveRecursively(false);
-			nextFloor.Text = next.ToString();
+			nextFloor.Text = (next + 1).ToString();
 			floorMax.Text = "/" + max + LanguageLibrary.GetText("FloorUnit");
 			if(next < max) {
 				Constants.EAbilityType[] floorTypes = manager.GetFloorTypes(next, 1);
