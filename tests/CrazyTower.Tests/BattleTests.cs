@@ -151,7 +151,7 @@ namespace CrazyTower.Tests
 		}
 
 		// J19: the continue costs 10 jewels: the crane knocks the boss back down to the entrance and the battle goes on. Without
-		// 10 jewels, the jewel shop is offered instead.
+		// 10 jewels, the jewel shop is offered instead; declined, the continue is offered again.
 		[Fact]
 		public void AContinueKnocksTheBossBackDownForTenJewels()
 		{
@@ -174,6 +174,11 @@ namespace CrazyTower.Tests
 			Tap(popup.nextButton.button);
 			Assert.Equal(0, app.CurrentJewel);
 			Assert.False(popup.IsHidden);
+			Assert.Equal(1, popup.No);
+			Tap(popup.backButton.button);
+			Assert.False(popup.IsHidden);
+			Assert.Equal(0, popup.No);
+			Tap(popup.nextButton.button);
 			Assert.Equal(1, popup.No);
 			Tap(popup.nextButton.button);
 			Assert.True(Shows("JewelMenuPanel"));

@@ -819,6 +819,7 @@ public class BattleController : MonoBehaviour, IPopUpListener {
 								popup.Hide (true);
 								popup = null;
 						} else {
+								popup.Hide (true);
 								popup = null;
 									
 								//バトルコンティニュー
