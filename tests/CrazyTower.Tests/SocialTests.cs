@@ -137,14 +137,15 @@ namespace CrazyTower.Tests
 			return sns;
 		}
 
-		// Another device: a tower with a shop built, uploaded as UITutorialEndMenuController does; its ctid and tower code.
+		// Another device: a tower with a shop built, uploaded as UITutorialEndMenuController does, signed in to a Twitter
+		// account that follows nobody when one is given; its ctid and tower code.
 		static string[] UploadedTower(string twitterId = null)
 		{
 			Device();
 			Assert.True(FloorManager.Instance.BuildFloor("food01", false));
 			if (twitterId != null)
 			{
-				TwitterAccount(twitterId, "Amy", "1");
+				TwitterAccount(twitterId, "Amy");
 				SignInTwitter();
 			}
 			PlayerPrefs.DeleteKey("LastUploadTime");
@@ -543,15 +544,15 @@ namespace CrazyTower.Tests
 			Assert.Equal(2, FloorManager.FloorCount);
 		}
 
-		// Declining the take-over keeps this tower and moves the account's link to it: the other tower no longer holds it,
-		// so signing in again asks nothing.
+		// Declining the take-over keeps this tower and moves the account's link to it (an account that follows nobody, whose
+		// sign-in finds no followers to offer): the other tower no longer holds it, so signing in again asks nothing.
 		[Fact]
 		public void DecliningTheTakeOverLinksTheSNSAccountHere()
 		{
 			string[] other = UploadedTower("8101");
 			Device();
 			string me = CrazyTowerDatabaseHelper.UserGUID;
-			TwitterAccount("8101", "Amy", "1");
+			TwitterAccount("8101", "Amy");
 
 			SignInTwitter();
 			Tap(Popup.backButton.button);

@@ -272,7 +272,7 @@ public class SNSTwitterController : SNSFaceBookController
 			
 			beginIndex = PageNum / limitUserTake * MaxNumTwitterLookup;
 				
-			idList = usableIdList[beginIndex].ToString();
+			idList = usableIdList.Count > beginIndex ? usableIdList[beginIndex].ToString() : string.Empty;
 			int max = usableIdList.Count > (beginIndex+MaxNumTwitterLookup) ? (beginIndex+MaxNumTwitterLookup) : usableIdList.Count;
 			
 			for(int i = beginIndex + 1; i < max; i++)
