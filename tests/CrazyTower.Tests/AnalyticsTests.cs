@@ -31,14 +31,15 @@ namespace CrazyTower.Tests
 			return (UIElvMenuController)UnityEngine.Object.FindObjectOfType(typeof(UIElvMenuController));
 		}
 
-		// J33: jewel spending is tallied against the bought (charged) pool first: 100 bought, then three elevator upgrades
-		// (the first below 100, all three above it: the one that empties the pool counts what was left as charged, the rest
-		// as free); SendAnalyticData posts the tally to analytic/post, then starts a new tally that carries only the charged
-		// pool (10 bought after) and notes the time.
+		// J33: each start of the tower posts the tally to analytic/post (SendAnalyticData), then starts a new tally that carries
+		// only the charged pool and notes the time. Jewel spending is tallied against the bought (charged) pool first: 100
+		// bought, then three elevator upgrades (the first below 100, all three above it: the one that empties the pool counts
+		// what was left as charged, the rest as free), and 10 bought after; the next start posts that tally.
 		[Fact]
-		public void JewelSpendingIsTalliedAndPosted()
+		public void JewelSpendingIsTalliedAndPostedAtTheNextStart()
 		{
 			PatchTests.StartAtTheTower();
+			Assert.True(GameServer.RunUntilAnswered(() => PlayerPrefs.HasKey("LastAnalyticTime")), "the start posted nothing");
 			int exceptions = EngineHost.ExceptionCount;
 			int[] prices = ElevatorMenu().prices;
 			int spent = prices[0] + prices[1] + prices[2];
@@ -56,9 +57,10 @@ namespace CrazyTower.Tests
 			AnalyticEntity tally = CrazyTowerDatabaseHelper.Instance.GetAnalyticEntity();
 			Assert.Equal(new[] { 1, 1 }, new[] { tally.jewel_buy_cat2, tally.jewel_buy_cat0 });
 			Assert.Equal(new[] { 100, spent - 100, 10 }, new[] { tally.jewel_elvC, tally.jewel_elvF, tally.jewelsC });
+			Assert.Equal(exceptions, EngineHost.ExceptionCount);
 
 			PlayerPrefs.DeleteKey("LastAnalyticTime");
-			AnalyticManager.Instance.SendAnalyticData();
+			EventTests.Restart();
 			Assert.True(GameServer.RunUntilAnswered(() => PlayerPrefs.HasKey("LastAnalyticTime")), "the analytics were not posted");
 
 			string code = string.IsNullOrEmpty(CrazyTowerDatabaseHelper.UserTowerCode) ? "unknown" : CrazyTowerDatabaseHelper.UserTowerCode;
@@ -71,7 +73,7 @@ namespace CrazyTower.Tests
 
 			tally = CrazyTowerDatabaseHelper.Instance.GetAnalyticEntity();
 			Assert.Equal(new[] { 0, 0, 10 }, new[] { tally.jewel_buy_cat2, tally.jewel_elvC, tally.jewelsC });
-			Assert.Equal(exceptions, EngineHost.ExceptionCount);
+			Assert.Equal(0, EngineHost.ExceptionCount);
 		}
 	}
 }

@@ -60,6 +60,7 @@ public class InitController : MonoBehaviour {
         else
         {
             ApplicationDataManager.Instance.ReadAppData(false);
+            AnalyticManager.Instance.SendAnalyticData();
         }
 
         if (FloorManager.Instance != null)
