@@ -158,7 +158,8 @@ namespace CrazyTower.Tests
 		// J9: a tap on a restaurant opens its store menu; its clerk's goods show their price, and a tap stocks them: the
 		// coins go, the goods come in the item's stocking time, stored. The store menu offers to finish stocking for a jewel
 		// per 10 minutes left; a tap on the floor then puts the stocked goods on sale, and the first visitor buys one at
-		// once for the goods' unit price; the menu sells the rest at once for a jewel per 10 goods, crediting all.
+		// once for the goods' unit price; the menu sells the rest at once for a jewel per 10 goods, crediting all, and the
+		// next visitor, on its way then, buys nothing.
 		[Fact]
 		public void TheStoreMenuStocksAndSellsAndJewelsFinishBoth()
 		{
@@ -200,11 +201,18 @@ namespace CrazyTower.Tests
 			Tap(StoreItem(0).goodsGroup.button);
 			int quick = (stock + 8) / 10;
 			Assert.Equal(PopupText("QuickSaleJewel", quick), Popup.nowData.mes);
+			// the floor's flag for the item is free when the first visitor is done and taken when the next sets off
+			bool[] visitorFree = (bool[])typeof(FloorController).GetField("isNextVisitor",
+				System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(floor);
+			Assert.True(EngineHost.RunUntil(() => visitorFree[0], 300));
+			Assert.True(EngineHost.RunUntil(() => !visitorFree[0], 30));
 			Tap(Popup.nextButton.button);
 			Assert.Equal(FloorData.FLOORITEM_NONE, shop.ItemStatus[0]);
 			Assert.Equal(coins + stock * unitPrice, App.CurrentCoin);
 			Assert.Equal(jewels - 1 - quick, App.CurrentJewel);
 			Assert.Equal(FloorData.FLOORITEM_NONE, Stored(shop).item_status[0]);
+			EngineHost.RunFrames((int)(FloorManager.Instance.VisitorFrequency / Time.deltaTime));
+			Assert.Equal(coins + stock * unitPrice, App.CurrentCoin);
 			Assert.Equal(exceptions, EngineHost.ExceptionCount);
 		}
 

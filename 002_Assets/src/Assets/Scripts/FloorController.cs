@@ -124,6 +124,8 @@ public class FloorController : MonoBehaviour
 
 	// 状態判定すべきビジター.
 	private bool[] isNextVisitor = new bool[]{ true, true, true, true };
+	// the visitor on its way for each item, stopped when the item sells out.
+	private IEnumerator[] visitors = new IEnumerator[4];
 	// 売り切れ状態リスト
 	private int[] sellList = new int[]{0, 0, 0, 0};
 
@@ -1123,7 +1125,7 @@ public class FloorController : MonoBehaviour
 			int n = sellList[r];
 				
 			isNextVisitor[n] = false;
-			StartCoroutine(Visitor(cfd, n));
+			StartCoroutine(visitors[n] = Visitor(cfd, n));
 		}
 	}
 
@@ -1564,7 +1566,7 @@ public class FloorController : MonoBehaviour
 			int mulPrice = fd.Sales[index] * price;
 			myAppData.AddCoin(mulPrice, true, true);
 
-			StopCoroutine("Visitor");
+			StopCoroutine(visitors[index]);
 		}
 
 		// 警告アイコン設定.
@@ -1592,7 +1594,7 @@ public class FloorController : MonoBehaviour
 			else {
 				fd.ItemStatus[index] = 0;
 				quickSaleNum = num + dificNum;
-				StopCoroutine("Visitor");
+				StopCoroutine(visitors[index]);
 
 				// 警告アイコン設定.
 				UpdateToDo (fd);
