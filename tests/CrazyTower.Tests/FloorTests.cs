@@ -304,14 +304,19 @@ namespace CrazyTower.Tests
 			Assert.Equal(2, shop.Level);
 		}
 
-		// J10 and J8: the store menu's delete button (after its popup) closes the shop: its clerk loses the job and the
-		// floor stands empty, stored; a tap on the empty floor opens the build menu for that floor, where a choice rebuilds
-		// it in place, building, for no coins.
+		// J10 and J8: the store menu's delete button (after its popup) closes the shop, moved under the apartment before: its
+		// clerk loses the job and the floor stands empty, stored; a tap on the empty floor opens the build menu for that
+		// floor, where a choice rebuilds it in place, building, for no coins, under the floor number it had.
 		[Fact]
 		public void ADeletedShopLeavesAnEmptyFloorToRebuild()
 		{
 			CommercialFloorData shop = RestaurantWithAClerk();
 			string clerk = shop.WorkList[0];
+			TapFloor(12);
+			Tap(Panel<UIStoreMenuController>().moveFloor.button);
+			Tap(Panel<UIMoveFloor>().transform.Find("DownButton").GetComponent<UIButton>());
+			Tap(Panel<UIMoveFloor>().transform.Find("DecideButton").GetComponent<UIButton>());
+			Tap(Popup.nextButton.button);
 			double coins = App.CurrentCoin;
 			int exceptions = EngineHost.ExceptionCount;
 
@@ -336,6 +341,7 @@ namespace CrazyTower.Tests
 			Assert.Equal(3, FloorManager.FloorCount);
 			Assert.Equal(coins, App.CurrentCoin);
 			Assert.Equal(rebuilt.FloorId, Stored(rebuilt).floor_id);
+			Assert.Equal(new[] { 2, 2, 3 }, new[] { rebuilt.DispFloor, FloorManager.GetFloorController(12).DispFloor, FloorManager.GetFloorData(11).DispFloor });
 			Assert.Equal(exceptions, EngineHost.ExceptionCount);
 		}
 

@@ -938,7 +938,9 @@ public class FloorManager : MonoBehaviour
         floorData.Setup(floorNo, floorId, floorType, industryType, shopData.nameEn);
         floorData.SetBuildTime(FloorManager.FloorCount);
         FloorManager.FloorDataList.Add(dbFloorNumber, floorData);
+        int dispFloor = floorController.DispFloor;
         floorController.Setup(dbFloorNumber, FloorManager.FloorDataList[dbFloorNumber], shopData);
+        floorController.MoveFloorDecide(dispFloor);
         CrazyTowerDatabaseHelper.Instance.InsertFloorInfo(dbFloorName, floorData, dbFloorNumber, MoveTowerDimension.Instance.CurrentDimension);
         BriterenSoundManager.playSe(seCompBuild, 1f, 1f, false, 1);
         return true;
