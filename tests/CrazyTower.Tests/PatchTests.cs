@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Threading;
 using UnityEngine;
@@ -19,9 +20,10 @@ namespace CrazyTower.Tests
 			return patch.CheckAssetBundleObject(path);
 		}
 
-		// The main scene past the battle tutorial, started once the server has answered a first request: that first answer
-		// can take longer than the 20 s of game time the title's patch list waits, which frames run through in a moment.
-		internal static void StartAtTheTower()
+		// The main scene past the battle tutorial (and the given steps), started once the server has answered a first request:
+		// that first answer can take longer than the 20 s of game time the title's patch list waits, which frames run through
+		// in a moment.
+		internal static void StartAtTheTower(params string[] done)
 		{
 			GameServer.EnsureStarted();
 			using (HttpClient http = new HttpClient())
@@ -32,7 +34,7 @@ namespace CrazyTower.Tests
 					Thread.Sleep(50);
 				}
 			}
-			SlotTests.StartAtTheTower("t_Battle01");
+			SlotTests.StartAtTheTower(done.Prepend("t_Battle01").ToArray());
 		}
 
 		static bool Answers(HttpClient http, string url)
@@ -52,12 +54,11 @@ namespace CrazyTower.Tests
 			get { return Path.Combine(GameServer.DataPath, "patch", "android", "version_info.txt"); }
 		}
 
-		// The patch server publishes another version_info.txt (or none: null) and bundles for the length of a test.
-		static void WithServerList(string list, Action run, params string[] preinstalledBundles)
+		// The patch server publishes another version_info.txt (or none: null) for the length of a test.
+		static void WithServerList(string list, Action run)
 		{
 			GameServer.EnsureStarted();
 			string shipped = File.ReadAllText(ServerList);
-			string android = Path.GetDirectoryName(ServerList);
 			try
 			{
 				if (list == null)
@@ -68,46 +69,43 @@ namespace CrazyTower.Tests
 				{
 					File.WriteAllText(ServerList, list);
 				}
-				foreach (string name in preinstalledBundles)
-				{
-					string from = Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "PreInstallAssetBundle", "android_output", name + ".csv");
-					Directory.CreateDirectory(Path.Combine(android, name + ".csv"));
-					foreach (string file in Directory.GetFiles(from))
-					{
-						File.Copy(file, Path.Combine(android, name + ".csv", Path.GetFileName(file)), true);
-					}
-				}
 				run();
 			}
 			finally
 			{
 				File.WriteAllText(ServerList, shipped);
-				foreach (string name in preinstalledBundles)
-				{
-					Directory.Delete(Path.Combine(android, name + ".csv"), true);
-				}
 			}
 		}
 
 		// J2: the title's first bundle request reads the patch server's version_info.txt and the pre-installed one: the
-		// server's P_Enemy003 (N) is fetched from the server once and kept in the cache; P_Avatar (R) stays the pre-installed one.
+		// server's newer P_Enemy002 (2 N, pre-installed 1) is to come from the server, P_Avatar (R) stays the pre-installed
+		// one. The roof's build button opens the booth battle, whose boss is P_Enemy002: its attack asks to download first,
+		// and yes fetches the bundle from the server, keeps it in the cache under that version and sends the boss up.
 		[Fact]
 		public void ANetworkBundleIsDownloadedAndCached()
 		{
-			StartAtTheTower();
+			StartAtTheTower("t_Sellstart", "t_Slothowto", "t_FinishBusiness", "t_EmergencyA", "t_FinishBattle");
 			BriterenPatchManager patch = BriterenPatchManager.Instance;
 			int exceptions = EngineHost.ExceptionCount;
 
 			Assert.Equal(BriterenPatchManager.PatchListResult.Success, patch.patchListResult);
-			Assert.Equal(Loc.Network, patch.file2loc["P_Enemy003"]);
+			Assert.Equal(Loc.Network, patch.file2loc["P_Enemy002"]);
 			Assert.Equal(Loc.Resource, patch.file2loc["P_Avatar"]);
-			Assert.False(patch.ChashCheck("P_Enemy003"));
+			Assert.False(patch.ChashCheck("P_Enemy002"));
 
-			GameObject holder = new GameObject("Holder");
-			Assert.Equal(Result.Success, Load(patch, holder, "P_Enemy003"));
-			GameObject enemy = patch.GetAssetBundleObject(holder, "P_Enemy003") as GameObject;
-			Assert.NotNull(enemy.GetComponent<EnemyController>());
-			Assert.True(patch.ChashCheck("P_Enemy003"));
+			RoofController.Instance.build.button.Tap();
+			Assert.True(EngineHost.RunUntil(() => UIController.IsOpenMenu, 300));
+			EngineHost.RunFrames(2);
+			((UIBattleInfoController)UnityEngine.Object.FindObjectOfType(typeof(UIBattleInfoController))).attackButton.button.Tap();
+			EngineHost.RunFrames(2);
+			UIPopUpMenu popup = UIController.Instance.popup;
+			Assert.Equal((int)Constants.PatchPopupState.PPS_PATCH_CONFIRM, popup.No);
+			popup.nextButton.button.Tap();
+			Assert.True(GameServer.RunUntilAnswered(() => BattleController.Instance.Enemy != null));
+
+			Assert.Equal("Enemy002", BattleController.Instance.Enemy.name);
+			Assert.True(Caching.IsVersionCached(patch.GetPlatformPath("P_Enemy002"), 2));
+			Assert.True(patch.ChashCheck("P_Enemy002"));
 			Assert.Equal(exceptions, EngineHost.ExceptionCount);
 		}
 
@@ -118,7 +116,7 @@ namespace CrazyTower.Tests
 		public void WithoutTheServersListTheCachedDownloadIsServed()
 		{
 			StartAtTheTower();
-			Assert.Equal(Result.Success, Load(BriterenPatchManager.Instance, null, "P_Enemy003"));
+			Assert.Equal(Result.Success, Load(BriterenPatchManager.Instance, null, "P_Enemy002"));
 			string device = Application.persistentDataPath;
 
 			WithServerList(null, () =>
@@ -130,32 +128,28 @@ namespace CrazyTower.Tests
 				BriterenPatchManager patch = BriterenPatchManager.Instance;
 				int exceptions = EngineHost.ExceptionCount;
 
-				Assert.Equal(Loc.Network, patch.file2loc["P_Enemy003"]);
-				Assert.Equal(Result.Success, Load(patch, null, "P_Enemy003"));
-				Assert.NotNull(patch.GetAssetBundleObject(null, "P_Enemy003") as GameObject);
+				Assert.Equal(Loc.Network, patch.file2loc["P_Enemy002"]);
+				Assert.Equal(Result.Success, Load(patch, null, "P_Enemy002"));
+				Assert.NotNull(patch.GetAssetBundleObject(null, "P_Enemy002") as GameObject);
 				Assert.Equal(Result.ErrorNoAssetBundle, Load(patch, null, "P_Enemy004"));
 				Assert.Equal(exceptions, EngineHost.ExceptionCount);
 			});
 		}
 
-		// The server's list decides per pre-installed bundle: a newer version (P_Enemy002 2 > 1) is fetched from the server and
-		// cached under that version; the same version (P_Enemy001 1) keeps the pre-installed file and caches nothing.
+		// The server's list decides per pre-installed bundle: the same version (P_Enemy001 1) keeps the pre-installed file and
+		// caches nothing.
 		[Fact]
-		public void OnlyANewerServerVersionReplacesAPreinstalledBundle()
+		public void TheSameServerVersionKeepsThePreinstalledBundle()
 		{
 			WithServerList("UnityVersion:4.3.4:N,MajorVersion:1:N,MinorVersion:0:N,P_Enemy001.csv:1:N,P_Enemy002.csv:2:N", () =>
 			{
 				StartAtTheTower();
 				BriterenPatchManager patch = BriterenPatchManager.Instance;
 
-				Assert.Equal(Loc.Network, patch.file2loc["P_Enemy002"]);
-				Assert.Equal(2, patch.file2version["P_Enemy002"]);
 				Assert.Equal(Loc.Resource, patch.file2loc["P_Enemy001"]);
-				Assert.Equal(Result.Success, Load(patch, null, "P_Enemy002"));
 				Assert.Equal(Result.Success, Load(patch, null, "P_Enemy001"));
-				Assert.True(Caching.IsVersionCached(patch.GetPlatformPath("P_Enemy002"), 2));
 				Assert.False(Caching.IsVersionCached(patch.GetPlatformPath("P_Enemy001"), 1));
-			}, "P_Enemy002");
+			});
 		}
 
 		// J2 and J6: on resume the main scene asks the patch server again; a new minor version shows "PatchMinorUpdate" once,
@@ -167,7 +161,7 @@ namespace CrazyTower.Tests
 			StartAtTheTower();
 			Assert.True(FloorManager.Instance.BuildFloor("food01", false));
 			EngineHost.RunFrames(2);
-			WithServerList("UnityVersion:4.3.4:N,MajorVersion:1:N,MinorVersion:1:N,P_Enemy003.csv:1:N", () =>
+			WithServerList("UnityVersion:4.3.4:N,MajorVersion:1:N,MinorVersion:1:N,P_Enemy002.csv:2:N", () =>
 			{
 				int exceptions = EngineHost.ExceptionCount;
 				EngineHost.Pause(true);
