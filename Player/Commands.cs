@@ -107,10 +107,11 @@ public static class Commands
 		}
 	}
 
-	// Inside the view of a camera that is on: what a window moved out of view (a hidden popup) holds is not on the screen.
+	// Across the view of a camera that is on: the game shows and hides a window or panel by moving it sideways into and out
+	// of view (UIWindow, UIPanelManager), while the tower's view scrolls up and down and a list may reach below it.
 	static bool OnScreen(Component c)
 	{
-		return Camera.allCameras.Any(camera => InView(camera, c.transform.position));
+		return Camera.allCameras.Any(camera => Mathf.Abs(camera.WorldToViewportPoint(c.transform.position).x - 0.5f) <= 0.5f);
 	}
 
 	static bool InView(Camera camera, Vector3 position)
