@@ -519,6 +519,8 @@ public class TutorialManager : MonoBehaviour, IPopUpListener
 		GameObject bomb = null;
 		if (UIController.Instance != null && UIController.Instance.BattleItem != null)
 		{
+			// The lesson's tap on the bomb unlocks every item (BattleController.GenerateBattleItem): the bomb alone opens first.
+			UIController.Instance.BattleItem.UnLock(3);
 			bomb = UIController.Instance.BattleItem.BombObject;
 		}
 		StartTutorial(battleItemTutorial, bomb, false, delegate ()
@@ -530,7 +532,18 @@ public class TutorialManager : MonoBehaviour, IPopUpListener
 		});
 	}
 
-	// The first run's battle is over (the enemy reached the top): the battle tutorial is done, then the main scene starts again on the saved tower.
+	// A won first-run battle ends through its own panels (the win panel, then the floor upgrade list ends the battle): then
+	// the battle tutorial ends as after a lost one.
+	void Update()
+	{
+		if (isBattleTutorial && BattleController.Instance != null && !BattleController.Instance.IsTutorialBattle)
+		{
+			TutorialBattleEnd(true);
+		}
+	}
+
+	// The first run's battle is over (the enemy reached the top, or fell): the battle tutorial's popups are read, then the
+	// main scene starts again on the saved tower.
 	public void TutorialBattleEnd(bool isWin)
 	{
 		if (!isBattleTutorial)
@@ -539,14 +552,16 @@ public class TutorialManager : MonoBehaviour, IPopUpListener
 		}
 		isBattleTutorial = false;
 		Drop();
-		if (BattleController.Instance != null)
+		if (BattleController.Instance != null && BattleController.Instance.IsTutorialBattle)
 		{
 			BattleController.Instance.BattleEnd();
 		}
-		Finish(BattleTutorialKey);
-		StartTutorial(FinishBattleKey, null, false, delegate ()
+		StartTutorial(BattleTutorialKey, null, false, delegate ()
 		{
-			Application.LoadLevel(2);
+			StartTutorial(FinishBattleKey, null, false, delegate ()
+			{
+				Application.LoadLevel(2);
+			});
 		});
 	}
 	#endregion

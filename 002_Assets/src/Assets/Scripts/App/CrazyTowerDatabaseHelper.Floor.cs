@@ -241,9 +241,13 @@ public partial class CrazyTowerDatabaseHelper
 		SaveFloor(data, data.Floor, dim);
 	}
 
+	// The new level of a stored floor (the first run's tutorial tower, whose floors a won battle levels up, is not stored).
 	public void UpgradeFloor(FloorData data)
 	{
-		SaveFloor(data, data.Floor, CurrentDimension);
+		if (FloorEntityManager.GetEntityByFloorSeq(data.Floor, CurrentDimension) != null)
+		{
+			SaveFloor(data, data.Floor, CurrentDimension);
+		}
 		CountUpAnalytic("count_floor_upgrade");
 	}
 
