@@ -35,13 +35,14 @@ namespace CrazyTower.Tests
 		public void ACustomerRidesUpAndPaysTheFloors()
 		{
 			TenantTests.StartAtTheTower(0, "food01");
+			double coin = AppData.CurrentCoin;
 			int exceptions = EngineHost.ExceptionCount;
 
 			Spin("coin");
 			Assert.True(EngineHost.RunUntil(() => ElevatorController.Instance.MoveDirection == 1, 600));
-			Assert.Equal(0, AppData.CurrentCoin);
+			Assert.Equal(coin, AppData.CurrentCoin);
 			Assert.True(EngineHost.RunUntil(() => ElevatorController.Instance.MoveDirection == 2, 300));
-			Assert.Equal(GameParameter.ElevatorCoin, AppData.CurrentCoin);
+			Assert.Equal(coin + GameParameter.ElevatorCoin, AppData.CurrentCoin);
 			Assert.True(EngineHost.RunUntil(() => !ElevatorController.Instance.IsMove, 600));
 			Assert.Equal(0, AvatarManager.AvatarCount);
 
@@ -55,13 +56,14 @@ namespace CrazyTower.Tests
 		public void ACustomerTakesAFreeBed()
 		{
 			TenantTests.StartAtTheTower(0, "residential001");
+			double coin = AppData.CurrentCoin;
 
 			SendVisitor("coin");
 
 			string key = Assert.Single(AvatarManager.AvatarDataList.Keys);
 			Assert.Equal(key, ((ResidentialFloorData)FloorManager.GetFloorData(11)).stayList[0]);
 			Assert.True(CrazyTowerDatabaseHelper.Instance.SelectAvatarList(0).ContainsKey(key));
-			Assert.Equal(0, AppData.CurrentCoin);
+			Assert.Equal(coin, AppData.CurrentCoin);
 		}
 
 		// J13: each VIP works its effect where it gets off: the wholesaler ends the shop's delivery, the jeweler gives jewels

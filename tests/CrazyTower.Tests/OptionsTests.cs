@@ -169,7 +169,7 @@ namespace CrazyTower.Tests
 			Assert.False(PlayerPrefs.HasKey("VersionText"));
 			Assert.False(TutorialManager.IsFinishBattleTutorial());
 			Assert.Equal("retail01", FloorManager.GetFloorData(16).FloorId);
-			Assert.Equal(0, Stored().coin);
+			Assert.Equal(1000, Stored().coin);
 			Assert.Equal(exceptions, EngineHost.ExceptionCount);
 		}
 

@@ -294,10 +294,10 @@ namespace CrazyTower.Tests
 			ApplicationData app = ApplicationDataManager.AppData;
 			int jewel = app.CurrentJewel;
 
-			// a new tower's 10 jewels and the promo's 5
+			// a new wallet's 5 jewels, the business tutorial's 10 and the promo's 5
 			Assert.False(Popup.IsHidden);
 			Assert.Equal(URLSchemeLibrary.GetDataWithHost("promo1").GetTitle(), Popup.titleLabel.Text);
-			Assert.Equal(10 + 5, app.CurrentJewel);
+			Assert.Equal(5 + 10 + 5, app.CurrentJewel);
 			Assert.Equal(2, PlayerPrefs.GetInt("promo1"));
 			Assert.Contains("promo1", CrazyTowerDatabaseHelper.Instance.SelectURLSchemeHosts());
 			Tap(Popup.nextButton.button);

@@ -94,6 +94,8 @@ public partial class CrazyTowerDatabaseHelper : MonoBehaviour
 			miscell.config_notification4 = true;
 			miscell.config_notification5 = true;
 			miscell.config_notification6 = true;
+			miscell.coin = 1000;
+			miscell.jewel = 5;
 			miscell.elv_level = 1;
 			miscell.slot_level = 1;
 			miscell.weapon_level_damage = 1;
