@@ -124,18 +124,28 @@ namespace CrazyTower.Tests
 		}
 
 		// The roof's build button and the booth battles (the emergency missions, the floor-event kind of mission): before the
-		// battle tutorial's last step it does nothing; then, while a booth battle is not won, it opens (after the alarm)
-		// that battle in place of the build menu.
+		// battle tutorial's last step it does nothing; then it opens the build menu while the tower is smaller than the first
+		// booth battle's opening (5 floors), and from there on, while that battle is not won, it opens (after the alarm) that
+		// battle in place of the build menu.
 		[Fact]
 		public void TheRoofOpensAnUnwonBoothBattleBeforeTheBuildMenu()
 		{
-			SlotTests.StartAtTheTower("t_Battle01", "t_Sellstart", "t_Slothowto", "t_FinishBusiness", "t_EmergencyA");
+			SlotTests.StartAtTheTower("t_Battle01", "t_Sellstart", "t_Slothowto", "t_LuckyTime4", "t_FinishBusiness", "t_EmergencyA");
 			int exceptions = EngineHost.ExceptionCount;
 			RoofController.Instance.build.button.Tap();
 			EngineHost.RunFrames(2);
 			Assert.False(UIController.IsOpenMenu);
 
 			TutorialManager.Finish("t_FinishBattle");
+			RoofController.Instance.build.button.Tap();
+			Assert.True(EngineHost.RunUntil(() => UIController.IsOpenMenu, 600));
+			Assert.Equal("BuildMenuPanel", UIController.Instance.CurrentPanel);
+			GameObject.Find("/UIController/CloseButton").GetComponent<UIButton>().Tap();
+			for (int floor = 11; floor <= 15; floor++)
+			{
+				Assert.True(FloorManager.Instance.BuildFloor("food01", false, true));
+				Assert.True(EngineHost.RunUntil(() => FloorManager.GetFloorData(floor) != null && FloorManager.GetFloorData(floor).IsNormal(), 300));
+			}
 			RoofController.Instance.build.button.Tap();
 
 			Assert.True(EngineHost.RunUntil(() => UIController.IsOpenMenu, 300));
