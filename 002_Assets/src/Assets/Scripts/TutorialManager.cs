@@ -253,6 +253,11 @@ public class TutorialManager : MonoBehaviour, IPopUpListener
 		{
 			markObject = DefaultTarget(key);
 		}
+		if (markObject == null && current != null && markTarget != null)
+		{
+			// A step that only says something does not take the place of one that waits for the player's tap.
+			return;
+		}
 
 		Drop();
 		current = data;
@@ -539,6 +544,13 @@ public class TutorialManager : MonoBehaviour, IPopUpListener
 		if (isBattleTutorial && BattleController.Instance != null && !BattleController.Instance.IsTutorialBattle)
 		{
 			TutorialBattleEnd(true);
+		}
+		// The floors' own steps (FloorController.CheckTutorial: building, tenants, staff, stock) start on the main tower while
+		// no other step runs and no menu is open.
+		if (current == null && !UIController.IsOpenMenu && ApplicationDataManager.AppData.IsNormalMode()
+			&& IsFinish(FinishBattleKey) && !IsFinishBusinessTutorial())
+		{
+			FloorManager.CheckTutorial();
 		}
 	}
 
