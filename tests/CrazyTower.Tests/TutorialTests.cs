@@ -6,27 +6,117 @@ namespace CrazyTower.Tests
 {
 	public class TutorialTests
 	{
-		// J32: the business tutorial's end (UITutorialEndMenuController.Init) marks its step done and pays the table's reward
-		// (5000 coins, 10 jewels) once; the flag and the wallet are in the save database when it is opened again.
+		// J32: the first run's tutorial played to its end by the player's taps: the battle tutorial's bomb lesson (its tap unlocks
+		// the items and the bomb wins the battle, paid from the starting wallet), the battle tutorial's end popups and the main
+		// scene; there the roof's build menu starts the business tutorial, whose guide marks lead through the apartment, its
+		// tenant, the restaurant, its clerk and stock, the first sale and the slot to lucky time and the end panel (5000 coins,
+		// 10 jewels, stored); then the main menu and the jewel shop open.
 		[Fact]
-		public void AFinishedStepLastsInTheDatabaseAndPaysOnce()
+		public void TheFirstRunsTutorialIsPlayedToItsEndByTaps()
 		{
-			SlotTests.StartAtTheTower("t_Battle01");
+			GameServer.EnsureStarted();
+			GameData.NewFolder();
+			GameData.Start(() => TutorialManager.Instance.IsCurrentHelp("t_BattleItem"));
 			ApplicationData app = ApplicationDataManager.AppData;
+			int exceptions = EngineHost.ExceptionCount;
+			Assert.Equal(1000 - 50, app.CurrentCoin);	// the starting wallet less the first mission's cost
+			ReadPopup();
+			Tap(UIController.Instance.BattleItem.BombObject.transform.Find("Button").GetComponent<UIButton>());
+			Read("t_BattleC");
+			Tap(Object.FindObjectOfType<UIBattleWinController>().next.button);
+			Read("t_levelupticketA");
+			UIFloorUpgradeListController list = Object.FindObjectOfType<UIFloorUpgradeListController>();
+			Assert.True(EngineHost.RunUntil(() => list.next.button.Text == "OK", 300));
+			Tap(list.next.button);
+			Read("t_Battle01");
+			Read("t_FinishBattle");
+			Assert.True(EngineHost.RunUntil(() => Application.loadedLevel == 2 && Slot.Instance != null, 600));
+
+			Tap(RoofController.Instance.build.button);
+			Read("t_ApartmentB");
+			Tap(Button("BuildMenuPanel/Residential/Button"));
+			Read("t_JewelA");
+			ReadPopup();
+			TapFloor(11);
+			ReadPopup();
+			Read("t_ResidentcallA");
+			TapFloor(11);
+			Read("t_ResidentcallB");
+			Tap(Button("ApartmentMenuPanel/Item0"));
+			Read("t_ResidentcallC");
+			Tap(Button("AddAvatarPanel/NPCButton/Button"));
+			Read("t_ResidentcallD");
+			Tap(Button("/UIController/CloseButton"));
+			Tap(RoofController.Instance.build.button);
+			Read("t_SelectRestaurantA");
+			Tap(Button("BuildMenuPanel/Food/Button"));
+			Read("t_JewelB");
+			ReadPopup();
+			TapFloor(12);
+			ReadPopup();
+			Read("t_BuildRestaurantB");
+			TapFloor(11);
+			Read("t_Neet");
+			Tap(Button("ApartmentMenuPanel/Item0"));
+			Read("t_Hope");
+			Tap(Button("AvatarMenuPanel/Work"));
+			Read("t_selectstore");
+			Tap(Object.FindObjectOfType<UIWorkMenuController>().uiScrollList.GetItem(0));
+			Read("t_StaffDirections");
+			TapFloor(12);
+			Read("t_Tension");
+			Tap(Button("StoreMenuPanel/Item0/Goods"));
+			TapFloor(12);
+			Read("t_Quickstock");
+			Tap(Button("StoreMenuPanel/Item0/Goods"));
+			ReadPopup();
+			Read("t_StockfinishA");
+			TapFloor(12);
+			Read("t_Sellstart");
+			Read("t_Slothowto");
+			UIButton entrance = EntranceController.Instance.transform.Find("FloorButton").GetComponent<UIButton>();
+			Tap(entrance);
+			UIPopUpMenu popup = UIController.Instance.popup;
+			Assert.True(EngineHost.RunUntil(() =>
+			{
+				if (TutorialManager.Instance.IsCurrentHelp("t_Slotresident"))
+				{
+					return true;
+				}
+				if (!popup.IsHidden)
+				{
+					popup.nextButton.button.Tap();	// the VIPs' steps
+				}
+				else if (app.IsPlaySlot)
+				{
+					entrance.Tap();
+				}
+				return false;
+			}, 3000));
+			Read("t_Slotresident");
+			Read("t_LuckyTime1");
+			UIButton lucky = LuckyTimeController.Instance.GetComponentInChildren<UILuckyTimeButton>().transform.Find("Button").GetComponent<UIButton>();
+			Assert.True(EngineHost.RunUntil(() => lucky.controlIsEnabled, 600));	// once the slot is free again
+			Tap(lucky);
+			Read("t_LuckyTime2");
+			Read("t_LuckyTime3");
 			double coin = app.CurrentCoin;
 			int jewel = app.CurrentJewel;
-			Assert.False(TutorialManager.IsFinishBusinessTutorial());
+			Read("t_LuckyTime4");
 
-			TutorialManager.Finish("t_FinishBusiness");
-			TutorialManager.Finish("t_FinishBusiness");
-
+			Assert.Equal("TutorialEndMenuPanel", UIController.Instance.CurrentPanel);
 			Assert.Equal(coin + 5000, app.CurrentCoin);
 			Assert.Equal(jewel + 10, app.CurrentJewel);
+			Tap(Object.FindObjectOfType<UITutorialEndMenuController>().next.button);
+			Tap(Button("/UIController/MenuBar/MenuButton"));
+			Assert.Equal("MainMenuPanel", UIController.Instance.CurrentPanel);
+			Tap(Button("/UIController/CloseButton"));
+			Tap(UIMenuBar.Instance.jewelButton);
+			Assert.Equal("JewelMenuPanel", UIController.Instance.CurrentPanel);
 			DatabaseFactory.CloseDatabase();
 			Assert.True(TutorialManager.IsFinishBusinessTutorial());
-			Assert.False(TutorialManager.IsFinish("t_Slothowto"));
-			Assert.Equal(jewel + 10, MiscellEntityManager.GetEntity().jewel);
-			Assert.Equal(coin + 5000, (double)MiscellEntityManager.GetEntity().coin);
+			Assert.Equal(app.CurrentJewel, MiscellEntityManager.GetEntity().jewel);
+			Assert.Equal(exceptions, EngineHost.ExceptionCount);
 		}
 
 		// The slot's tutorial as the entrance runs it: once the first sale's step is done, the main scene's entrance starts the
@@ -52,41 +142,33 @@ namespace CrazyTower.Tests
 			Assert.Equal(exceptions, EngineHost.ExceptionCount);
 		}
 
-		// The business tutorial's end as its steps lead on (the table's Next): the lucky-time step's popup read and its button
-		// tapped, lucky time starts with its second step; each popup read ends its step and starts the next, the fourth's end
-		// opening the end panel, which marks the business tutorial done.
-		[Fact]
-		public void TheLuckyTimeStepsLeadToTheBusinessTutorialsEnd()
-		{
-			SlotTests.StartAtTheTower("t_Battle01", "t_Sellstart", "t_Slothowto");
-			Assert.True(FloorManager.Instance.BuildFloor("food01", false));
-			Assert.True(EngineHost.RunUntil(() => ApplicationDataManager.AppData.IsPlaySlot, 60));
-			int exceptions = EngineHost.ExceptionCount;
-
-			TutorialManager.Instance.StartTutorial("t_LuckyTime1");
-			EngineHost.RunFrames(10);
-			ReadPopup();
-			Object.FindObjectOfType<UILuckyTimeButton>().transform.Find("Button").GetComponent<UIButton>().Tap();
-			Assert.True(EngineHost.RunUntil(() => LuckyTimeController.Instance.IsPlay, 600));
-			foreach (string step in new[] { "t_LuckyTime2", "t_LuckyTime3", "t_LuckyTime4" })
-			{
-				Assert.True(TutorialManager.Instance.IsCurrentHelp(step));
-				Assert.False(TutorialManager.IsFinishBusinessTutorial());
-				ReadPopup();
-				Assert.True(TutorialManager.IsFinish(step));
-			}
-
-			Assert.Equal("TutorialEndMenuPanel", UIController.Instance.CurrentPanel);
-			Assert.True(TutorialManager.IsFinishBusinessTutorial());
-			Assert.False(TutorialManager.Instance.IsTutorial);
-			Assert.Equal(exceptions, EngineHost.ExceptionCount);
-		}
-
 		static void ReadPopup()
 		{
 			Assert.False(UIController.Instance.popup.IsHidden);
-			UIController.Instance.popup.nextButton.button.Tap();
+			Tap(UIController.Instance.popup.nextButton.button);
+		}
+
+		// The step's popup is read once it shows.
+		static void Read(string step)
+		{
+			Assert.True(EngineHost.RunUntil(() => TutorialManager.Instance.IsCurrentHelp(step) && !UIController.Instance.popup.IsHidden, 3000), step);
+			ReadPopup();
+		}
+
+		static void Tap(UIButton button)
+		{
+			button.Tap();
 			EngineHost.RunFrames(2);
+		}
+
+		static void TapFloor(int key)
+		{
+			Tap(FloorManager.GetFloorController(key).transform.Find("FloorButton").GetComponent<UIButton>());
+		}
+
+		static UIButton Button(string path)
+		{
+			return GameObject.Find(path).GetComponent<UIButton>();
 		}
 	}
 }
