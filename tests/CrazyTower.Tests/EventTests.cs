@@ -141,11 +141,7 @@ namespace CrazyTower.Tests
 			Assert.True(EngineHost.RunUntil(() => UIController.IsOpenMenu, 600));
 			Assert.Equal("BuildMenuPanel", UIController.Instance.CurrentPanel);
 			GameObject.Find("/UIController/CloseButton").GetComponent<UIButton>().Tap();
-			for (int floor = 11; floor <= 15; floor++)
-			{
-				Assert.True(FloorManager.Instance.BuildFloor("food01", false, true));
-				Assert.True(EngineHost.RunUntil(() => FloorManager.GetFloorData(floor) != null && FloorManager.GetFloorData(floor).IsNormal(), 300));
-			}
+			BuildFiveFloors();
 			RoofController.Instance.build.button.Tap();
 
 			Assert.True(EngineHost.RunUntil(() => UIController.IsOpenMenu, 300));
@@ -153,6 +149,16 @@ namespace CrazyTower.Tests
 			MissionData booth = MissionLibrary.GetData(UIController.Instance.CurrentID);
 			Assert.Equal(DataTable.EventData.TYPE_EVENT, booth.Type);
 			Assert.Equal(exceptions, EngineHost.ExceptionCount);
+		}
+
+		// Five floors built at once: the tower of the first booth battle (emergency mission 1 opens at FloorCount 6).
+		internal static void BuildFiveFloors()
+		{
+			for (int floor = 11; floor <= 15; floor++)
+			{
+				Assert.True(FloorManager.Instance.BuildFloor("food01", false, true));
+				Assert.True(EngineHost.RunUntil(() => FloorManager.GetFloorData(floor) != null && FloorManager.GetFloorData(floor).IsNormal(), 300));
+			}
 		}
 
 		// The next start of the game in this process, as a new process would find it (TitleMove empties what a run filled).

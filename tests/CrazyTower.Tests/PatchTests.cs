@@ -79,12 +79,13 @@ namespace CrazyTower.Tests
 
 		// J2: the title's first bundle request reads the patch server's version_info.txt and the pre-installed one: the
 		// server's newer P_Enemy002 (2 N, pre-installed 1) is to come from the server, P_Avatar (R) stays the pre-installed
-		// one. The roof's build button opens the booth battle, whose boss is P_Enemy002: its attack asks to download first,
-		// and yes fetches the bundle from the server, keeps it in the cache under that version and sends the boss up.
+		// one. On a tower of five floors the roof's build button opens the booth battle, whose boss is P_Enemy002: its attack
+		// asks to download first, and yes fetches the bundle from the server, keeps it in the cache under that version and
+		// sends the boss up.
 		[Fact]
 		public void ANetworkBundleIsDownloadedAndCached()
 		{
-			StartAtTheTower("t_Sellstart", "t_Slothowto", "t_FinishBusiness", "t_EmergencyA", "t_FinishBattle");
+			StartAtTheTower("t_Sellstart", "t_Slothowto", "t_LuckyTime4", "t_FinishBusiness", "t_EmergencyA", "t_FinishBattle");
 			BriterenPatchManager patch = BriterenPatchManager.Instance;
 			int exceptions = EngineHost.ExceptionCount;
 
@@ -93,6 +94,7 @@ namespace CrazyTower.Tests
 			Assert.Equal(Loc.Resource, patch.file2loc["P_Avatar"]);
 			Assert.False(patch.ChashCheck("P_Enemy002"));
 
+			EventTests.BuildFiveFloors();
 			RoofController.Instance.build.button.Tap();
 			Assert.True(EngineHost.RunUntil(() => UIController.IsOpenMenu, 300));
 			EngineHost.RunFrames(2);
