@@ -18,13 +18,13 @@ namespace CrazyTower.Tests
 			get { return Camera.main.transform.position.y; }
 		}
 
-		static void Tap(UIButton button)
+		internal static void Tap(UIButton button)
 		{
 			button.Tap();
 			EngineHost.RunFrames(2);
 		}
 
-		static UIButton Button(string path)
+		internal static UIButton Button(string path)
 		{
 			return GameObject.Find(path).GetComponent<UIButton>();
 		}

@@ -30,7 +30,7 @@ namespace CrazyTower.Tests
 			Assert.True(EngineHost.RunUntil(() => LuckyTimeController.Instance.IsPlay, 600));
 		}
 
-		static void ReadPopup()
+		internal static void ReadPopup()
 		{
 			Assert.False(UIController.Instance.popup.IsHidden);
 			UIController.Instance.popup.nextButton.button.Tap();

@@ -85,16 +85,6 @@ namespace CrazyTower.Tests
 			return status;
 		}
 
-		// A finger put on the object and lifted where the screen shows it (the breeding menu picks what lies under it).
-		static void Touch(Component target)
-		{
-			Vector2 at = Camera.main.WorldToScreenPoint(target.transform.position);
-			foreach (TouchPhase phase in new[] { TouchPhase.Began, TouchPhase.Ended })
-			{
-				Input.SetTouches(new Touch { phase = phase, position = at });
-				EngineHost.RunFrames(1);
-			}
-		}
 
 		// J21: a first breeding, as the tutorial leads it: the first room opens for free, the free tutorial egg is taken
 		// from the egg shop, hatched with a tap and named; the monster then helps at the food floor and earns its exp.
@@ -267,7 +257,7 @@ namespace CrazyTower.Tests
 
 			room.TapFloorButton();
 			EngineHost.RunFrames(3);
-			Touch(coin);
+			PlayerTests.Type("tap /FloorManager/MonsterRoom1/Feces2/Sprite");
 			Assert.True(EngineHost.RunUntil(() => coin == null, 60));
 			Assert.Equal(coins + 100, ApplicationDataManager.AppData.CurrentCoin);
 			Assert.Equal(205, monster.TensionPoint);

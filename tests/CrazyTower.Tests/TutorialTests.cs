@@ -1,6 +1,8 @@
 using CrazyTowerDatabase;
 using UnityEngine;
 using Xunit;
+using static CrazyTower.Tests.HudTests;
+using static CrazyTower.Tests.LuckyTimeTests;
 
 namespace CrazyTower.Tests
 {
@@ -142,12 +144,6 @@ namespace CrazyTower.Tests
 			Assert.Equal(exceptions, EngineHost.ExceptionCount);
 		}
 
-		static void ReadPopup()
-		{
-			Assert.False(UIController.Instance.popup.IsHidden);
-			Tap(UIController.Instance.popup.nextButton.button);
-		}
-
 		// The step's popup is read once it shows.
 		static void Read(string step)
 		{
@@ -155,20 +151,9 @@ namespace CrazyTower.Tests
 			ReadPopup();
 		}
 
-		static void Tap(UIButton button)
-		{
-			button.Tap();
-			EngineHost.RunFrames(2);
-		}
-
 		static void TapFloor(int key)
 		{
 			Tap(FloorManager.GetFloorController(key).transform.Find("FloorButton").GetComponent<UIButton>());
-		}
-
-		static UIButton Button(string path)
-		{
-			return GameObject.Find(path).GetComponent<UIButton>();
 		}
 	}
 }
