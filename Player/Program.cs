@@ -1,7 +1,7 @@
 // The start: does the host's part of Unity. It sets the data folder and the server address (unless the environment
 // already does), registers each level's scene roots, loads level 0 and runs frames, printing what the game logs. It
 // hands the game the device's input: the commands typed on its standard input (Commands); at their end it runs the
-// frames of its argument.
+// frames of its argument. The app then ends as on the device: the game is paused and told of the quit.
 using System;
 using System.IO;
 using UnityEngine;
@@ -18,6 +18,7 @@ public static class Program
 			{
 				EngineHost.Frame();
 			}
+			EngineHost.Quit();
 		}
 		Console.WriteLine("Player: ran " + Time.frameCount + " frames, level " + Application.loadedLevel + ", " + EngineHost.ExceptionCount + " exceptions logged");
 		return 0;

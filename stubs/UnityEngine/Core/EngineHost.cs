@@ -180,6 +180,16 @@ namespace UnityEngine
 			}
 		}
 
+		// The app ends, as on Android: each behaviour is paused, then told of the quit.
+		public static void Quit()
+		{
+			Pause(true);
+			foreach (MonoBehaviour mb in Behaviours(false))
+			{
+				Messenger.Send(mb, "OnApplicationQuit", null);
+			}
+		}
+
 		// Destroys every object, for a host or test that starts the game anew in one process.
 		public static void Reset()
 		{
