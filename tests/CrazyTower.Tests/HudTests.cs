@@ -61,6 +61,36 @@ namespace CrazyTower.Tests
 			Assert.Equal(exceptions, EngineHost.ExceptionCount);
 		}
 
+		// J18: a tower past the tutorial and before its first rank-up starts with the mission button: its tap opens the help
+		// entry on building, what a new player does next. The build that raises the rank (the 5th floor, from the roof's build
+		// menu) brings the rank-up screen, which takes the button away, also from the next start.
+		[Fact]
+		public void TheMissionButtonOpensTheBuildHelpUntilTheFirstRankUp()
+		{
+			EventTests.TowerWith("residential001", "residential002", "food01", "food02");
+			TutorialManager.Finish("t_FinishBattle");
+			TutorialManager.Finish("t_ApartmentB");
+			TutorialManager.Finish("t_SelectRestaurantA");
+			int exceptions = EngineHost.ExceptionCount;
+
+			string screen = PlayerTests.TapShown(PlayerTests.Type("show"), "/UIController/MissionButton(Clone)");
+
+			Assert.Equal("HelpMenuPanel", UI.CurrentPanel);
+			Assert.Contains("/HelpMenuPanel/Title: Help Build Title", screen);
+			Assert.Contains("/HelpMenuPanel/Text: Help Build Text", screen);
+			Tap(Button("/UIController/CloseButton"));
+			Tap(RoofController.Instance.build.button);
+			Assert.True(EngineHost.RunUntil(() => UIController.IsOpenMenu, 300));
+			Tap(Button("BuildMenuPanel/Residential/Button"));
+			Assert.Equal("RankUpMenuPanel", UI.CurrentPanel);
+			Tap(UnityEngine.Object.FindObjectOfType<UIRankUpMenuController>().next.button);
+
+			Assert.DoesNotContain("MissionButton", PlayerTests.Type("show"));
+			Assert.Equal(exceptions, EngineHost.ExceptionCount);
+			EventTests.Restart();
+			Assert.DoesNotContain("MissionButton", PlayerTests.Type("show"));
+		}
+
 		// The menu button opens the main menu only once the business tutorial is over (before, a popup says it is locked), as
 		// the menu bar's jewel button the jewel shop; the main menu's buttons show their labels; an open menu swaps the menu
 		// and upper buttons for the close button, which closes it and swaps them back.

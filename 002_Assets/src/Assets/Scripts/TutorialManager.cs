@@ -245,6 +245,7 @@ public class TutorialManager : MonoBehaviour, IPopUpListener
 			// The business tutorial ends on its own panel (UITutorialEndMenuController), which finishes the step and gives the reward.
 			if (UIController.Instance != null)
 			{
+				UIController.Instance.GenerateMissionBattle();
 				UIController.Instance.CallMenu(TutorialEndPanel, 0, true, false, true, whenEnd);
 			}
 			return;

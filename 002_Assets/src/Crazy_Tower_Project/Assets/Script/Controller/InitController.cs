@@ -92,6 +92,10 @@ public class InitController : MonoBehaviour {
         {
             UIController.Instance.GenerateBattle(false);
             UIController.Instance.CheckUnLockBattle ();
+            if (TutorialManager.IsFinishBusinessTutorial() && GenerateFloorLibrary.GetTowerRank(FloorManager.FloorCount) == 1)
+            {
+                UIController.Instance.GenerateMissionBattle();
+            }
         }
         
         ApplicationDataManager.PlayBGM(ETrack.eMainBGM);
