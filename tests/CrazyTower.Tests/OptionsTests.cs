@@ -143,7 +143,8 @@ namespace CrazyTower.Tests
 		}
 
 		// J6: data clear asks first (No keeps all); Yes drops the database, the backups and the preferences, and goes through
-		// level 3 to the first-run scene, which builds the battle tutorial's tower again.
+		// level 3 to the first-run scene, which builds the battle tutorial's tower again and pays its battle from a new
+		// save's wallet.
 		[Fact]
 		public void DataClearStartsTheGameAfresh()
 		{
@@ -164,12 +165,12 @@ namespace CrazyTower.Tests
 
 			Tap(menu.dataClear.button);
 			Tap(Popup.nextButton.button);
-			Assert.True(EngineHost.RunUntil(() => Application.loadedLevel == 1 && FloorManager.GetFloorController(16) != null, 600));
+			Assert.True(EngineHost.RunUntil(() => Application.loadedLevel == 1 && FloorManager.GetFloorController(16) != null && AppData.IsBattleMode(), 600));
 			Assert.False(File.Exists(Zip(0)));
 			Assert.False(PlayerPrefs.HasKey("VersionText"));
 			Assert.False(TutorialManager.IsFinishBattleTutorial());
 			Assert.Equal("retail01", FloorManager.GetFloorData(16).FloorId);
-			Assert.Equal(1000, Stored().coin);
+			Assert.Equal(1000 - 50, Stored().coin);	// the starting wallet less the first mission's cost
 			Assert.Equal(exceptions, EngineHost.ExceptionCount);
 		}
 

@@ -188,6 +188,7 @@ public class UIOptionMenuController : UISubController
 		SaveFileManager.Instance.RemoveBackupData();
 	
 		CrazyTowerDatabaseHelper.Instance.DropAllTables();
+		CrazyTowerDatabaseHelper.Instance.InitAppData(ref ApplicationDataManager.AppData);
 
 		// 宝石修行場初期化
 		MoveTowerDimension.Instance.MaxDimension = 0;
