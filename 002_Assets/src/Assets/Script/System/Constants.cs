@@ -1,5 +1,6 @@
 // The game's own constants: the values and small enums its callers name under Constants.
 using System;
+using System.Linq;
 using UnityEngine;
 
 public static class Constants
@@ -47,7 +48,7 @@ public static class Constants
 		public const int TipsNumMax = 5;
 		public const int ContinueJewelPrice = 5;
 		public static readonly int[] TowerFloorNumMax = { 10, 20, 30, 50 };
-		public static int SkillIdMax { get { return MonsterSkillLibrary.Count; } }
+		public static int SkillIdMax { get { return MonsterSkillLibrary.dataList.Keys.Max() + 1; } }
 		public const float SkillPointMax = 100f;
 		public const float SkillPointRegenTimeMax = 30f;
 		public const float AttackCoolTimeMax = 1f;

@@ -285,7 +285,7 @@ public class RaidDebugger : ZDDebugger
 				for (int i = cur_skill + 1; i < Constants.Raid.SkillIdMax; i++)
 				{
 					MonsterSkill sd = MonsterSkillLibrary.GetData(i);
-					if (sd.category != global::MonsterSkill.Category.Support)
+					if (sd != null && sd.category != global::MonsterSkill.Category.Support)
 					{
 						flag = true;
 						monsterSkills[monsterSkillIndex] = i;
@@ -304,7 +304,7 @@ public class RaidDebugger : ZDDebugger
 				for (int i = cur_skill - 1; 0 <= i; i--)
 				{
 					MonsterSkill sd = MonsterSkillLibrary.GetData(i);
-					if (sd.category != global::MonsterSkill.Category.Support)
+					if (sd != null && sd.category != global::MonsterSkill.Category.Support)
 					{
 						flag = true;
 						monsterSkills[monsterSkillIndex] = i;
@@ -352,7 +352,7 @@ public class RaidDebugger : ZDDebugger
 				for (int i = cur_skill + 1; i < Constants.Raid.SkillIdMax; i++)
 				{
 					MonsterSkill sd = MonsterSkillLibrary.GetData(i);
-					if (sd.category == global::MonsterSkill.Category.Support)
+					if (sd != null && sd.category == global::MonsterSkill.Category.Support)
 					{
 						flag = true;
 						supportSkills[supportSkillIndex] = i;
@@ -371,7 +371,7 @@ public class RaidDebugger : ZDDebugger
 				for (int i = cur_skill - 1; 0 <= i; i--)
 				{
 					MonsterSkill sd = MonsterSkillLibrary.GetData(i);
-					if (sd.category == global::MonsterSkill.Category.Support)
+					if (sd != null && sd.category == global::MonsterSkill.Category.Support)
 					{
 						flag = true;
 						supportSkills[supportSkillIndex] = i;
