@@ -1294,6 +1294,9 @@ public class RaidManager : MonoBehaviour
 			return;
 		}
 		currentFloor = NextFloor;
+		UIController.Instance.HideMenuButton(true);
+		UIController.Instance.HideHuntingButton(true);
+		UIController.Instance.upperButon.Hide(true);
 		StartFloor();
 	}
 
