@@ -141,6 +141,7 @@ public class UITradeMenu : MonoBehaviour
 		{
 			// オートプレイチケットを増やす
 			app.AutoPlaySlotCount += this.rate.coin;
+			EntranceController.Instance.isAutoPlay = true;
 		}
 	}
 }
