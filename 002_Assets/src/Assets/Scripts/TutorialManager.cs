@@ -260,6 +260,15 @@ public class TutorialManager : MonoBehaviour, IPopUpListener
 			return;
 		}
 
+		if (!isPopup)
+		{
+			// A step that was read ends as done when a step starts in its place; asked for again, it does not show again.
+			Complete();
+			if (IsFinish(data.Id))
+			{
+				return;
+			}
+		}
 		Drop();
 		current = data;
 		data.WhenEnd = whenEnd;
