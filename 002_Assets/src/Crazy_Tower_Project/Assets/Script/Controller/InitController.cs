@@ -60,7 +60,7 @@ public class InitController : MonoBehaviour {
         else
         {
             ApplicationDataManager.Instance.ReadAppData(false);
-            AnalyticManager.Instance.SendAnalyticData();
+            StartCoroutine(SendAnalyticData());
         }
 
         if (FloorManager.Instance != null)
@@ -103,6 +103,16 @@ public class InitController : MonoBehaviour {
         if (mNotice == null) {
             mNotice = gameObject.AddComponent<Notice>();
         }
+    }
+
+    // The tally goes out once the tower has its code (a new tower gets it in the tower-info answer).
+    private IEnumerator SendAnalyticData()
+    {
+        while (string.IsNullOrEmpty(CrazyTowerDatabaseHelper.UserTowerCode))
+        {
+            yield return null;
+        }
+        AnalyticManager.Instance.SendAnalyticData();
     }
 
     void OnApplicationPause() {
