@@ -110,8 +110,8 @@ namespace UnityEngine
 			foreach (MonoBehaviour mb in Behaviours(false))
 			{
 				mb.RunCoroutines(false);
-				mb.RunInvocations();
 			}
+			MonoBehaviour.RunInvocations(Behaviours(false));
 			foreach (var m in pendingMessages.Where(p => p.time <= Time.time).ToList())
 			{
 				pendingMessages.Remove(m);

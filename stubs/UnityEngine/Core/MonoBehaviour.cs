@@ -177,7 +177,10 @@ namespace UnityEngine
 			public string method;
 			public float time;
 			public float repeat;
+			public int order;
 		}
+
+		static int invoked;
 
 		public static void print(object message)
 		{
@@ -265,12 +268,12 @@ namespace UnityEngine
 
 		public void Invoke(string methodName, float time)
 		{
-			invocations.Add(new Invocation { method = methodName, time = Time.time + time, repeat = -1f });
+			invocations.Add(new Invocation { method = methodName, time = Time.time + time, repeat = -1f, order = ++invoked });
 		}
 
 		public void InvokeRepeating(string methodName, float time, float repeatRate)
 		{
-			invocations.Add(new Invocation { method = methodName, time = Time.time + time, repeat = repeatRate });
+			invocations.Add(new Invocation { method = methodName, time = Time.time + time, repeat = repeatRate, order = ++invoked });
 		}
 
 		public void CancelInvoke()
@@ -306,23 +309,29 @@ namespace UnityEngine
 			coroutines.RemoveAll(c => c.done);
 		}
 
-		internal void RunInvocations()
+		// The invocations due run one by one in the order they fell due, those due at once in the order they were made, as
+		// Unity's do; one made due by another runs in the same pass.
+		internal static void RunInvocations(List<MonoBehaviour> behaviours)
 		{
-			foreach (Invocation i in invocations.ToList())
+			HashSet<Invocation> ran = new HashSet<Invocation>();
+			while (true)
 			{
-				if (destroyed || i.time > Time.time || !invocations.Contains(i))
+				(MonoBehaviour mb, Invocation i) = behaviours.Where(b => !b.destroyed).SelectMany(b => b.invocations.Where(i => i.time <= Time.time && !ran.Contains(i)).Select(i => (b, i)))
+					.OrderBy(d => d.i.time).ThenBy(d => d.i.order).FirstOrDefault();
+				if (mb == null)
 				{
-					continue;
+					return;
 				}
+				ran.Add(i);
 				if (i.repeat > 0f)
 				{
 					i.time += i.repeat;
 				}
 				else
 				{
-					invocations.Remove(i);
+					mb.invocations.Remove(i);
 				}
-				Messenger.Send(this, i.method, null);
+				Messenger.Send(mb, i.method, null);
 			}
 		}
 	}
