@@ -170,8 +170,8 @@ public static class Scenes
 		GameParameter p = go.GetComponent<GameParameter>();
 		p.avatarSpeed = new float[] { 20f, 15f, 10f, 8f, 6f };
 		p.floorUpgradeJewel = new[] { 3, 5, 7, 10, 15, 20, 25, 30, 40 };
-		p.avatarTensionRate = new[] { Rate(60, 30, 10, 0, 0), Rate(60, 20, 5, 15, 0), Rate(60, 15, 5, 15, 5), Rate(70, 0, 0, 20, 10) };
-		p.avatarTensionRateNot = new[] { Rate(70, 20, 0, 10, 0), Rate(60, 10, 0, 20, 10), Rate(50, 10, 0, 25, 15), Rate(50, 0, 0, 30, 20) };
+		p.avatarTensionRate = new[] { Rate(60, 30, 10, 0, 0), Rate(60, 20, 5, 15, 0), Rate(60, 15, 0, 15, 5), Rate(70, 0, 0, 20, 10) };
+		p.avatarTensionRateNot = new[] { Rate(70, 20, 0, 0, 0), Rate(60, 10, 0, 20, 0), Rate(50, 10, 0, 25, 15), Rate(50, 0, 0, 30, 20) };
 		p.tensionStockRate = new[] { Stock(0.8f), Stock(1f), Stock(1.2f), Stock(1.5f) };
 		p.quickStockRate = new[] { 0, 5, 10, 20 };
 		return go;

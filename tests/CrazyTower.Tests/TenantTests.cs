@@ -112,6 +112,29 @@ namespace CrazyTower.Tests
 			Assert.Equal(exceptions, EngineHost.ExceptionCount);
 		}
 
+		// J11/J13: each hour a tenant's tension moves by a step drawn from the scene's tables, one for a tenant working in
+		// the favourite industry and one for the rest; from every level the step keeps it within Low..Crazy, the levels
+		// whose speeds the walking avatar reads.
+		[Fact]
+		public void TheTensionStaysWithinLowToCrazy()
+		{
+			AvatarData tenant = AvatarManager.GetAvatarData(StartWithTenants(3, 1)[0]);
+			foreach (int industry in new[] { tenant.FavoriteIndustry, -1 })
+			{
+				tenant.WorkIndustry = industry;
+				for (int level = 0; level < 4; level++)
+				{
+					for (int i = 0; i < 200; i++)
+					{
+						tenant.Tension = level;
+						tenant.TensionTime = System.DateTime.Now.AddHours(-1);
+						tenant.UpdateTension();
+						Assert.InRange(tenant.Tension, 0, 3);
+					}
+				}
+			}
+		}
+
 		// Without the jewels the add menu shows the shortage popup and calls nobody; with all five beds taken nobody comes
 		// and nothing is charged.
 		[Fact]
