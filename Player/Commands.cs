@@ -148,6 +148,10 @@ public static class Commands
 		{
 			Console.WriteLine("   " + PathOf(label.transform) + ": " + label.Text.Replace("\n", " / "));
 		}
+		foreach (string text in GUI.DrawnLabels.Where(t => t.Trim().Length > 0))
+		{
+			Console.WriteLine("   GUI: " + text.Replace("\n", " / "));
+		}
 	}
 
 	// Across the view of a camera that is on: the game shows and hides a window or panel by moving it sideways into and out

@@ -10,7 +10,7 @@ namespace CrazyTower.Tests
 	{
 		// J35: a development start shows the "Debug Open" button; it opens the menu of pages (the game's own buttons stop
 		// taking taps meanwhile), each of which draws from the running tower and goes back; the monster page lists the
-		// monster, whose "up" raises its level; "Debug Close" closes the menu.
+		// monster, whose "up" raises its level, as the page's label shows; "Debug Close" closes the menu.
 		[Fact]
 		public void TheDebugMenuOpensAPageWhoseButtonsWork()
 		{
@@ -37,8 +37,10 @@ namespace CrazyTower.Tests
 			}
 			screen = PlayerTests.TapShown(screen, "GUI  \"Monster\"");
 			screen = PlayerTests.TapShown(screen, "GUI  \"Lv.1 Mochi");
+			Assert.Contains("GUI: Level: 1\n", screen);
 			screen = PlayerTests.TapShown(screen, "GUI  \"up\"");
 			Assert.Equal(2, monster.Level);
+			Assert.Contains("GUI: Level: 2\n", screen);
 
 			PlayerTests.TapShown(screen, "GUI  \"Debug Close\"");
 			Assert.False(UIManager.InputLocked);
