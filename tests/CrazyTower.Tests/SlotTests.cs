@@ -22,12 +22,12 @@ namespace CrazyTower.Tests
 			return EntranceController.Instance;
 		}
 
-		// The tower past the slot's tutorial with one shop built (the slot plays only above an empty tower), at the given slot
-		// level, its slot set to draw the one result given, as its inspector rates would.
-		static Slot ReadyToPlay(int slotLevel, string yaku)
+		// The tower past the slot's tutorial with one floor built (a shop unless given; the slot plays only above an empty tower),
+		// at the given slot level, its slot set to draw the one result given, as its inspector rates would.
+		static Slot ReadyToPlay(int slotLevel, string yaku, string floor = "food01")
 		{
 			StartAtTheTower("t_Battle01", "t_Sellstart", "t_Slothowto");
-			Assert.True(FloorManager.Instance.BuildFloor("food01", false));
+			Assert.True(FloorManager.Instance.BuildFloor(floor, false, floor != "food01"));
 			ApplicationDataManager.AppData.SlotLevel = slotLevel;
 			Assert.True(EngineHost.RunUntil(() => ApplicationDataManager.AppData.IsPlaySlot, 60));
 			Slot.Instance.vipRate = new[] { new CVipRate { yaku = yaku, rate = 1 } };
@@ -112,6 +112,24 @@ namespace CrazyTower.Tests
 			Assert.False(slot.mtCoin.GetComponent<Animation>().isPlaying);
 			Assert.Empty(Visitors());
 			Assert.True(ApplicationDataManager.AppData.IsPlaySlot);
+		}
+
+		// J13/J26: "coin" sends a normal customer, who rides up and moves into the apartment and stays; a later "cat" sends no
+		// visitor, and the slot is playable again once its reels stop, not held for the visitor of the earlier spin.
+		[Fact]
+		public void ACatAfterATenantMovedInLeavesTheSlotPlayable()
+		{
+			Slot slot = ReadyToPlay(1, "coin", "residential001");
+			TapTheEntrance();
+			AvatarController tenant = null;
+			Assert.True(EngineHost.RunUntil(() => (tenant = Visitors().FirstOrDefault()) != null && !tenant.IsVisitor
+				&& !tenant.IsInElevator && ApplicationDataManager.AppData.IsPlaySlot, 3000));
+
+			slot.vipRate = new[] { new CVipRate { yaku = "cat", rate = 1 } };
+			TapTheEntrance();
+			Assert.True(slot.IsStart);
+			Assert.True(EngineHost.RunUntil(() => ApplicationDataManager.AppData.IsPlaySlot, 3000));
+			Assert.Equal(new[] { tenant }, Visitors());
 		}
 	}
 }

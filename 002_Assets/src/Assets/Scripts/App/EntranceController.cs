@@ -285,6 +285,7 @@ public class EntranceController : FloorController
 			yield break;
 		}
 		int floorNo = 0;
+		avatarCtrl = null;
 		for (int i = visitorCount - 1; i >= 0; --i) {
 			int type = vipTypeList [i];
 			if (type == 8)		// Cat
