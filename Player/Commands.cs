@@ -126,11 +126,12 @@ public static class Commands
 	static void Show()
 	{
 		shown.Clear();
-		shown.AddRange(UnityEngine.Object.FindObjectsOfType<UIButton>().Where(b => b.Responds && OnScreen(b) && OnTop(b)));
-		shown.AddRange(UnityEngine.Object.FindObjectsOfType<UITextField>().Where(f => f.Responds && OnScreen(f) && OnTop(f)));
-		shown.AddRange(UnityEngine.Object.FindObjectsOfType<UISlider>().Where(s => s.Responds && OnScreen(s) && OnTop(s)));
+		UIWindow window = ShownWindow();
+		shown.AddRange(UnityEngine.Object.FindObjectsOfType<UIButton>().Where(b => b.Responds && OnScreen(b) && OnTop(b, window)));
+		shown.AddRange(UnityEngine.Object.FindObjectsOfType<UITextField>().Where(f => f.Responds && OnScreen(f) && OnTop(f, window)));
+		shown.AddRange(UnityEngine.Object.FindObjectsOfType<UISlider>().Where(s => s.Responds && OnScreen(s) && OnTop(s, window)));
 		Camera main = Camera.main;
-		shown.AddRange(UnityEngine.Object.FindObjectsOfType<Collider>().Where(c => c.enabled && c.GetComponent<UIButton>() == null && main != null && InView(main, c.transform.position) && OnTop(c)));
+		shown.AddRange(UnityEngine.Object.FindObjectsOfType<Collider>().Where(c => c.enabled && c.GetComponent<UIButton>() == null && main != null && InView(main, c.transform.position) && OnTop(c, window)));
 		for (int i = 0; i < GUI.DrawnButtons.Count; i++)
 		{
 			shown.Add(i);
@@ -163,9 +164,13 @@ public static class Commands
 
 	// What lies on top: while a popup window (UIWindow) is shown, its background takes every touch meant for what lies
 	// under it, so only what the popup holds reaches a touch.
-	static bool OnTop(Component c)
+	static UIWindow ShownWindow()
 	{
-		UIWindow window = UnityEngine.Object.FindObjectsOfType<UIWindow>().FirstOrDefault(w => OnScreen(w));
+		return UnityEngine.Object.FindObjectsOfType<UIWindow>().FirstOrDefault(w => OnScreen(w));
+	}
+
+	static bool OnTop(Component c, UIWindow window)
+	{
 		return window == null || c.transform.IsChildOf(window.transform.parent ?? window.transform);
 	}
 
@@ -195,7 +200,7 @@ public static class Commands
 			GameObject go = GameObject.Find(target);
 			o = go == null ? null : atPath(go);
 		}
-		return o is Component c && !OnTop(c) ? null : o;
+		return o is Component c && !OnTop(c, ShownWindow()) ? null : o;
 	}
 
 	// A tap on a control (the kit's own Tap), a touch on an object at its screen point, or a press of a GUI button.
