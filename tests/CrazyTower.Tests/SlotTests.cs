@@ -22,8 +22,9 @@ namespace CrazyTower.Tests
 			return EntranceController.Instance;
 		}
 
-		// The tower past the slot's tutorial with one floor built (a shop unless given; the slot plays only above an empty tower),
-		// at the given slot level, its slot set to draw the one result given, as its inspector rates would.
+		// The tower past the slot's tutorial with one floor built (the slot plays only above an empty tower): a shop still under
+		// construction, or else the floor given, finished; at the given slot level, its slot set to draw the one result given,
+		// as its inspector rates would.
 		static Slot ReadyToPlay(int slotLevel, string yaku, string floor = "food01")
 		{
 			StartAtTheTower("t_Battle01", "t_Sellstart", "t_Slothowto");
