@@ -215,9 +215,9 @@ namespace MonsterBackup
                 monEntity.help_count = int.Parse(strList[33]);
                 monEntity.good_help_count = int.Parse(strList[34]);
 
-                monEntity.name = strList[35];
+                monEntity.name = string.Join(",", strList, 35, strList.Length - 40);
 
-                if (strList[36] == "0")
+                if (strList[strList.Length - 5] == "0")
                 {
                     monEntity.is_egg = false;
                 }
@@ -226,10 +226,10 @@ namespace MonsterBackup
                     monEntity.is_egg = true;
                 }
 
-                monEntity.last_unpi_time = DateTime.FromBinary(System.Convert.ToInt64(strList[37]));
-                monEntity.last_tension_time = DateTime.FromBinary(System.Convert.ToInt64(strList[38]));
-                monEntity.birth_time = DateTime.FromBinary(System.Convert.ToInt64(strList[39]));
-                monEntity.break_time = DateTime.FromBinary(System.Convert.ToInt64(strList[40]));
+                monEntity.last_unpi_time = DateTime.FromBinary(System.Convert.ToInt64(strList[strList.Length - 4]));
+                monEntity.last_tension_time = DateTime.FromBinary(System.Convert.ToInt64(strList[strList.Length - 3]));
+                monEntity.birth_time = DateTime.FromBinary(System.Convert.ToInt64(strList[strList.Length - 2]));
+                monEntity.break_time = DateTime.FromBinary(System.Convert.ToInt64(strList[strList.Length - 1]));
 
 
             }
