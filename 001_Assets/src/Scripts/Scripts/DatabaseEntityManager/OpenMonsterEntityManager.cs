@@ -68,6 +68,8 @@ namespace CrazyTowerDatabase
                 siaqodb.DropType<GameTables.OpenMonsterEntity>();
                 MonsterBackupController backupController = new MonsterBackupController();
                 monsterOpenEntityList = backupController.LoadOpenMonsterBackup();
+                if(monsterOpenEntityList != null) 
+                    OpenMonsterEntityManager.SaveEntities(monsterOpenEntityList);
             }
             return monsterOpenEntityList;
         }
@@ -94,6 +96,8 @@ namespace CrazyTowerDatabase
                 siaqodb.DropType<GameTables.OpenMonsterEntity>();
                 MonsterBackupController backupController = new MonsterBackupController();
                 monsterOpenEntityList = backupController.LoadOpenMonsterBackup();
+                if(monsterOpenEntityList != null) 
+                    OpenMonsterEntityManager.SaveEntities(monsterOpenEntityList);
             }
             return monsterOpenEntityList;
         }
