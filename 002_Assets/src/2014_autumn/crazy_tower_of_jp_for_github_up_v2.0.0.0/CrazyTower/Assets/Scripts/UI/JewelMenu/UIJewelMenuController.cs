@@ -319,7 +319,7 @@ public class UIJewelMenuController : UISubController
 				dynButton.DisibleGift();
 			}
 			string[] expireArray = expire.Split('/');
-			if (expireArray.Length != 3)
+			if (expireArray.Length > 1 && expireArray.Length != 3)
 			{
 				SetJewelExpireLabel(expireArray[0] + "/" + expireArray[1]);
 			}
