@@ -103,6 +103,9 @@ public class UILoadingIndicator : MonoBehaviour
     public void StopForThumbnailPlay()
     {
         Stop();
+        mParentTransform = null;
+        mDispPosition = new Vector3(0, 0, 2);
+        mDispScale = new Vector3(1, 1, 1);
     }
 
     private void SwitchToScrollViewCameraForThumbnail(Transform parentTrans)
