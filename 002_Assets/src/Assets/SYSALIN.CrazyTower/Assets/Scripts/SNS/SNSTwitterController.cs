@@ -196,6 +196,12 @@ public class SNSTwitterController : SNSFaceBookController
 				twLookupList.Add(requestTarget);
 			}
 			
+			if(twLookupList == null || twLookupList.Count == 0)
+			{
+				currentRequestType = -1;
+				return;
+			}
+			
 			currentRequestType = RequestType_RefreshAllProfileImagesPaging;
 			
 		 	Dictionary<string, string> parameters = new Dictionary<string, string>();
