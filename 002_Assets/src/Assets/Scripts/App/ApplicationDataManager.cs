@@ -98,7 +98,7 @@ public class ApplicationDataManager : MonoBehaviour
             AvatarManager.AvatarDataList = dbHelper.SelectAvatarList(targetDimension);
         }
 
-        GameTables.MultipleDimEntity mData = dbHelper.SelectMultipleDimension(MoveTowerDimension.Instance.CurrentDimension);
+        GameTables.MultipleDimEntity mData = dbHelper.SelectMultipleDimension(MoveTowerDimension.Instance != null ? MoveTowerDimension.Instance.CurrentDimension : 0);
         if(mData != null)
         {
             AppData.ElvLevel = mData.elv_level;
