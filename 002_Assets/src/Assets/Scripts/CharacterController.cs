@@ -958,7 +958,7 @@ public class EnemyController : MonoBehaviour {
 				slideDownFloorNum --;
 			} else {
 				// 1足りない分を補正値に足して最低限1になるように
-				slideDownFloorNum += floor;
+				slideDownFloorNum += floor - 1;
 			}
 		}
 		
