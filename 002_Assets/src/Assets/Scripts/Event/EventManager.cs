@@ -80,7 +80,7 @@ public class EventManager : MonoBehaviour {
 				if (isSetTime)
 				{
 					System.TimeSpan span = stTime - DateTime.Now;
-					if((int)span.TotalSeconds < 0)
+					if((int)span.TotalSeconds < 0 && !AvatarManager.IsLoading)
 					{
 						int count = (int)-span.TotalSeconds/GameParameter.Instance.EventLotterySecond + 1;
 						for (int i = 0; (i < Mathf.Abs(count) && eventCount < 5); i++)
