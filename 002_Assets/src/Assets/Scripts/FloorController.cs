@@ -1567,6 +1567,7 @@ public class FloorController : MonoBehaviour
 			myAppData.AddCoin(mulPrice, true, true);
 
 			StopCoroutine(visitors[index]);
+			isNextVisitor[index] = true;
 		}
 
 		// 警告アイコン設定.
@@ -1595,6 +1596,7 @@ public class FloorController : MonoBehaviour
 				fd.ItemStatus[index] = 0;
 				quickSaleNum = num + dificNum;
 				StopCoroutine(visitors[index]);
+				isNextVisitor[index] = true;
 
 				// 警告アイコン設定.
 				UpdateToDo (fd);
