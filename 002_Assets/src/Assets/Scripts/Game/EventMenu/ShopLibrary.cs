@@ -79,7 +79,7 @@ public class ShopLibrary : MonoBehaviour
 				newShopData.SetItemData(i,
 										data["mItemID" + no].ToString(), 
 										data["mItemJ" + no].ToString(),
-										data["mItemE" + no].ToString(),
+										item_e,
 										item_e,
 										stock);
 				
