@@ -1198,7 +1198,7 @@ public class MonsterController : MonoBehaviour {
 		int interval = hour / GameParameter.MonsterTensionUpdateIntervalTime;
 		if (interval > 0) {
 			int dirtyPoint = 0;
-			for (int i = interval; i > 0; i--) {
+			for (int i = (mRoomCtrl != null) ? interval : 0; i > 0; i--) {
 				dirtyPoint += mRoomCtrl.DirtyPoint(i - 1);
 			}
 
