@@ -204,7 +204,7 @@ public class AvatarController : AvatarPartsController
 	private void OnDisable() {
 		// サムネイル画像を削除
 		if (thumbnailCtrl != null) {
-			DestroyImmediate(thumbnailCtrl);
+			Destroy(thumbnailCtrl.gameObject);
 			thumbnailCtrl = null;
 		}
 		isMove = false;
