@@ -182,7 +182,11 @@ public class MoveTowerDimension : MonoBehaviour {
 				CurrentDimension++;
 			}
 			else
+			{
+				IsDimMovable = true;
+				IsAndroidBackPressable = true;
 				yield break;
+			}
 		}
 		// isUpper가 false일 경우, 즉 내려갈 경우
 		else
@@ -194,7 +198,11 @@ public class MoveTowerDimension : MonoBehaviour {
 				CurrentDimension--;
 			}
 			else
-				yield break; 
+			{
+				IsDimMovable = true;
+				IsAndroidBackPressable = true;
+				yield break;
+			}
 		}
 		
 		CrazyTowerDatabaseHelper.Instance.InitTargetDimension(CurrentDimension);
