@@ -339,7 +339,7 @@ public class Notice : MonoBehaviour {
         string[] curAppVer = CrazyTowerDatabaseHelper.ApplicationVersion.Split('.');
         int curAppVerInt = int.Parse(curAppVer[0] + curAppVer[1] + curAppVer[2]);
 
-        if (todayInt >= startTimeInt && todayInt <= endTimeInt && curAppVerInt <= noticeTargetInt)
+        if (todayInt >= startTimeInt && todayInt <= endTimeInt && (noticeTargetVersion == null ? curAppVerInt <= noticeTargetInt : CompareVersion(curAppVer, noticeTargetVersion) <= 0))
         {
           if (!string.IsNullOrEmpty(message))
           {
@@ -636,6 +636,16 @@ public class Notice : MonoBehaviour {
     popup.Call();
     PlayerPrefsX.SetIntArray(readNoticeKey, readNoticeId.ToArray());
     PlayerPrefs.Save();
+  }
+
+  private static int CompareVersion(string[] a, string[] b)
+  {
+    for (int i = 0; i < 3; i++)
+    {
+      int diff = int.Parse(a[i]).CompareTo(int.Parse(b[i]));
+      if (diff != 0) return diff;
+    }
+    return 0;
   }
 
   public void StartChecking()
