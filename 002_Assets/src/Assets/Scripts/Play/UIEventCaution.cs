@@ -166,8 +166,9 @@ public class UIEventCaution : MonoBehaviour
 			mark.scale = Vector3.Lerp(Vector3.one, endScale, t);
 			
 			// 座標到達 - ループ終了
-			if (pos.x <= mTarget.x) {
+			if (pos.y == mTarget.y) {
 				pos.x = mTarget.x;
+				myTransform.localPosition = pos;
 				mark.scale = endScale;
 				break;
 			}
