@@ -28,6 +28,9 @@ public class RaidEnemyManager : MonoBehaviour
 	public void Initialize()
 	{
 		foreach(RaidEnemyController elem in enemyPool) {
+			if(null == elem) {
+				continue;
+			}
 			elem.enemyWork.Initialize();
 			elem.gameObject.SetActiveRecursively(false);
 		}
