@@ -185,6 +185,7 @@ public class UISkillSelectMenu : UISubController
 
     public override void Reset()
     {
+        isInited = false;
         Init();
     }
 
