@@ -36,6 +36,7 @@ public class UICoworkAvatarPanel : UISubController
 		mFloorId = UIController.Instance.CurrentID;
 		// Load aready user purchased avatar datas from user db and display jewel or sale out.
 		List<string> avatarDataIdList = CrazyTowerDatabaseHelper.Instance.SelectCoworkAvatarIdList();
+		if(avatarDataIdList == null) avatarDataIdList = new List<string>();
 		List<bool> saleOutList = null;
 		if(avatarDataIdList != null)
 		{
