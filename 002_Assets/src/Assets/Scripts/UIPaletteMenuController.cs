@@ -25,6 +25,9 @@ public class UIPaletteMenuController : UISubController
 	// 初期化してあるかのフラグ
 	private bool isFirst = true;
 
+	// preColorを取得したアバターのID
+	private string preAvatarId;
+
 	public override void Init()
 	{
 		// 値の検査
@@ -68,9 +71,10 @@ public class UIPaletteMenuController : UISubController
 			uiAvatar.Setting(avatarId, "wait", false);
 		}
 		
-		if(isFirst)
+		if(isFirst || preAvatarId != avatarId)
 		{
 			preColor = srcAvatar.DressColor;
+			preAvatarId = avatarId;
 			isFirst = false;
 		}
 
