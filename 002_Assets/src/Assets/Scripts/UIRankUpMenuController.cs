@@ -67,7 +67,7 @@ public class UIRankUpMenuController : UISubController
 			stars.Text = text;
 		}
 		
-		if(jewelLabel != null)
+		if(jewelLabel != null && genFloor != null)
 		{
 			if(floor == 10)
 			{	// RankUp!!
