@@ -761,6 +761,7 @@ public class UISupportController : UISubController
 		isPreVerify = true;
        
         ApplicationDataManager.AppData.AddJewel(JewelGiven, -50, true, true);
+        JewelGiven = 0;
 	}
 
     private void DisplayMessageQueue()
