@@ -80,13 +80,15 @@ public class UIWorkMenuController : UISubController {
 		}
 
 		foreach (FloorData fd in FloorManager.FloorDataList.Values) {
-			if (fd != null && fd.IsBelong() && fd.IsCommercial() && fd.Floor != avd.WorkFloor && fd.ParticipantNumber < 3) {
+			if (avd != null && fd != null && fd.IsBelong() && fd.IsCommercial() && fd.Floor != avd.WorkFloor && fd.ParticipantNumber < 3) {
 				mDataList.Add(fd);
 			}
 		}
 
 		//	menu sorter
-		comparer.SetIndustryOrder(avd);
+		if (avd != null) {
+			comparer.SetIndustryOrder(avd);
+		}
 		mDataList.Sort(comparer);
 
 		for (int j = 0, max = mDataList.Count ; j < max ; ++j) {
