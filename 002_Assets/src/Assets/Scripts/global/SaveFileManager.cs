@@ -626,7 +626,7 @@ public class SaveFileManager : MonoBehaviour
 			{
 				CurrentRecoveryDataSeq++;
 				CrazyTowerDatabaseHelper.Instance.DropAllTables();
-				ExtractZip (0);
+				ExtractZip (CurrentRecoveryDataSeq - 1);
 			}
 		} else {
 			CrazyTowerDatabaseHelper.Instance.DropAllTables();
