@@ -34,6 +34,12 @@ public class BriterenAssetContents : MonoBehaviour {
 		}
 		assetBundle = null;
 		
+		if( nowLoadingWWW != null )
+		{
+			nowLoadingWWW.Dispose();
+			if( BriterenPatchManager.Instance )
+				BriterenPatchManager.Instance.DecLoadingAssetBundleCount();
+		}
 		nowLoadingWWW = null;
 		
 		if( BriterenPatchManager.Instance )

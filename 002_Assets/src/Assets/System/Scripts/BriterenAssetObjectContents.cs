@@ -15,6 +15,7 @@ public class BriterenAssetObjectContents : MonoBehaviour {
 	public string[] assetCollections;
 
 	private bool EndlessRetryFlag { get; set; }
+	private bool isAsyncLoading;
 	
 	void OnDestroy()
 	{
@@ -30,6 +31,8 @@ public class BriterenAssetObjectContents : MonoBehaviour {
 				BriterenPatchManager.Instance.ReleaseAssetBundleObject( null, apath );
 		}
 		assetCollections = null;
+		if( isAsyncLoading && BriterenPatchManager.Instance )
+			BriterenPatchManager.Instance.DecLoadingAssetBundleObjectCount();
 	}
 	
 	public void SetInfo( BriterenAssetContents parent, string fname, bool mainFlg )
@@ -143,8 +146,10 @@ public class BriterenAssetObjectContents : MonoBehaviour {
 			if( backgroundLoading == true )
 			{
 				BriterenPatchManager.Instance.IncLoadingAssetBundleObjectCount();
+				isAsyncLoading = true;
 				AssetBundleRequest request = ab.LoadAsync( assetObjectName, typeof( Object ) );
 				yield return request;
+				isAsyncLoading = false;
 				BriterenPatchManager.Instance.DecLoadingAssetBundleObjectCount();
 				if( request.isDone )
 					obj = request.asset;
