@@ -23,6 +23,7 @@ public class ThumbnailController : MonoBehaviour
     }
 
     static bool isNowLoading = false;
+    bool holdsLoading;
     bool isTwitter;
 
     public void ShowIcon(string facebookId, string twitterId)
@@ -42,6 +43,7 @@ public class ThumbnailController : MonoBehaviour
             yield return new WaitForSeconds(5);
         }
         isNowLoading = true;
+        holdsLoading = true;
 
         //ã¢ã¤ã³ã³ããã£ã¦ãã
         string iconPath = null;
@@ -109,6 +111,16 @@ public class ThumbnailController : MonoBehaviour
             Hide(false);
         }
         isNowLoading = false;
+        holdsLoading = false;
+    }
+
+    void OnDisable()
+    {
+        if (holdsLoading)
+        {
+            isNowLoading = false;
+            holdsLoading = false;
+        }
     }
 
     #region Methods
