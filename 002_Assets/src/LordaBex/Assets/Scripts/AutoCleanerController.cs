@@ -75,7 +75,7 @@ public class AutoCleanerController : MonoBehaviour {
 					Vector3 pos = this.myTransform.localPosition;
 					pos = Vector3.Lerp(pos, tpos, 1f * Time.deltaTime);
 					if(pos.x < -0.5f) {
-						pos.y = -0.5f;
+						pos.x = -0.5f;
 					}
 					if(pos.y > 0.23f) {
 						pos.y = 0.23f;
