@@ -158,13 +158,19 @@ namespace UnityEngine
 
 	public class AnimationClip : Object
 	{
-		internal readonly List<AnimationEvent> events = new List<AnimationEvent>();
+		readonly List<AnimationEvent> eventList = new List<AnimationEvent>();
 		public float length;
 		public WrapMode wrapMode;
 
+		public AnimationEvent[] events
+		{
+			get { return eventList.ToArray(); }
+			set { eventList.Clear(); eventList.AddRange(value); }
+		}
+
 		public void AddEvent(AnimationEvent evt)
 		{
-			events.Add(new AnimationEvent { time = evt.time, functionName = evt.functionName, stringParameter = evt.stringParameter, floatParameter = evt.floatParameter, intParameter = evt.intParameter, objectReferenceParameter = evt.objectReferenceParameter });
+			eventList.Add(new AnimationEvent { time = evt.time, functionName = evt.functionName, stringParameter = evt.stringParameter, floatParameter = evt.floatParameter, intParameter = evt.intParameter, objectReferenceParameter = evt.objectReferenceParameter });
 		}
 	}
 

@@ -31,6 +31,7 @@ public class CurtainAnimation : MonoBehaviour {
 	public void Init(MonsterController ctrl, string functionName) {
 		this.mMonsterCtrl = ctrl;
 		if(this.myAnimation != null) {
+			this.myAnimation.clip.events = new AnimationEvent[0];
 			AnimationEvent evt = new AnimationEvent();
 			evt.time = 1.0f;
 			evt.functionName = "StartEffect";
