@@ -148,7 +148,7 @@ public class UIBuyMonsterMenu : MonoBehaviour
 	{
 		IsLoading = true;
 		
-		IsLoadComplete = true;
+		IsLoadComplete = false;
 		string path = "P_EggResorce:EggIcon";
 		BriterenPatchManager.Instance.LoadAssetBundleObject(gameObject, path, false, true);
 		while(!BriterenPatchManager.Instance.IsDoneAssetBundleObject(path)) {
