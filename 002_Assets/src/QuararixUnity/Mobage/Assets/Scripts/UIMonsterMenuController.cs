@@ -228,7 +228,7 @@ public class UIMonsterMenuController : UISubController
 		}
 		if(uiScrollList.Count > dbCount) {
 			int last = dbCount;
-			for(; dbCount < uiScrollList.Count; dbCount++) {
+			while(dbCount < uiScrollList.Count) {
 				uiScrollList.RemoveItem(last, true);
 			}
 		}
