@@ -64,6 +64,7 @@ public class MonsterManager : MonoBehaviour {
 		
 		if(gameObjectList.ContainsKey(floorId) == true) {
 			ZDLogger.DebugLog("CreateObject: " + floorId + " " + eggData.ID, ZDLogger.ELog.eNormal);
+			IsLoading = false;
 			yield break;
 		}
 
