@@ -88,6 +88,11 @@ public class UINoticeBoxController : UISubController {
 			UILoadingIndicator.Instance.Stop();
 		}
 		
+		if(noticeDataList == null)
+		{
+			yield break;
+		}
+		
 		if(noticeDataList.Count < 1)
 		{
 			PlayerPrefs.SetInt("PublicNotice",0);
@@ -207,6 +212,7 @@ public class UINoticeBoxController : UISubController {
 	{
 		if(string.IsNullOrEmpty(CrazyTowerDatabaseHelper.UserGUID))
 		{
+			noticeDataList = null;
 			yield break;
 		}
 		
@@ -224,6 +230,10 @@ public class UINoticeBoxController : UISubController {
 			}
 				
 			ParseRequest(request.text);
+		}
+		else
+		{
+			noticeDataList = null;
 		}
 		
 		yield return null;
