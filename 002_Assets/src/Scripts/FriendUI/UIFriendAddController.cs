@@ -158,10 +158,12 @@ public class UIFrinedAddController : UISubController
     {
         if (snsIdList == null)
         {
+            DisplayCandidates();
             yield break;
         }
         if (snsIdList.Count < 1)
         {
+            DisplayCandidates();
             yield break;
         }
         if (isFacebookShown)
@@ -346,6 +348,12 @@ public class UIFrinedAddController : UISubController
         WWW request = new WWW(request_url);
 
         yield return request;
+
+        if (request.error != null)
+        {
+            popup = UIController.Instance.CallPopUp("NetworkErrorMsg", this);
+            yield break;
+        }
 
         var reader = new LitJson.JsonReader(request.text);
         string requestStatus = string.Empty;
