@@ -142,6 +142,12 @@ public class UITowerCodeController : UISubController
 
         yield return request;
 
+        if (!string.IsNullOrEmpty(request.error))
+        {
+            uiPopUpMenu = UIController.Instance.CallPopUp("NetworkErrorMsg", this);
+            yield break;
+        }
+
         var reader = new LitJson.JsonReader(request.text);
         string requestStatus = string.Empty;
         string errorReason = string.Empty;
