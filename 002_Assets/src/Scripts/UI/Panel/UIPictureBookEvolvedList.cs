@@ -83,7 +83,7 @@ public class UIPictureBookEvolvedList : UISubController
 					if (component != null)
 					{
 						bool isOpen = false;
-						if (value.ContainsKey(Constants.Monster.FinalMonsterId))
+						if (value != null && value.ContainsKey(Constants.Monster.FinalMonsterId))
 						{
 							isOpen = true;
 						}
@@ -131,7 +131,10 @@ public class UIPictureBookEvolvedList : UISubController
 			}
 		}
 		uiScrollList.ScrollToItem(mSelectIndex, 0f);
-		viewCamera.enabled = true;
+		if (viewCamera != null)
+		{
+			viewCamera.enabled = true;
+		}
 		isInit = true;
 	}
 

@@ -127,7 +127,10 @@ public class UIPictureBookMonsterList : UISubController
 				uiScrollList.AddItem(komane);
 				uiScrollList.AddItem(renin);
 				uiScrollList.ScrollToItem(mSelectIndex, 0f);
-				viewCamera.enabled = true;
+				if (viewCamera != null)
+				{
+					viewCamera.enabled = true;
+				}
 				if (numberLabel != null)
 				{
 					numberLabel.Text = string.Format("{0:D}/{1:D}", openMonsterCount, max);

@@ -80,7 +80,7 @@ public class UIAvatarUpgradeListController : UISubController
 		}
 
 		// ※重複棲み分けの為、カメラ有効化のタイミングを変更
-		viewCamera.enabled = true;
+		if ( viewCamera != null ) { viewCamera.enabled = true; }
 
 		StartCoroutine( AddItemProduction() );
 
