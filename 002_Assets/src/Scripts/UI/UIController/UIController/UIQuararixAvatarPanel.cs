@@ -28,6 +28,9 @@ public class UIQuararixAvatarPanel : UISubController
 		
 		List<string> boughtAvatarIdList = CrazyTowerDatabaseHelper.Instance.SelectCoworkAvatarIdList();
 		
+		if ( null == boughtAvatarIdList )
+			boughtAvatarIdList = new List<string>();
+		
 		List<bool> boughItemFlg = null;
 		if ( null != boughtAvatarIdList )
 		{
