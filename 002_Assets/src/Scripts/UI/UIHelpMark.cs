@@ -119,7 +119,7 @@ public class UIHelpMark : MonoBehaviour {
 				else if (degree == 1) {
 					// 3時の方向
 					if (this.mDegree%90 == 0) {
-						pos.x = Mathf.PingPong(deltaTime, -mDistance);
+						pos.x = -Mathf.PingPong(deltaTime, mDistance);
 					}
 					// 4時の方向
 					else {
@@ -131,7 +131,7 @@ public class UIHelpMark : MonoBehaviour {
 				else if (degree == 2) {
 					// 6時の方向
 					if (this.mDegree%90 == 0) {
-						pos.y = Mathf.PingPong(deltaTime, -mDistance);
+						pos.y = -Mathf.PingPong(deltaTime, mDistance);
 					}
 					// 7時の方向
 					else {
