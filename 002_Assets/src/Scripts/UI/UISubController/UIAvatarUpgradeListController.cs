@@ -125,6 +125,7 @@ public class UIAvatarUpgradeListController : UISubController
         int cnt = 0;
 		PetTowerData towerData = RaidManager.Instance.TowerData;
 		Dictionary<AvatarData, Dictionary<Constants.EIndustryType, int>> upgradedAvatars = RaidManager.totalResultSeed.upgradedAvatars;
+		if ( upgradedAvatars != null )
         foreach (KeyValuePair<AvatarData, Dictionary<Constants.EIndustryType, int>> pair in upgradedAvatars)
         {
            	GameObject component = uiScrollList.GetObject(cnt);
