@@ -110,7 +110,9 @@ public class UIRaidDetailMenu : UISubController {
 				icons[skillSlotIndex].transform.localScale = new Vector3(0.8f, 0.8f, 0.8f);
 				numbers[skillSlotIndex].Text = skill.cost.ToString();
 			} else if(icons[skillSlotIndex] != null) {
-				Destroy(icons[skillSlotIndex]);
+				Destroy(icons[skillSlotIndex].gameObject);
+				icons[skillSlotIndex] = null;
+				numbers[skillSlotIndex].Text = string.Empty;
 			}
 		}
 

@@ -84,6 +84,11 @@ public class UISkillSelectMenu : UISubController
             }
             else
             {
+                if (skillFrame[i] != null)
+                {
+                    GameObject.Destroy(skillFrame[i].gameObject);
+                    skillFrame[i] = null;
+                }
                 label.Text = "none";
                 comment.Text = string.Empty;
             }
