@@ -89,16 +89,16 @@ namespace CrazyTower.Tests
 		}
 
 		// J4: the tables that cannot be read come back from the PlayerPrefs backups, read in the boot's order (application
-		// data, picture book, monster rooms); they are written anew, so that later saves and the run after read them
-		// without the backups. When the backups are refused (the tutorial table cannot be read either), the application
-		// data starts anew in a table that takes saves again.
+		// data, picture book, monster rooms, a monster's name whole even with a comma); they are written anew, so that later
+		// saves and the run after read them without the backups. When the backups are refused (the tutorial table cannot be
+		// read either), the application data starts anew in a table that takes saves again.
 		[Fact]
 		public void UnreadableTablesAreRebuiltFromThePlayerPrefsBackups()
 		{
 			GameData.NewFolder();
 			CrazyTowerDatabaseHelper helper = Run();
 			StoreCoins(helper, 12345, 67);
-			StoreMonster(helper, 3, 4, "Pochi", 9);
+			StoreMonster(helper, 3, 4, "Po,chi", 9);
 			helper.UnlockNewMonster(3, false);
 			helper.UnlockMonsterInfo(5);
 			DatabaseFactory.CloseDatabase();
@@ -113,7 +113,8 @@ namespace CrazyTower.Tests
 			MonsterStatus monster = Assert.Single(helper.SelectMonsterStatusDataList(ref rooms, false));
 
 			Assert.Equal((12345d, 67), (ApplicationDataManager.AppData.CurrentCoin, ApplicationDataManager.AppData.CurrentJewel));
-			Assert.Equal((3, 4, "Pochi", 9), (monster.id, monster.level, monster.name, rooms[0]));
+			Assert.Equal((3, 4, "Po,chi", 9), (monster.id, monster.level, monster.name, rooms[0]));
+			Assert.False(monster.isEgg);
 			Assert.Equal(new[] { 3 }, helper.SelectOpenMonsters().Keys);
 			StoreMonster(helper, 3, 5, "Pochi", 9);
 			Assert.Equal(exceptions, EngineHost.ExceptionCount);
