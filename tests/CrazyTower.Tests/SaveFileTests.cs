@@ -37,7 +37,8 @@ namespace CrazyTower.Tests
 		}
 
 		// J5: each upload zips the database into outputFiles_0.zip (the older ones move to _1, _2) and posts it to the
-		// server; GetSavedFileInfo dates the zips that exist; RetryGameInstance brings back the chosen one and reloads.
+		// server; GetSavedFileInfo dates the zips that exist; RetryGameInstance brings back the chosen one and reloads;
+		// the title's automatic retry brings back the newest, then at each retry the next older one.
 		[Fact]
 		public void UploadedBackupsAreRotatedAndOneIsRestored()
 		{
@@ -67,6 +68,16 @@ namespace CrazyTower.Tests
 			SaveFileManager.Instance.RetryGameInstance(1, false);
 			Assert.True(EngineHost.RunUntil(() => Application.loadedLevel == 6, 2), "no reload after the restore");
 			Assert.Equal(exceptions, EngineHost.ExceptionCount);
+			Run();
+			Assert.Equal(100d, ApplicationDataManager.AppData.CurrentCoin);
+
+			// the automatic retries are counted in a static of SaveFileManager, which any run before may have moved
+			typeof(SaveFileManager).GetField("CurrentRecoveryDataSeq",
+				System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0);
+			SaveFileManager.Instance.RetryGameInstance(0, true);
+			Run();
+			Assert.Equal(200d, ApplicationDataManager.AppData.CurrentCoin);
+			SaveFileManager.Instance.RetryGameInstance(0, true);
 			Run();
 			Assert.Equal(100d, ApplicationDataManager.AppData.CurrentCoin);
 		}
