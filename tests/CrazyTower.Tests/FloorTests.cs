@@ -201,13 +201,15 @@ namespace CrazyTower.Tests
 			Tap(StoreItem(0).goodsGroup.button);
 			int quick = (stock + 8) / 10;
 			Assert.Equal(PopupText("QuickSaleJewel", quick), Popup.nowData.mes);
-			// the floor's flag for the item is free when the first visitor is done and taken when the next sets off
+			// the floor's flag for the item is free when the first visitor is done and taken when the next sets off; the
+			// quick sale stops that visitor and frees it again, for the goods stocked next
 			bool[] visitorFree = (bool[])typeof(FloorController).GetField("isNextVisitor",
 				System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(floor);
 			Assert.True(EngineHost.RunUntil(() => visitorFree[0], 300));
 			Assert.True(EngineHost.RunUntil(() => !visitorFree[0], 30));
 			Tap(Popup.nextButton.button);
 			Assert.Equal(FloorData.FLOORITEM_NONE, shop.ItemStatus[0]);
+			Assert.True(visitorFree[0], "the visitor flag stays taken after the quick sale");
 			Assert.Equal(coins + stock * unitPrice, App.CurrentCoin);
 			Assert.Equal(jewels - 1 - quick, App.CurrentJewel);
 			Assert.Equal(FloorData.FLOORITEM_NONE, Stored(shop).item_status[0]);
