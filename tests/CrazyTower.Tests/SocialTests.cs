@@ -208,7 +208,8 @@ namespace CrazyTower.Tests
 		}
 
 		// J27: the support menu's jewel box shows the gift waiting on the server; its OK commits the box and adds its jewels,
-		// once: the box is done on the server, none stays pending in the save, and the next look finds it empty.
+		// once: the box is done on the server, none stays pending in the save, a later box without a number of jewels adds
+		// none, and the next look finds it empty.
 		[Fact]
 		public void AJewelBoxGiftIsCreditedOnce()
 		{
@@ -229,6 +230,15 @@ namespace CrazyTower.Tests
 			Assert.Equal(jewel + 30, app.CurrentJewel);
 			Assert.Contains("\"done\": true", File.ReadAllText(box));
 
+			Seed(Path.Combine("jewelbox", CrazyTowerDatabaseHelper.UserGUID + ".json"),
+				"[{\"_id\": \"box2\", \"gift_type\": \"jewel\", \"message\": \"No jewels\", \"point\": \"\"}]");
+			Tap(support.uiScrollList.GetItem(3));
+			Answered();
+			Assert.Equal("No jewels", Popup.messageLabel.Text);
+			Tap(Popup.nextButton.button);
+			WaitFor(() => CrazyTowerDatabaseHelper.Instance.SelectJewelBoxObject() == null, "the second box was not committed");
+			Assert.Equal(jewel + 30, app.CurrentJewel);
+
 			Tap(support.uiScrollList.GetItem(3));
 			Answered();
 			Assert.Equal(LanguageLibrary.GetText("EmptyJewelBox"), Popup.messageLabel.Text);
@@ -237,15 +247,14 @@ namespace CrazyTower.Tests
 			Assert.Equal(exceptions, EngineHost.ExceptionCount);
 		}
 
-		// The notice box lists the server's gifts unread; opening one gives its jewels or coins once. After a restart the
-		// server lists it done and the save knows it was opened: it stays finished, the other one can still be opened.
+		// The notice box lists the server's gifts unread (a fetch that failed is tried again on the next open); opening one
+		// gives its jewels or coins once. After a restart the server lists it done and the save knows it was opened: it
+		// stays finished, the other one can still be opened.
 		[Fact]
 		public void NoticeBoxGiftsAreGivenOnce()
 		{
 			Device();
-			Seed(Path.Combine("gift", CrazyTowerDatabaseHelper.UserGUID + ".json"), "[" +
-				"{\"giftid\": \"g1\", \"title\": \"Gift one\", \"msg\": \"Ten jewels\", \"jewel\": 10, \"coin\": 0, \"done\": false, \"disable\": false, \"created_at_int\": 1700000000}," +
-				"{\"giftid\": \"g2\", \"title\": \"Gift two\", \"msg\": \"Coins\", \"jewel\": 0, \"coin\": 500, \"done\": false, \"disable\": false, \"created_at_int\": 1700000000}]");
+			string gifts = Seed(Path.Combine("gift", CrazyTowerDatabaseHelper.UserGUID + ".json"), "[");
 			ApplicationData app = ApplicationDataManager.AppData;
 			int jewel = app.CurrentJewel;
 			double coin = app.CurrentCoin;
@@ -258,8 +267,14 @@ namespace CrazyTower.Tests
 			};
 			Func<UINoticeBoxController, int, bool> unread = (b, i) => !b.uiScrollList.GetItem(i).GetComponent<UINoticeItem>().exclamAnim.IsHidden();
 
+			Assert.Equal(0, openBox().uiScrollList.Count);
+			UIController.Instance.CloseMenu();
+			EngineHost.RunFrames(2);
+			File.WriteAllText(gifts, "[" +
+				"{\"giftid\": \"g1\", \"title\": \"Gift one\", \"msg\": \"Ten jewels\", \"jewel\": 10, \"coin\": 0, \"done\": false, \"disable\": false, \"created_at_int\": 1700000000}," +
+				"{\"giftid\": \"g2\", \"title\": \"Gift two\", \"msg\": \"Coins\", \"jewel\": 0, \"coin\": 500, \"done\": false, \"disable\": false, \"created_at_int\": 1700000000}]");
 			UINoticeBoxController box = openBox();
-			Assert.Equal(new[] { "Gift one", "Gift two" }, Enumerable.Range(0, 2).Select(i => box.uiScrollList.GetItem(i).GetComponent<UINoticeItem>().tagLabel.Text));
+			Assert.Equal(new[] { "Gift one", "Gift two" }, Enumerable.Range(0, box.uiScrollList.Count).Select(i => box.uiScrollList.GetItem(i).GetComponent<UINoticeItem>().tagLabel.Text));
 			Assert.True(unread(box, 0) && unread(box, 1));
 			Assert.Equal(1, PlayerPrefs.GetInt("PublicNotice"));
 			Tap(box.uiScrollList.GetItem(0));
@@ -477,6 +492,23 @@ namespace CrazyTower.Tests
 
 			Assert.Equal(LanguageLibrary.GetText("SendFriendRequestSuccess_Title"), Popup.titleLabel.Text);
 			Assert.Contains(ServerFile("requests.json").AsArray(), r => r["to_ctid"].ToString() == friend[0] && r["type"].ToString() == "Twitter");
+		}
+
+		// J28: signed out of Twitter, the friend-add panel has no followers to look up: it stops waiting and offers the
+		// Twitter sign-in instead.
+		[Fact]
+		public void TheFriendAddPanelOffersTheTwitterSignInWhenSignedOut()
+		{
+			Device();
+			UIFriendTowerMenuController menu = OpenMenu<UIFriendTowerMenuController>("FriendButton");
+			Answered();
+
+			Tap(menu.add.button);
+			UIFrinedAddController add = (UIFrinedAddController)Object.FindObjectOfType(typeof(UIFrinedAddController));
+			Answered();
+			SpriteText login = add.loginButton.transform.Find("TitleLabel").GetComponent<SpriteText>();
+			Assert.False(login.IsHidden());
+			Assert.Equal(LanguageLibrary.GetText("LoginTwitter"), login.Text);
 		}
 
 		// J29: signing in to Twitter and Facebook from the SNS panel shows each account and links it on the server; the
