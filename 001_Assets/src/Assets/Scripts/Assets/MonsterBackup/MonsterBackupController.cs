@@ -102,11 +102,11 @@ namespace MonsterBackup
         {
             List<MonsterEntity> monList = new List<MonsterEntity>();
 
-            string aa = PlayerPrefs.GetString("peer9", string.Empty);
-            string bb = PlayerPrefs.GetString("peer8", string.Empty);
-            string cc = PlayerPrefs.GetString("peer7", string.Empty);
+            string backup9 = PlayerPrefs.GetString("peer9", string.Empty);
+            string backup8 = PlayerPrefs.GetString("peer8", string.Empty);
+            string backup7 = PlayerPrefs.GetString("peer7", string.Empty);
 
-            if (string.IsNullOrEmpty(aa) == false)
+            if (string.IsNullOrEmpty(backup9) == false)
             {
                 MonsterEntity monster = LoadMonsterBackup(9);
                 if (monster != null)
@@ -115,7 +115,7 @@ namespace MonsterBackup
                 }
             }
 
-            if (string.IsNullOrEmpty(bb) == false)
+            if (string.IsNullOrEmpty(backup8) == false)
             {
                 MonsterEntity monster = LoadMonsterBackup(8);
                 if (monster != null)
@@ -124,7 +124,7 @@ namespace MonsterBackup
                 }
             }
 
-            if (string.IsNullOrEmpty(cc) == false)
+            if (string.IsNullOrEmpty(backup7) == false)
             {
                 MonsterEntity monster = LoadMonsterBackup(7);
                 if (monster != null)
@@ -299,12 +299,12 @@ namespace MonsterBackup
                     name = " ";
                 }
                 str += name + ",";
-                int tt = 0;
+                int eggFlag = 0;
                 if (monEntity.is_egg)
                 {
-                    tt = 1;
+                    eggFlag = 1;
                 }
-                str += tt + ",";
+                str += eggFlag + ",";
                 str += monEntity.last_unpi_time.ToBinary().ToString() + ",";
                 str += monEntity.last_tension_time.ToBinary().ToString() + ",";
                 str += monEntity.birth_time.ToBinary().ToString() + ",";
