@@ -509,7 +509,7 @@ public class TutorialManager : MonoBehaviour, IPopUpListener
 		{
 			// No battle to fight: the tutorial is passed, and the tutorial tower gives way to the saved one.
 			Finish(BattleTutorialKey);
-			Application.LoadLevel(2);
+			Application.LoadLevel((int)Constants.Scene.GAME);
 			return;
 		}
 		isBattleTutorial = true;
@@ -582,7 +582,7 @@ public class TutorialManager : MonoBehaviour, IPopUpListener
 		{
 			StartTutorial(FinishBattleKey, null, false, delegate ()
 			{
-				Application.LoadLevel(2);
+				Application.LoadLevel((int)Constants.Scene.GAME);
 			});
 		});
 	}

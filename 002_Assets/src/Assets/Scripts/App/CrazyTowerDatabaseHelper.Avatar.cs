@@ -226,7 +226,7 @@ public partial class CrazyTowerDatabaseHelper
 		List<AvatarEntity> entities = AvatarEntityManager.GetEntities(ref didRecovery, CurrentDimension);
 		foreach (AvatarEntity entity in entities)
 		{
-			entity.tension = 3;
+			entity.tension = (int)Tension.Crazy;
 			entity.tension_time = DateTime.Now.AddHours(1);
 		}
 		AvatarEntityManager.SaveEntities(entities);

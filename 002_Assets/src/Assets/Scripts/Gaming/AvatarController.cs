@@ -503,8 +503,8 @@ public class AvatarController : AvatarPartsController
 	/// </summary>
 	public void BuildRandomAvatar() {
 		int sex = Random.Range(1, 4);
-		AvatarHeadData headData = (AvatarHeadData)AvatarPartsManager.Instance.RandomParts(1, sex, false);
-		AvatarBodyData bodyData = (AvatarBodyData)AvatarPartsManager.Instance.RandomParts(2, sex, false);
+		AvatarHeadData headData = (AvatarHeadData)AvatarPartsManager.Instance.RandomParts(AvatarPartsData.PARTS_TYPE.eHEAD, sex, false);
+		AvatarBodyData bodyData = (AvatarBodyData)AvatarPartsManager.Instance.RandomParts(AvatarPartsData.PARTS_TYPE.eBODY, sex, false);
 
 		if (mAvatarData == null) {
 			mAvatarData = new AvatarData();

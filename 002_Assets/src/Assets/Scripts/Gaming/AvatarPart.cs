@@ -1,6 +1,6 @@
-// The game's own parts type for AvatarPartsManager.RandomParts (1 head, 2 body literal in the callers); either hand draws from the weapon parts.
+// The game's own parts type for AvatarPartsManager.RandomParts; either hand draws from the weapon parts.
 public enum AvatarPart
 {
-	eWeaponR = 4,
-	eWeaponL = 4,
+	eWeaponR = AvatarPartsData.PARTS_TYPE.eWEAPON,
+	eWeaponL = AvatarPartsData.PARTS_TYPE.eWEAPON,
 }

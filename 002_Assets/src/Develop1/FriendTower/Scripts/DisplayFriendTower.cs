@@ -143,7 +143,7 @@ public class DisplayFriendTower : MonoBehaviour
 				if(facebookManager != null) Destroy(facebookManager);
 				
         // メインシーンに戻る
-        Application.LoadLevel(2);
+        Application.LoadLevel((int)Constants.Scene.GAME);
 
     }
 

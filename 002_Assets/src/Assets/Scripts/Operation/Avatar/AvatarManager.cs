@@ -593,8 +593,8 @@ public class AvatarManager : MonoBehaviour {
         key = GenerateAvatarName(avatarData, gender);
 
         // Avatarパーツの作成
-        AvatarBodyData bodyData = (AvatarBodyData)AvatarPartsManager.Instance.RandomParts(2, gender, true);
-        AvatarHeadData headData = (AvatarHeadData)AvatarPartsManager.Instance.RandomParts(1, gender, true);
+        AvatarBodyData bodyData = (AvatarBodyData)AvatarPartsManager.Instance.RandomParts(AvatarPartsData.PARTS_TYPE.eBODY, gender, true);
+        AvatarHeadData headData = (AvatarHeadData)AvatarPartsManager.Instance.RandomParts(AvatarPartsData.PARTS_TYPE.eHEAD, gender, true);
         
         // セットアップ
         avatarData.InitSetting();
@@ -610,7 +610,7 @@ public class AvatarManager : MonoBehaviour {
         // メガネ
         if (UnityEngine.Random.Range(0, 2) == 1)
         {
-            equip = (AvatarEquipmentData)AvatarPartsManager.Instance.RandomParts(3, gender, true);
+            equip = (AvatarEquipmentData)AvatarPartsManager.Instance.RandomParts(AvatarPartsData.PARTS_TYPE.eDECO, gender, true);
             avatarCtrl.EquipParts(equip, false);
             avatarData.SetupParts(equip, false);
         }
@@ -618,7 +618,7 @@ public class AvatarManager : MonoBehaviour {
         // ファッション
         if (UnityEngine.Random.Range(0, 2) == 1)
         {
-            equip = (AvatarEquipmentData)AvatarPartsManager.Instance.RandomParts(4, gender, true);
+            equip = (AvatarEquipmentData)AvatarPartsManager.Instance.RandomParts(AvatarPartsData.PARTS_TYPE.eWEAPON, gender, true);
             avatarCtrl.EquipParts(equip, false);
             avatarData.SetupParts(equip, false);
         }

@@ -10,7 +10,7 @@ namespace DataTable
 	public class EventData
 	{
 		// この種別のミッション(MissionTable の mType)がフロアイベントの危機
-		public const int TYPE_EVENT = 2;
+		public const int TYPE_EVENT = (int)MissionData.TYPE.EMERGENCY;
 
 		public string ID { get; set; }
 		// イベント中のフロア (DB から復元する時)

@@ -107,8 +107,8 @@ public class SNSController : SNSTwitterController
 		avatarData.AvatarNameJ = name;
 		avatarData.AvatarNameK = name;
 
-		AvatarBodyData bodyData = (AvatarBodyData)AvatarPartsManager.Instance.RandomParts(2, gender, true);
-		AvatarHeadData headData = (AvatarHeadData)AvatarPartsManager.Instance.RandomParts(1, gender, true);
+		AvatarBodyData bodyData = (AvatarBodyData)AvatarPartsManager.Instance.RandomParts(AvatarPartsData.PARTS_TYPE.eBODY, gender, true);
+		AvatarHeadData headData = (AvatarHeadData)AvatarPartsManager.Instance.RandomParts(AvatarPartsData.PARTS_TYPE.eHEAD, gender, true);
 		avatarData.Setup(bodyData);
 		avatarData.HeadId = headData.Id;
 		avatarData.AvatarId = bodyData.Id;
