@@ -168,8 +168,8 @@ public class FloorManager : MonoBehaviour
         {
             while (enumerator.MoveNext())
             {
-                FloorData current = enumerator.Current;
-                if (current != null && current.IndustryType == industryType)
+                FloorData floorData = enumerator.Current;
+                if (floorData != null && floorData.IndustryType == industryType)
                 {
                     result++;
                 }
@@ -342,26 +342,26 @@ public class FloorManager : MonoBehaviour
             UnityEngine.Debug.LogError("None Entrance");
             return;
         }
-        int num = FloorManager.BaseFloor;
+        int entranceKey = FloorManager.BaseFloor;
         FloorData floorData = null;
-        if (!FloorDataList.ContainsKey(num))
+        if (!FloorDataList.ContainsKey(entranceKey))
         {
             floorData = new FloorData();
             int floorType = 3;
             int industryType = -1;
             floorData.Setup(0, "Entrance", floorType, industryType, "Entrance");
-            FloorDataList.Add(num, floorData);
+            FloorDataList.Add(entranceKey, floorData);
         }
         else
         {
-            floorData = FloorDataList[num];
+            floorData = FloorDataList[entranceKey];
         }
-        FloorController component = entranceObject.GetComponent<FloorController>();
-        if (component != null)
+        FloorController entranceController = entranceObject.GetComponent<FloorController>();
+        if (entranceController != null)
         {
-            component.InitSetting(num);
-            component.SetEntranceFloorNumber(isFriendFloor);
-            FloorList.Add(num, component);
+            entranceController.InitSetting(entranceKey);
+            entranceController.SetEntranceFloorNumber(isFriendFloor);
+            FloorList.Add(entranceKey, entranceController);
         }
         if (CloudDimButtonDN != null)
         {
@@ -373,12 +373,12 @@ public class FloorManager : MonoBehaviour
                     CloudDimButtonDN.Show();
                     string label = string.Format(LanguageLibrary.GetText("MoveTowerDimLabel"), MoveTowerDimension.Instance.CurrentDimension);
                     CloudDimButtonDN.SetLabel(label);
-                    float num2 = entranceObject.transform.position.y;
-                    if (num2 == Constants.TowerDimension.DefaultEntranceY)
+                    float entranceY = entranceObject.transform.position.y;
+                    if (entranceY == Constants.TowerDimension.DefaultEntranceY)
                     {
-                        num2 += CloudDimButtonDN.GetCloudHeight();
+                        entranceY += CloudDimButtonDN.GetCloudHeight();
                     }
-                    entranceObject.transform.position = new Vector3(0f, num2, 0f);
+                    entranceObject.transform.position = new Vector3(0f, entranceY, 0f);
                 }
             }
             else if (CloudDimButtonDN != null)
@@ -395,7 +395,7 @@ public class FloorManager : MonoBehaviour
         CloudDimButtonUP.Hide(true);
     }
 
-    private void BuildRoof(int num)
+    private void BuildRoof(int roofFloor)
     {
         if (roofObject == null)
         {
@@ -412,16 +412,16 @@ public class FloorManager : MonoBehaviour
                 string label = string.Format(LanguageLibrary.GetText("MoveTowerDimLabel"), MoveTowerDimension.Instance.CurrentDimension + 2);
                 CloudDimButtonUP.SetLabel(label);
                 float cloudHeight = CloudDimButtonUP.GetCloudHeight();
-                float num2 = CalcFloorPosition(num);
-                int num3 = 1;
-                float num4 = 0f;
+                float roofY = CalcFloorPosition(roofFloor);
+                int cloudCount = 1;
+                float cloudOffset = 0f;
                 if (MoveTowerDimension.Instance.CurrentDimension > 0)
                 {
-                    num3 = 2;
-                    num4 = cloudHeight;
+                    cloudCount = 2;
+                    cloudOffset = cloudHeight;
                 }
-                roofObject.transform.position = new Vector3(0f, num2 + cloudHeight * num3, 0f);
-                CloudDimButtonUP.transform.position = new Vector3(0f, num2 + num4, 0f);
+                roofObject.transform.position = new Vector3(0f, roofY + cloudHeight * cloudCount, 0f);
+                CloudDimButtonUP.transform.position = new Vector3(0f, roofY + cloudOffset, 0f);
             }
         }
         else
@@ -436,14 +436,14 @@ public class FloorManager : MonoBehaviour
             }
             if (MoveTowerDimension.Instance.CurrentDimension > 0)
             {
-                float num5 = CalcFloorPosition(num);
+                float roofY = CalcFloorPosition(roofFloor);
                 float cloudHeight = CloudDimButtonUP.GetCloudHeight();
-                roofObject.transform.position = new Vector3(0f, num5 + cloudHeight, 0f);
+                roofObject.transform.position = new Vector3(0f, roofY + cloudHeight, 0f);
             }
             else
             {
-                float num6 = CalcFloorPosition(num);
-                roofObject.transform.position = new Vector3(0f, num6, 0f);
+                float roofY = CalcFloorPosition(roofFloor);
+                roofObject.transform.position = new Vector3(0f, roofY, 0f);
             }
             CloudDimButtonUP.Hide(true);
         }
@@ -475,7 +475,7 @@ public class FloorManager : MonoBehaviour
 
     public int GetEventFloorNum()
     {
-        int num = 0;
+        int eventFloorCount = 0;
         if (MoveTowerDimension.Instance.CurrentDimension > 0)
         {
             return 0;
@@ -484,11 +484,11 @@ public class FloorManager : MonoBehaviour
         {
             if (FloorDataList[key].FloorId == "event01")
             {
-                num++;
+                eventFloorCount++;
                 break;
             }
         }
-        return num;
+        return eventFloorCount;
     }
 
     public bool IsNextDimMovable()
@@ -497,35 +497,35 @@ public class FloorManager : MonoBehaviour
         {
             return false;
         }
-        int num = 0;
+        int eventFloorCount = 0;
         using (Dictionary<int,FloorData>.KeyCollection.Enumerator enumerator = FloorDataList.Keys.GetEnumerator())
         {
             while (enumerator.MoveNext())
             {
-                int current = enumerator.Current;
-                if (FloorDataList[current].FloorId == "event01")
+                int key = enumerator.Current;
+                if (FloorDataList[key].FloorId == "event01")
                 {
-                    num++;
+                    eventFloorCount++;
                     break;
                 }
             }
         }
-        if (Constants.TowerDimension.MaxFloorPerDim + num + 1 <= FloorManager.FloorCount)
+        if (Constants.TowerDimension.MaxFloorPerDim + eventFloorCount + 1 <= FloorManager.FloorCount)
         {
             return true;
         }
         return false;
     }
 
-    private void BuildFriendRoof(int num, int armLevel)
+    private void BuildFriendRoof(int roofFloor, int armLevel)
     {
         if (roofObject == null)
         {
             UnityEngine.Debug.LogError("None Roof");
             return;
         }
-        float num2 = CalcFloorPosition(num);
-        roofObject.transform.position = new Vector3(0f, num2, 0f);
+        float roofY = CalcFloorPosition(roofFloor);
+        roofObject.transform.position = new Vector3(0f, roofY, 0f);
         int floor = FloorManager.FloorCount;
         GenerateFloorData data = GenerateFloorLibrary.GetData(floor);
         if (data != null)
@@ -534,14 +534,14 @@ public class FloorManager : MonoBehaviour
         }
         armLevel = ((armLevel != 0) ? armLevel : 1);
         GameObject cachedObject = GameObject.Find("FloorManager/RoofFloor/Arm");
-        tk2dSprite sprite = cachedObject.transform.Find("body").GetComponent<tk2dSprite>();
-        tk2dSprite sprite2 = cachedObject.transform.Find("body/arm").GetComponent<tk2dSprite>();
-        tk2dSprite sprite3 = cachedObject.transform.Find("body/arm/hand").GetComponent<tk2dSprite>();
-        tk2dSprite sprite4 = cachedObject.transform.Find("body/tank").GetComponent<tk2dSprite>();
-        sprite.spriteId = sprite.GetSpriteIdByName("body" + armLevel);
-        sprite2.spriteId = sprite2.GetSpriteIdByName("arm" + armLevel);
-        sprite3.spriteId = sprite3.GetSpriteIdByName("hand" + armLevel);
-        sprite4.spriteId = sprite4.GetSpriteIdByName("tank" + armLevel);
+        tk2dSprite bodySprite = cachedObject.transform.Find("body").GetComponent<tk2dSprite>();
+        tk2dSprite armSprite = cachedObject.transform.Find("body/arm").GetComponent<tk2dSprite>();
+        tk2dSprite handSprite = cachedObject.transform.Find("body/arm/hand").GetComponent<tk2dSprite>();
+        tk2dSprite tankSprite = cachedObject.transform.Find("body/tank").GetComponent<tk2dSprite>();
+        bodySprite.spriteId = bodySprite.GetSpriteIdByName("body" + armLevel);
+        armSprite.spriteId = armSprite.GetSpriteIdByName("arm" + armLevel);
+        handSprite.spriteId = handSprite.GetSpriteIdByName("hand" + armLevel);
+        tankSprite.spriteId = tankSprite.GetSpriteIdByName("tank" + armLevel);
     }
 
     private IEnumerator PreBuildCover(string floodId, int key, int index)
@@ -658,10 +658,10 @@ public class FloorManager : MonoBehaviour
         {
             while (enumerator.MoveNext())
             {
-                FloorController current = enumerator.Current;
-                if (current != null && current.Floor != FloorManager.BaseFloor)
+                FloorController floorController = enumerator.Current;
+                if (floorController != null && floorController.Floor != FloorManager.BaseFloor)
                 {
-                    current.DestroyFloorObject();
+                    floorController.DestroyFloorObject();
                 }
             }
         }
@@ -677,12 +677,12 @@ public class FloorManager : MonoBehaviour
 
     private void PreBuildFloor(string floorId, int index)
     {
-        GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load(PrefabPath)) as GameObject;
-        if (gameObject == null)
+        GameObject floorObject = UnityEngine.Object.Instantiate(Resources.Load(PrefabPath)) as GameObject;
+        if (floorObject == null)
         {
             return;
         }
-        FloorController floorController = gameObject.GetComponent<FloorController>();
+        FloorController floorController = floorObject.GetComponent<FloorController>();
         if (floorController == null)
         {
             return;
@@ -690,13 +690,13 @@ public class FloorManager : MonoBehaviour
         floorController.transform.parent = base.transform;
         floorController.Setup(index, FloorDataList[index], ShopLibrary.GetData(floorId));
         int no = index - FloorManager.BaseFloor;
-        float num = CalcFloorPosition(no);
-        float num2 = 0f;
+        float floorY = CalcFloorPosition(no);
+        float cloudOffset = 0f;
         if (MoveTowerDimension.Instance.CurrentDimension > Constants.TowerDimension.OriginDimension)
         {
-            num2 = CloudDimButtonUP.GetCloudHeight();
+            cloudOffset = CloudDimButtonUP.GetCloudHeight();
         }
-        floorController.Position = new Vector3(0f, num + num2, 0f);
+        floorController.Position = new Vector3(0f, floorY + cloudOffset, 0f);
         FloorList.Add(index, floorController);
     }
 
@@ -758,8 +758,8 @@ public class FloorManager : MonoBehaviour
         {
             while (enumerator.MoveNext())
             {
-                FloorData current = enumerator.Current;
-                if (current != null && current.FloorId == floorId)
+                FloorData floorData = enumerator.Current;
+                if (floorData != null && floorData.FloorId == floorId)
                 {
                     return true;
                 }
@@ -770,79 +770,79 @@ public class FloorManager : MonoBehaviour
 
     private string LotFloor(int industryType)
     {
-        string text = string.Empty;
+        string floorId = string.Empty;
         for (int i = 0; i < 50; i++)
         {
             lotListBuildFloor[i] = string.Empty;
         }
-        int num = 0;
+        int floorTypeMax = 0;
         string format = string.Empty;
         switch (industryType)
         {
             case 0:
-                num = ShopLibrary.GetFloorTypeMax(0, false);
+                floorTypeMax = ShopLibrary.GetFloorTypeMax(0, false);
                 format = "residential{0:000}";
                 break;
             case 1:
-                num = ShopLibrary.GetFloorTypeMax(1, false);
+                floorTypeMax = ShopLibrary.GetFloorTypeMax(1, false);
                 format = "food{0:00}";
                 break;
             case 2:
-                num = ShopLibrary.GetFloorTypeMax(2, false);
+                floorTypeMax = ShopLibrary.GetFloorTypeMax(2, false);
                 format = "enter{0:00}";
                 break;
             case 3:
-                num = ShopLibrary.GetFloorTypeMax(3, false);
+                floorTypeMax = ShopLibrary.GetFloorTypeMax(3, false);
                 format = "service{0:00}";
                 break;
             case 4:
-                num = ShopLibrary.GetFloorTypeMax(4, false);
+                floorTypeMax = ShopLibrary.GetFloorTypeMax(4, false);
                 format = "retail{0:00}";
                 break;
             default:
                 UnityEngine.Debug.LogError("Missing IndustryType: " + industryType);
                 return string.Empty;
         }
-        int num2 = 0;
+        int candidateCount = 0;
         int floor = FloorManager.FloorCount;
         int threshold = int.MaxValue;
         do
         {
-            int num3 = 0;
-            for (int j = 1; j < num + 1; j++)
+            int builtCount = 0;
+            for (int j = 1; j < floorTypeMax + 1; j++)
             {
-                text = string.Format(format, j);
-                ShopData data = ShopLibrary.GetData(text);
+                floorId = string.Format(format, j);
+                ShopData data = ShopLibrary.GetData(floorId);
                 if (data.id != "none")
                 {
-                    if (IsFloorExists(text))
+                    if (IsFloorExists(floorId))
                     {
-                        num3++;
+                        builtCount++;
                     }
                     else if (data.threshold < floor || threshold < floor)
                     {
-                        lotListBuildFloor[num2] = text;
-                        num2++;
+                        lotListBuildFloor[candidateCount] = floorId;
+                        candidateCount++;
                     }
                 }
             }
-            if (num2 == 0)
+            if (candidateCount == 0)
             {
                 threshold = 0;
             }
-            if (num3 >= num)
+            if (builtCount >= floorTypeMax)
             {
                 break;
             }
         }
-        while (num2 == 0);
-        if (num2 <= 0)
+        while (candidateCount == 0);
+        if (candidateCount <= 0)
         {
             return string.Empty;
         }
-        int max = UnityEngine.Random.Range(0, num2);
-        text = lotListBuildFloor[max];
-        return text;
+        int max = UnityEngine.Random.Range(0, candidateCount);
+        floorId = lotListBuildFloor[max];
+        return floorId;
     }
 
     public bool BuildFloor(int industryType, bool isNeedCost = true, bool isQuickBuild = false, bool isJewelBonus = true)
@@ -1020,20 +1020,20 @@ public class FloorManager : MonoBehaviour
 
     private bool BuildFloorGameObject(string floorId, bool _isDebug)
     {
-        GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load(PrefabPath)) as GameObject;
-        if (gameObject == null)
+        GameObject floorObject = UnityEngine.Object.Instantiate(Resources.Load(PrefabPath)) as GameObject;
+        if (floorObject == null)
         {
             return false;
         }
-        FloorController floorController = gameObject.GetComponent<FloorController>();
+        FloorController floorController = floorObject.GetComponent<FloorController>();
         if (floorController == null)
         {
             return false;
         }
         floorController.SetParent(myTransform);
-        int num = FloorManager.FloorCount;
-        int num2 = FloorManager.BaseFloor + num;
-        if (FloorDataList.ContainsKey(num2))
+        int floorNo = FloorManager.FloorCount;
+        int floorKey = FloorManager.BaseFloor + floorNo;
+        if (FloorDataList.ContainsKey(floorKey))
         {
             return false;
         }
@@ -1051,59 +1051,59 @@ public class FloorManager : MonoBehaviour
             floorData = new CommercialFloorData();
             floorType = 2;
         }
-        floorData.Setup(num, floorId, floorType, industryType, data.nameEn);
-        FloorDataList.Add(num2, floorData);
-        floorController.Setup(num2, FloorDataList[num2], data);
-        float y = CalcFloorPosition(num - 1);
+        floorData.Setup(floorNo, floorId, floorType, industryType, data.nameEn);
+        FloorDataList.Add(floorKey, floorData);
+        floorController.Setup(floorKey, FloorDataList[floorKey], data);
+        float y = CalcFloorPosition(floorNo - 1);
         if (_isDebug)
         {
             floorController.FinishBuild();
-            y = CalcFloorPosition(num);
+            y = CalcFloorPosition(floorNo);
         }
         floorController.Position = new Vector3(0f, y, 0.1f);
-        FloorList.Add(num2, floorController);
-        CrazyTowerDatabaseHelper.Instance.InsertFloorInfo(floorData.FloorId, floorData, num2, MoveTowerDimension.Instance.CurrentDimension);
+        FloorList.Add(floorKey, floorController);
+        CrazyTowerDatabaseHelper.Instance.InsertFloorInfo(floorData.FloorId, floorData, floorKey, MoveTowerDimension.Instance.CurrentDimension);
         return true;
     }
 
-    private bool BuildUnderFloorGameObject(int num, string floorId, bool isNoneAnimation, bool isMonRoomUnlocked = false)
+    private bool BuildUnderFloorGameObject(int roomNo, string floorId, bool isNoneAnimation, bool isMonRoomUnlocked = false)
     {
-        GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("FloorsRes/MonsterRoom")) as GameObject;
-        if (gameObject == null)
+        GameObject roomObject = UnityEngine.Object.Instantiate(Resources.Load("FloorsRes/MonsterRoom")) as GameObject;
+        if (roomObject == null)
         {
             ZDLogger.DebugLog("None FloorObject", ZDLogger.ELog.eNormal);
             return false;
         }
-        FloorController floorController = gameObject.GetComponent<FloorController>();
+        FloorController floorController = roomObject.GetComponent<FloorController>();
         if (floorController == null)
         {
             ZDLogger.DebugLog("None FloorController", ZDLogger.ELog.eNormal);
             return false;
         }
         floorController.SetParent(myTransform);
-        int num2 = FloorManager.BaseFloor - num;
+        int floorKey = FloorManager.BaseFloor - roomNo;
         FloorData floorData = null;
-        if (FloorDataList.ContainsKey(num2))
+        if (FloorDataList.ContainsKey(floorKey))
         {
-            floorData = FloorDataList[num2];
-            ZDLogger.DebugLog("Load FloorData : " + num2, ZDLogger.ELog.eNormal);
+            floorData = FloorDataList[floorKey];
+            ZDLogger.DebugLog("Load FloorData : " + floorKey, ZDLogger.ELog.eNormal);
         }
         else
         {
             floorData = new FloorData();
-            floorData.Setup(num, floorId, 4, -1, "MonsterRoom");
-            FloorDataList.Add(num2, floorData);
+            floorData.Setup(roomNo, floorId, 4, -1, "MonsterRoom");
+            FloorDataList.Add(floorKey, floorData);
         }
-        floorController.InitSetting(num2);
-        float num3 = 0f - FloorHeight * (float)(num - 1);
+        floorController.InitSetting(floorKey);
+        float roomY = 0f - FloorHeight * (roomNo - 1);
         float z = 0.1f;
         if (isNoneAnimation)
         {
-            num3 = (0f - (UnderSpacerHeight + FloorHeight * (float)num));
-            underGround.SetPosition(new Vector3(0f, num3, 0f));
+            roomY = (0f - (UnderSpacerHeight + FloorHeight * roomNo));
+            underGround.SetPosition(new Vector3(0f, roomY, 0f));
             z = 0f;
         }
-        floorController.Position = new Vector3(0f, num3, z);
+        floorController.Position = new Vector3(0f, roomY, z);
         if (InputManipulation.Instance != null)
         {
             InputManipulation.Instance.LengthenLowerRange(FloorHeight);
@@ -1113,7 +1113,7 @@ public class FloorManager : MonoBehaviour
             MonsterRoomController monsterRoomController = floorController as MonsterRoomController;
             monsterRoomController.OpenRoom(true);
         }
-        FloorList.Add(num2, floorController);
+        FloorList.Add(floorKey, floorController);
         return true;
     }
 
@@ -1121,45 +1121,45 @@ public class FloorManager : MonoBehaviour
     {
         GameObject result = null;
         AvatarData avatarData = null;
-        int num = 0;
-        int num2 = 0;
+        int index = 0;
+        int memberCount = 0;
         FloorData floorData = GetFloorData(floor);
         if (floorData != null)
         {
-            ArrayList arrayList = new ArrayList();
+            ArrayList candidates = new ArrayList();
             if (floorData.IsResidential())
             {
                 ResidentialFloorData residentialFloorData = (ResidentialFloorData)floorData;
-                num2 = residentialFloorData.GetMaxStay();
-                for (int i = 0; i < num2; i++)
+                memberCount = residentialFloorData.GetMaxStay();
+                for (int i = 0; i < memberCount; i++)
                 {
                     avatarData = AvatarManager.GetAvatarData(residentialFloorData.stayList[i]);
                     if (avatarData != null && avatarData.IsJobless() && avatarData.IsNormal)
                     {
-                        arrayList.Add(residentialFloorData.stayList[i]);
+                        candidates.Add(residentialFloorData.stayList[i]);
                     }
                 }
             }
             else if(floorData.IsCommercial())
             {
-                num2 = floorData.ParticipantNumber;
-                num = UnityEngine.Random.Range(0, num2);
+                memberCount = floorData.ParticipantNumber;
+                index = UnityEngine.Random.Range(0, memberCount);
                 CommercialFloorData commercialFloorData = (CommercialFloorData)floorData;
-                for (int j = 0; j < num2; j++)
+                for (int j = 0; j < memberCount; j++)
                 {
                     avatarData = AvatarManager.GetAvatarData(commercialFloorData.WorkList[j]);
                     if (avatarData != null && avatarData.IsNormal)
                     {
-                        arrayList.Add(commercialFloorData.WorkList[j]);
+                        candidates.Add(commercialFloorData.WorkList[j]);
                     }
                 }
             }
-            if (arrayList.Count > 0)
+            if (candidates.Count > 0)
             {
-                num = UnityEngine.Random.Range(0, arrayList.Count);
-                result = AvatarManager.GetAvatar((string)arrayList[num]);
+                index = UnityEngine.Random.Range(0, candidates.Count);
+                result = AvatarManager.GetAvatar((string)candidates[index]);
             }
-            arrayList.Clear();
+            candidates.Clear();
         }
         return result;
     }
@@ -1167,38 +1167,38 @@ public class FloorManager : MonoBehaviour
     public int GetUseEventNum(int floor)
     {
         FloorData floorData = GetFloorData(floor);
-        int num = 0;
-        int num2 = 0;
+        int count = 0;
+        int memberCount = 0;
         if (floorData != null)
         {
             if (floorData.IsResidential())
             {
                 ResidentialFloorData residentialFloorData = (ResidentialFloorData)floorData;
-                num2 = residentialFloorData.GetMaxStay();
-                for (int i = 0; i < num2; i++)
+                memberCount = residentialFloorData.GetMaxStay();
+                for (int i = 0; i < memberCount; i++)
                 {
                     AvatarData avatarData = AvatarManager.GetAvatarData(residentialFloorData.stayList[i]);
                     if (avatarData != null && avatarData.IsJobless() && avatarData.IsNormal)
                     {
-                        num++;
+                        count++;
                     }
                 }
             }
             else
             {
                 CommercialFloorData commercialFloorData = (CommercialFloorData)floorData;
-                num2 = commercialFloorData.ParticipantNumber;
-                for (int j = 0; j < num2; j++)
+                memberCount = commercialFloorData.ParticipantNumber;
+                for (int j = 0; j < memberCount; j++)
                 {
-                    AvatarData avatarData2 = AvatarManager.GetAvatarData(commercialFloorData.WorkList[j]);
-                    if (avatarData2 != null && avatarData2.IsNormal)
+                    AvatarData avatarData = AvatarManager.GetAvatarData(commercialFloorData.WorkList[j]);
+                    if (avatarData != null && avatarData.IsNormal)
                     {
-                        num++;
+                        count++;
                     }
                 }
             }
         }
-        return num;
+        return count;
     }
 
     public int GetBlankBed(int floorNo)
@@ -1218,23 +1218,23 @@ public class FloorManager : MonoBehaviour
         FloorController floorController = GetFloorController(floor);
         if (floorController != null)
         {
-            int num = 0;
-            int num2 = 0;
+            int jewel = 0;
+            int jewelId = 0;
             if (floorController.IsDelivering(index))
             {
-                num = floorController.CalcQuickDeliveryJewel();
-                num2 = 50;
+                jewel = floorController.CalcQuickDeliveryJewel();
+                jewelId = 50;
             }
             else if (floorController.IsOnSale(index))
             {
-                num = floorController.CalcQuickSaleJewel(index);
-                num2 = 51;
+                jewel = floorController.CalcQuickSaleJewel(index);
+                jewelId = 51;
             }
             ApplicationData appData = ApplicationDataManager.AppData;
-            if (appData.IsSubJewel(num))
+            if (appData.IsSubJewel(jewel))
             {
                 floorController.EndItem(index);
-                appData.AddJewel(-num, num2, true, true);
+                appData.AddJewel(-jewel, jewelId, true, true);
                 return true;
             }
             return false;
@@ -1245,7 +1245,7 @@ public class FloorManager : MonoBehaviour
     public static int BelongFloor(int floor, string avatarId, GameObject avatarObject = null)
     {
         int result = -1;
-        int num = 0;
+        int order = 0;
         FloorController floorController = GetFloorController(floor);
         FloorData floorData = GetFloorData(floor);
         if (floorData != null)
@@ -1253,10 +1253,10 @@ public class FloorManager : MonoBehaviour
             if (floorData.IsResidential())
             {
                 ResidentialFloorData residentialFloorData = (ResidentialFloorData)floorData;
-                num = residentialFloorData.GetEmptyOrder();
-                if (residentialFloorData.AddStayList(num, avatarId))
+                order = residentialFloorData.GetEmptyOrder();
+                if (residentialFloorData.AddStayList(order, avatarId))
                 {
-                    result = num;
+                    result = order;
                 }
                 if (floorController != null)
                 {
@@ -1266,10 +1266,10 @@ public class FloorManager : MonoBehaviour
             else if (floorData.IsCommercial())
             {
                 CommercialFloorData commercialFloorData = (CommercialFloorData)floorData;
-                num = commercialFloorData.GetEmptyOrder();
-                if (commercialFloorData.AddWorkList(num, avatarId))
+                order = commercialFloorData.GetEmptyOrder();
+                if (commercialFloorData.AddWorkList(order, avatarId))
                 {
-                    result = num;
+                    result = order;
                 }
                 if (floorController != null)
                 {
@@ -1307,10 +1307,10 @@ public class FloorManager : MonoBehaviour
         CommercialFloorData commercialFloorData = null;
         if (avatarData.WorkFloor != Constants.AvatarRelatedConstants.NoJob)
         {
-            FloorData floorData2 = FloorManager.GetFloorData(avatarData.WorkFloor);
-            if (floorData2 != null && floorData2.IsCommercial())
+            FloorData workFloorData = FloorManager.GetFloorData(avatarData.WorkFloor);
+            if (workFloorData != null && workFloorData.IsCommercial())
             {
-                commercialFloorData = (CommercialFloorData)floorData2;
+                commercialFloorData = (CommercialFloorData)workFloorData;
             }
         }
         if (commercialFloorData != null)
@@ -1325,9 +1325,9 @@ public class FloorManager : MonoBehaviour
         }
         ChangeJob(avatarData.WorkFloor, avatarId);
         GameObject obj = AvatarManager.GetAvatar(avatarId);
-        int num = BelongFloor(targetFloor, avatarId, obj);
-        avatarData.Employ(targetFloor, num, floorData.IndustryType);
-        AvatarManager.ChangeFloor(avatarId, num, null);
+        int order = BelongFloor(targetFloor, avatarId, obj);
+        avatarData.Employ(targetFloor, order, floorData.IndustryType);
+        AvatarManager.ChangeFloor(avatarId, order, null);
         if (!TutorialManager.IsFinish("t_FullStaff3") && floorData.ParticipantNumber == 3)
         {
             TutorialManager.Finish("t_FullStaff3");
@@ -1374,10 +1374,10 @@ public class FloorManager : MonoBehaviour
         }
         ChangeJob(workFloor, avatarId);
         int order = 0;
-        FloorData floorData2 = GetFloorData(avatarData.InvolvedFloor);
-        if (floorData2 != null)
+        FloorData homeFloorData = GetFloorData(avatarData.InvolvedFloor);
+        if (homeFloorData != null)
         {
-            ResidentialFloorData residentialFloorData = (ResidentialFloorData)floorData2;
+            ResidentialFloorData residentialFloorData = (ResidentialFloorData)homeFloorData;
             order = residentialFloorData.GetOrder(avatarId);
         }
         avatarData.Employ(Constants.AvatarRelatedConstants.NoJob, order, -1);
@@ -1415,17 +1415,17 @@ public class FloorManager : MonoBehaviour
             }
         }
         ChangeJob(workFloor, avatarId);
-        FloorData floorData2 = GetFloorData(avatarData.InvolvedFloor);
+        FloorData homeFloorData = GetFloorData(avatarData.InvolvedFloor);
         ResidentialFloorData residentialFloorData = null;
-        if (floorData2 != null)
+        if (homeFloorData != null)
         {
-            residentialFloorData = (ResidentialFloorData)floorData2;
+            residentialFloorData = (ResidentialFloorData)homeFloorData;
             residentialFloorData.RemoveStayList(avatarId);
         }
         FloorController floorController = GetFloorController(avatarData.InvolvedFloor);
         if (floorController != null)
         {
-            floorController.SettingResidential(floorData2, false);
+            floorController.SettingResidential(homeFloorData, false);
         }
         AvatarManager.RemoveAvatar(avatarId);
         CrazyTowerDatabaseHelper.Instance.DeleteAvatar(avatarId);
@@ -1464,51 +1464,51 @@ public class FloorManager : MonoBehaviour
 
     public int CountToDoFloor(ref int minFloor)
     {
-        int num = 0;
+        int toDoCount = 0;
         minFloor = 0;
-        int num2 = 0;
+        int floorIndex = 0;
         foreach (FloorData floorData in FloorDataList.Values)
         {
             if (floorData != null && floorData.IsCommercial())
             {
                 CommercialFloorData commercialFloorData = (CommercialFloorData)floorData;
-                bool flag = false;
+                bool hasToDo = false;
                 for (int i = 0; i < 4; i++)
                 {
                     if (commercialFloorData.IsDelivering(i) || commercialFloorData.IsOnSale(i))
                     {
-                        flag = true;
+                        hasToDo = true;
                         if (minFloor == 0)
                         {
-                            minFloor = num2;
+                            minFloor = floorIndex;
                         }
                         break;
                     }
                 }
-                if (flag)
+                if (hasToDo)
                 {
-                    num++;
+                    toDoCount++;
                 }
             }
-            num2++;
+            floorIndex++;
         }
-        return num;
+        return toDoCount;
     }
 
     public int GetToDoMinFloor()
     {
-        int num = FloorManager.FloorCount;
-        for (int i = 0; i < num; i++)
+        int floorCount = FloorManager.FloorCount;
+        for (int i = 0; i < floorCount; i++)
         {
-            int num2 = FloorManager.BaseFloor + i;
-            FloorData floorData = FloorDataList[num2];
+            int key = FloorManager.BaseFloor + i;
+            FloorData floorData = FloorDataList[key];
             if (floorData != null && floorData.IsCommercial())
             {
                 CommercialFloorData commercialFloorData = (CommercialFloorData)floorData;
-                bool flag = commercialFloorData.InPreparation();
+                bool isPreparing = commercialFloorData.InPreparation();
                 for (int j = 0; j < 4; j++)
                 {
-                    if (flag || commercialFloorData.IsFinishDelivering(j))
+                    if (isPreparing || commercialFloorData.IsFinishDelivering(j))
                     {
                         return i;
                     }
@@ -1525,18 +1525,18 @@ public class FloorManager : MonoBehaviour
             return;
         }
         avatarObject.transform.parent = null;
-        int num = FloorManager.BaseFloor + targetFloorNo;
+        int floorKey = FloorManager.BaseFloor + targetFloorNo;
         FloorController dispFloorController = GetDispFloorController(targetFloorNo + 1);
         if (dispFloorController != null)
         {
-            num = dispFloorController.Floor;
+            floorKey = dispFloorController.Floor;
         }
-        AvatarController component = avatarObject.GetComponent<AvatarController>();
-        if (component == null)
+        AvatarController avatarController = avatarObject.GetComponent<AvatarController>();
+        if (avatarController == null)
         {
             return;
         }
-        FloorData floorData = GetFloorData(num);
+        FloorData floorData = GetFloorData(floorKey);
         if (floorData == null)
         {
             return;
@@ -1546,7 +1546,7 @@ public class FloorManager : MonoBehaviour
             UnityEngine.GameObject.Destroy(avatarObject);
             return;
         }
-        bool flag = true;
+        bool isVisiting = true;
         if (AvatarManager.IsAddAvatar())
         {
             if (floorData.IsResidential())
@@ -1554,38 +1554,38 @@ public class FloorManager : MonoBehaviour
                 ResidentialFloorData residentialFloorData = (ResidentialFloorData)floorData;
                 if (residentialFloorData.IsStay())
                 {
-                    flag = false;
+                    isVisiting = false;
                 }
             }
         }
-        int num2 = 15;
-        if (!flag && !isVip)
+        int order = 15;
+        if (!isVisiting && !isVip)
         {
-            string avatarId = component.AvatarId;
-            num2 = FloorManager.BelongFloor(num, avatarId, avatarObject);
+            string avatarId = avatarController.AvatarId;
+            order = FloorManager.BelongFloor(floorKey, avatarId, avatarObject);
             if (isElevator)
             {
-                component.transform.position = pos;
-                Vector3 localPosition = component.transform.localPosition;
+                avatarController.transform.position = pos;
+                Vector3 localPosition = avatarController.transform.localPosition;
                 localPosition.x += 0.125f;
                 localPosition.y += 0.03f;
-                component.SetPosition(localPosition);
+                avatarController.SetPosition(localPosition);
             }
             else
             {
-                component.InitPosition(num2);
+                avatarController.InitPosition(order);
             }
-            component.IsVisitor = false;
-            component.PlayAnimation("wait", true, 1f, WrapMode.Loop);
-            AvatarManager.AvatarList.Add(avatarId, component);
-            AvatarData avatarData = component.GetAvatarData;
+            avatarController.IsVisitor = false;
+            avatarController.PlayAnimation("wait", true, 1f, WrapMode.Loop);
+            AvatarManager.AvatarList.Add(avatarId, avatarController);
+            AvatarData avatarData = avatarController.GetAvatarData;
             if (avatarData == null)
             {
                 UnityEngine.Debug.LogError("Missing AvatarData: " + avatarId);
                 return;
             }
-            avatarData.LocalOrderInFloor = num2;
-            avatarData.InvolvedFloor = num;
+            avatarData.LocalOrderInFloor = order;
+            avatarData.InvolvedFloor = floorKey;
             avatarData.DataKey = avatarId;
             AvatarManager.AvatarDataList.Add(avatarId, avatarData);
             CrazyTowerDatabaseHelper.Instance.InsertAvatarInfo(avatarData, avatarData.DressColor);
@@ -1595,18 +1595,18 @@ public class FloorManager : MonoBehaviour
             }
             BriterenSoundManager.playSe(seLiveFloor, 1f, 1f, false, 1);
         }
-        else if (component != null)
+        else if (avatarController != null)
         {
-            FloorController floorController = GetFloorController(num);
-            component.Parent = floorController.FloorTransform;
-            component.transform.position = pos;
-            Vector3 localPosition2 = component.transform.localPosition;
-            localPosition2.x += 0.125f;
-            localPosition2.y += 0.03f;
-            component.SetPosition(localPosition2);
+            FloorController floorController = GetFloorController(floorKey);
+            avatarController.Parent = floorController.FloorTransform;
+            avatarController.transform.position = pos;
+            Vector3 localPosition = avatarController.transform.localPosition;
+            localPosition.x += 0.125f;
+            localPosition.y += 0.03f;
+            avatarController.SetPosition(localPosition);
             if (!isVip)
             {
-                component.IsCoinEffect = true;
+                avatarController.IsCoinEffect = true;
             }
         }
     }
@@ -1628,21 +1628,20 @@ public class FloorManager : MonoBehaviour
         {
             return null;
         }
-        tk2dSprite tk2dSprite = null;
-        tk2dSprite[] array = floorSprites;
-        foreach (tk2dSprite tk2dSprite2 in array)
+        tk2dSprite found = null;
+        foreach (tk2dSprite sprite in floorSprites)
         {
-            if (tk2dSprite2 != null && string.Compare(tk2dSprite2.name, collectionName, true) == 0)
+            if (sprite != null && string.Compare(sprite.name, collectionName, true) == 0)
             {
-                tk2dSprite = tk2dSprite2;
+                found = sprite;
                 break;
             }
         }
-        if (tk2dSprite == null)
+        if (found == null)
         {
             return null;
         }
-        return tk2dSprite.collection;
+        return found.collection;
     }
 
     public static void QuickBuilding(int floorNo)
@@ -1685,8 +1684,8 @@ public class FloorManager : MonoBehaviour
 
     public static int QuickSellItem(int floorNo)
     {
-        int num = 0;
-        int num2 = -1;
+        int maxSales = 0;
+        int itemIndex = -1;
         int institutionNo = FloorManager.BaseFloor + floorNo;
         FloorController floorController = GetFloorController(institutionNo);
         if (floorController != null)
@@ -1696,19 +1695,19 @@ public class FloorManager : MonoBehaviour
                 if (floorController.IsOnSale(i))
                 {
                     CommercialFloorData commercialFloorData = (CommercialFloorData)FloorManager.GetFloorData(institutionNo);
-                    if (num < commercialFloorData.Sales[i])
+                    if (maxSales < commercialFloorData.Sales[i])
                     {
-                        num = commercialFloorData.Sales[i];
-                        num2 = i;
+                        maxSales = commercialFloorData.Sales[i];
+                        itemIndex = i;
                     }
                 }
             }
         }
-        if (num2 >= 0)
+        if (itemIndex >= 0)
         {
-            floorController.EndSellItem(num2);
+            floorController.EndSellItem(itemIndex);
         }
-        return num2;
+        return itemIndex;
     }
 
     public static void QuickSelling(int floorNo)
@@ -1724,10 +1723,10 @@ public class FloorManager : MonoBehaviour
     public static int SearchLeastStayFloor ()
     {
         int result = 0;
-        ArrayList arrayList = new ArrayList();
-        ArrayList arrayList2 = new ArrayList();
+        ArrayList residentialFloors = new ArrayList();
+        ArrayList leastFloorNos = new ArrayList();
         ResidentialFloorData residentialFloorData = null;
-        int num = 5;
+        int leastParticipants = 5;
         foreach (FloorData floorData in FloorDataList.Values)
         {
             if (floorData != null && floorData.IsResidential())
@@ -1735,52 +1734,52 @@ public class FloorManager : MonoBehaviour
                 residentialFloorData = (ResidentialFloorData)floorData;
                 if (residentialFloorData.IsStay() && !residentialFloorData.IsOwnerRoom)
                 {
-                    arrayList.Add(residentialFloorData);
-                    if (residentialFloorData.ParticipantNumber < num)
+                    residentialFloors.Add(residentialFloorData);
+                    if (residentialFloorData.ParticipantNumber < leastParticipants)
                     {
-                        num = residentialFloorData.ParticipantNumber;
+                        leastParticipants = residentialFloorData.ParticipantNumber;
                     }
                 }
             }
         }
-        if (arrayList.Count > 0)
+        if (residentialFloors.Count > 0)
         {
-            int count = arrayList.Count;
+            int count = residentialFloors.Count;
             for (int i = 0; i < count; i++)
             {
-                residentialFloorData = (ResidentialFloorData)arrayList[i];
-                if (residentialFloorData.ParticipantNumber <= num)
+                residentialFloorData = (ResidentialFloorData)residentialFloors[i];
+                if (residentialFloorData.ParticipantNumber <= leastParticipants)
                 {
-                    arrayList2.Add(residentialFloorData.FloorNo);
+                    leastFloorNos.Add(residentialFloorData.FloorNo);
                 }
             }
-            if (arrayList2.Count > 0)
+            if (leastFloorNos.Count > 0)
             {
-                int max = UnityEngine.Random.Range(0, arrayList2.Count);
-                result = (int)arrayList2[max];
+                int max = UnityEngine.Random.Range(0, leastFloorNos.Count);
+                result = (int)leastFloorNos[max];
             }
         }
-        arrayList = null;
-        arrayList2 = null;
+        residentialFloors = null;
+        leastFloorNos = null;
         return result;
     }
 
     public static int SearchLeastBuildingTimeFloor()
     {
         int result = 0;
-        DateTime t = DateTime.Now;
-        TimeSpan timeSpan = TimeSpan.Zero;
-        int num = FloorManager.FloorCount - 1;
-        for (int i = num; i >= 0; i--)
+        DateTime now = DateTime.Now;
+        TimeSpan longestRestTime = TimeSpan.Zero;
+        int topIndex = FloorManager.FloorCount - 1;
+        for (int i = topIndex; i >= 0; i--)
         {
             int key = FloorManager.BaseFloor + i;
             FloorData floorData = GetFloorData(key);
             if (floorData != null && floorData.IsBuilding())
             {
-                TimeSpan timeSpan2 = floorData.buildEndTime - t;
-                if (timeSpan2.TotalSeconds > 60.0 && TimeSpan.Compare(timeSpan2, timeSpan) > 0)
+                TimeSpan restTime = floorData.buildEndTime - now;
+                if (restTime.TotalSeconds > 60.0 && TimeSpan.Compare(restTime, longestRestTime) > 0)
                 {
-                    timeSpan = timeSpan2;
+                    longestRestTime = restTime;
                     result = i;
                 }
             }
@@ -1791,10 +1790,10 @@ public class FloorManager : MonoBehaviour
     public static int SearchMaxDeliveringTimeFloor()
     {
         int result = 0;
-        DateTime t = DateTime.Now;
-        TimeSpan timeSpan = TimeSpan.Zero;
-        int num = FloorManager.FloorCount - 1;
-        for (int i = num; i >= 0; i--)
+        DateTime now = DateTime.Now;
+        TimeSpan longestRestTime = TimeSpan.Zero;
+        int topIndex = FloorManager.FloorCount - 1;
+        for (int i = topIndex; i >= 0; i--)
         {
             int key = FloorManager.BaseFloor + i;
             FloorData floorData = GetFloorData(key);
@@ -1805,10 +1804,10 @@ public class FloorManager : MonoBehaviour
                 {
                     if (commercialFloorData.IsDelivering(j))
                     {
-                        TimeSpan timeSpan2 = commercialFloorData.StartTime[j] - t;
-                        if (TimeSpan.Compare(timeSpan2, timeSpan) > 0)
+                        TimeSpan restTime = commercialFloorData.StartTime[j] - now;
+                        if (TimeSpan.Compare(restTime, longestRestTime) > 0)
                         {
-                            timeSpan = timeSpan2;
+                            longestRestTime = restTime;
                             result = i;
                             break;
                         }
@@ -1822,9 +1821,9 @@ public class FloorManager : MonoBehaviour
     public static int SearchMaxStockFloor()
     {
         int result = 0;
-        int num = FloorManager.FloorCount - 1;
-        int num2 = 0;
-        for (int i = num; i >= 0; i--)
+        int topIndex = FloorManager.FloorCount - 1;
+        int maxSales = 0;
+        for (int i = topIndex; i >= 0; i--)
         {
             int key = FloorManager.BaseFloor + i;
             FloorData floorData = GetFloorData(key);
@@ -1833,9 +1832,9 @@ public class FloorManager : MonoBehaviour
                 CommercialFloorData commercialFloorData = (CommercialFloorData)floorData;
                 for (int j = 3; j >= 0; j--)
                 {
-                    if (commercialFloorData.IsOnSale(j) && num2 < commercialFloorData.Sales[j])
+                    if (commercialFloorData.IsOnSale(j) && maxSales < commercialFloorData.Sales[j])
                     {
-                        num2 = commercialFloorData.Sales[j];
+                        maxSales = commercialFloorData.Sales[j];
                         result = i;
                     }
                 }
@@ -1847,9 +1846,9 @@ public class FloorManager : MonoBehaviour
     public static int SearchMaxTotalStockFloor()
     {
         int result = 0;
-        int num = FloorManager.FloorCount - 1;
-        int num2 = 0;
-        for (int i = num; i >= 0; i--)
+        int topIndex = FloorManager.FloorCount - 1;
+        int maxTotal = 0;
+        for (int i = topIndex; i >= 0; i--)
         {
             int key = FloorManager.BaseFloor + i;
             FloorData floorData = GetFloorData(key);
@@ -1858,17 +1857,17 @@ public class FloorManager : MonoBehaviour
                 CommercialFloorData commercialFloorData = (CommercialFloorData)floorData;
                 if (!commercialFloorData.IsSellQuick)
                 {
-                    int num3 = 0;
+                    int total = 0;
                     for (int j = 3; j >= 0; j--)
                     {
                         if (commercialFloorData.IsOnSale(j))
                         {
-                            num3 += commercialFloorData.Sales[j];
+                            total += commercialFloorData.Sales[j];
                         }
                     }
-                    if (num2 < num3)
+                    if (maxTotal < total)
                     {
-                        num2 = num3;
+                        maxTotal = total;
                         result = i;
                     }
                 }
@@ -1903,11 +1902,11 @@ public class FloorManager : MonoBehaviour
 
     public static bool IsBuildingFloor(ref FloorData floorData)
     {
-        foreach (FloorData floorData2 in FloorDataList.Values)
+        foreach (FloorData candidate in FloorDataList.Values)
         {
-            if (floorData2 != null && floorData2.IsBuilding())
+            if (candidate != null && candidate.IsBuilding())
             {
-                floorData = floorData2;
+                floorData = candidate;
                 return true;
             }
         }
@@ -2050,7 +2049,7 @@ public class FloorManager : MonoBehaviour
         {
             return -1;
         }
-        int num = 0;
+        int index = 0;
         foreach (int key in FloorList.Keys)
         {
             FloorController floorController = FloorList[key];
@@ -2058,7 +2057,7 @@ public class FloorManager : MonoBehaviour
             {
                 return key;
             }
-            num++;
+            index++;
         }
         return -1;
     }
@@ -2069,30 +2068,30 @@ public class FloorManager : MonoBehaviour
         int rank = FloorManager.BaseFloor;
         if (data != null)
         {
-            int rank2 = data.rank;
+            int towerRank = data.rank;
             if (MoveTowerDimension.Instance.MaxDimension > 0)
             {
-                rank2 = rank;
+                towerRank = rank;
             }
             foreach (FloorController floorController in FloorList.Values)
             {
                 if (floorController != null)
                 {
-                    floorController.UpdateRank(rank2);
+                    floorController.UpdateRank(towerRank);
                 }
             }
             visitorFrequency = data.visitorFrequency;
         }
         else if (MoveTowerDimension.Instance.CurrentDimension == Constants.TowerDimension.MaxDimension - 1)
         {
-            using (Dictionary<int,FloorController>.ValueCollection.Enumerator enumerator2 = FloorList.Values.GetEnumerator())
+            using (Dictionary<int,FloorController>.ValueCollection.Enumerator enumerator = FloorList.Values.GetEnumerator())
             {
-                while (enumerator2.MoveNext())
+                while (enumerator.MoveNext())
                 {
-                    FloorController current2 = enumerator2.Current;
-                    if (current2 != null)
+                    FloorController floorController = enumerator.Current;
+                    if (floorController != null)
                     {
-                        current2.UpdateRank(rank);
+                        floorController.UpdateRank(rank);
                     }
                 }
             }
@@ -2113,13 +2112,13 @@ public class FloorManager : MonoBehaviour
                 FloorData floorData = FloorDataList[key];
                 if (floorData != null)
                 {
-                    GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load(PrefabPath)) as GameObject;
-                    FloorController floorController = gameObject.GetComponent<FloorController>();
+                    GameObject floorObject = UnityEngine.Object.Instantiate(Resources.Load(PrefabPath)) as GameObject;
+                    FloorController floorController = floorObject.GetComponent<FloorController>();
                     floorController.transform.parent = base.transform;
                     floorController.SetupFriendFloor(key, FloorDataList[key], ShopLibrary.GetData(floorData.FloorId));
                     int no = key - FloorManager.BaseFloor;
-                    float num = CalcFloorPosition(no);
-                    floorController.Position = new Vector3(0f, num, 0f);
+                    float floorY = CalcFloorPosition(no);
+                    floorController.Position = new Vector3(0f, floorY, 0f);
                     FloorList.Add(key, floorController);
                 }
             }
@@ -2138,61 +2137,61 @@ public class FloorManager : MonoBehaviour
             }
             BuildUnderFloorGameObject(idx + 1, string.Empty, true, isMonRoomUnlocked);
         }
-        foreach (FloorController floorController2 in FloorList.Values)
+        foreach (FloorController floorController in FloorList.Values)
         {
-            if (floorController2 != null)
+            if (floorController != null)
             {
-                floorController2.SetupFriendTower();
+                floorController.SetupFriendTower();
             }
         }
     }
 
     public static bool MoveFloorUp(int floor, int offset)
     {
-        int num = floor;
+        int targetFloor = floor;
         if (offset >= 0)
         {
-            num = floor + 1 + offset;
+            targetFloor = floor + 1 + offset;
         }
         else
         {
-            num = floor + offset;
+            targetFloor = floor + offset;
         }
-        if (num > FloorManager.FloorCount)
+        if (targetFloor > FloorManager.FloorCount)
         {
             return false;
         }
         FloorController dispFloorController = GetDispFloorController(floor);
-        FloorController dispFloorController2 = GetDispFloorController(num);
-        if (dispFloorController != null && dispFloorController2 != null)
+        FloorController targetFloorController = GetDispFloorController(targetFloor);
+        if (dispFloorController != null && targetFloorController != null)
         {
             dispFloorController.MoveFloor(1);
-            dispFloorController2.MoveFloor(-1);
+            targetFloorController.MoveFloor(-1);
         }
         return true;
     }
 
     public static bool MoveFloorDown(int floor, int offset)
     {
-        int num = floor;
+        int targetFloor = floor;
         if (offset <= 0)
         {
-            num = floor - 1 + offset;
+            targetFloor = floor - 1 + offset;
         }
         else
         {
-            num = floor + offset;
+            targetFloor = floor + offset;
         }
-        if (num <= 1)
+        if (targetFloor <= 1)
         {
             return false;
         }
         FloorController dispFloorController = GetDispFloorController(floor);
-        FloorController dispFloorController2 = GetDispFloorController(num);
-        if (dispFloorController != null && dispFloorController2 != null)
+        FloorController targetFloorController = GetDispFloorController(targetFloor);
+        if (dispFloorController != null && targetFloorController != null)
         {
             dispFloorController.MoveFloor(-1);
-            dispFloorController2.MoveFloor(1);
+            targetFloorController.MoveFloor(1);
         }
         return true;
     }
@@ -2222,71 +2221,71 @@ public class FloorManager : MonoBehaviour
     public void MoveFloorDecide(int floor, int offset)
     {
         ApplicationDataManager.AppData.AddJewel(-1, 81, true, true);
-        FloorController floorController = null;
-        FloorController floorController2 = null;
-        int num = Mathf.Abs(offset);
+        FloorController movedController = null;
+        FloorController shiftedController = null;
+        int distance = Mathf.Abs(offset);
         if (offset == 0)
         {
             return;
         }
         if (offset < 0)
         {
-            floorController = GetDispFloorController(floor);
-            for (int i = 1; i <= num; i++)
+            movedController = GetDispFloorController(floor);
+            for (int i = 1; i <= distance; i++)
             {
-                int floor2 = floor - i;
-                floorController2 = GetDispFloorController(floor2);
-                if (floorController2 != null)
+                int shiftedFloor = floor - i;
+                shiftedController = GetDispFloorController(shiftedFloor);
+                if (shiftedController != null)
                 {
-                    floorController2.MoveFloorDecide(floorController2.DispFloor + 1);
+                    shiftedController.MoveFloorDecide(shiftedController.DispFloor + 1);
                 }
             }
-            floorController.MoveFloorDecide(floorController.DispFloor - num);
-            int num2 = -1;
+            movedController.MoveFloorDecide(movedController.DispFloor - distance);
+            int toDoIndex = -1;
             if (mToDoList.Contains(floor - 1))
             {
-                num2 = mToDoList.IndexOf(floor - 1);
+                toDoIndex = mToDoList.IndexOf(floor - 1);
             }
             for (int j = 0; j < mToDoList.Count; j++)
             {
-                if ((int)mToDoList[j] < floor - 1 && (int)mToDoList[j] >= floor - 1 - num)
+                if ((int)mToDoList[j] < floor - 1 && (int)mToDoList[j] >= floor - 1 - distance)
                 {
                     mToDoList[j] = int.Parse(mToDoList[j].ToString()) + 1;
                 }
             }
-            if (num2 != -1)
+            if (toDoIndex != -1)
             {
-                mToDoList[num2] = floor - 1 - num;
+                mToDoList[toDoIndex] = floor - 1 - distance;
             }
         }
         else
         {
-            floorController = GetDispFloorController(floor);
-            for (int k = 1; k <= num; k++)
+            movedController = GetDispFloorController(floor);
+            for (int k = 1; k <= distance; k++)
             {
-                int floor3 = floor + k;
-                floorController2 = GetDispFloorController(floor3);
-                if (floorController2 != null)
+                int shiftedFloor = floor + k;
+                shiftedController = GetDispFloorController(shiftedFloor);
+                if (shiftedController != null)
                 {
-                    floorController2.MoveFloorDecide(floorController2.DispFloor - 1);
+                    shiftedController.MoveFloorDecide(shiftedController.DispFloor - 1);
                 }
             }
-            floorController.MoveFloorDecide(floorController.DispFloor + num);
-            int num3 = -1;
+            movedController.MoveFloorDecide(movedController.DispFloor + distance);
+            int toDoIndex = -1;
             if (mToDoList.Contains(floor - 1))
             {
-                num3 = mToDoList.IndexOf(floor - 1);
+                toDoIndex = mToDoList.IndexOf(floor - 1);
             }
             for (int l = 0; l < mToDoList.Count; l++)
             {
-                if ((int)mToDoList[l] >= floor && (int)mToDoList[l] < floor + num)
+                if ((int)mToDoList[l] >= floor && (int)mToDoList[l] < floor + distance)
                 {
                     mToDoList[l] = int.Parse(mToDoList[l].ToString()) - 1;
                 }
             }
-            if (num3 != -1)
+            if (toDoIndex != -1)
             {
-                mToDoList[num3] = floor + num - 1;
+                mToDoList[toDoIndex] = floor + distance - 1;
             }
         }
         mToDoList.Sort();
@@ -2340,7 +2339,7 @@ public class FloorManager : MonoBehaviour
 
     public static FloorController RandomActiveFloor (int industryType = -1)
     {
-        ArrayList arrayList = new ArrayList();
+        ArrayList activeFloors = new ArrayList();
         foreach (FloorController floorController in FloorList.Values)
         {
             if (floorController != null && floorController.CheckFloorType(2))
@@ -2353,33 +2352,33 @@ public class FloorManager : MonoBehaviour
                 {
                     if (floorController.IsDelivering(i) || floorController.IsOnSale(i))
                     {
-                        arrayList.Add(floorController);
+                        activeFloors.Add(floorController);
                         break;
                     }
                 }
             }
         }
-        if (arrayList.Count > 0)
+        if (activeFloors.Count > 0)
         {
-            int index = UnityEngine.Random.Range(0, arrayList.Count);
-            return (FloorController)arrayList[index];
+            int index = UnityEngine.Random.Range(0, activeFloors.Count);
+            return (FloorController)activeFloors[index];
         }
         return null;
     }
 
     public void GeneratingEffect(EFloorEffect type, Transform trans)
     {
-        int num = (int)type;
-        if (mFloorEffectObject[num] == null)
+        int effectIndex = (int)type;
+        if (mFloorEffectObject[effectIndex] == null)
         {
-            string path = "FloorsRes/" + mFloorEffectName[num];
-            mFloorEffectObject[num] = Resources.Load(path);
+            string path = "FloorsRes/" + mFloorEffectName[effectIndex];
+            mFloorEffectObject[effectIndex] = Resources.Load(path);
         }
-        GameObject gameObject = UnityEngine.Object.Instantiate(mFloorEffectObject[num]) as GameObject;
-        if (gameObject != null)
+        GameObject effectObject = UnityEngine.Object.Instantiate(mFloorEffectObject[effectIndex]) as GameObject;
+        if (effectObject != null)
         {
-            gameObject.transform.parent = trans;
-            base.StartCoroutine(DestroyEffect(gameObject));
+            effectObject.transform.parent = trans;
+            base.StartCoroutine(DestroyEffect(effectObject));
         }
     }
 
