@@ -54,18 +54,18 @@ public class UIPictureBookEvolvedList : UISubController
 			viewCamera.rect = new Rect(0f, 0.17f, 1f, 0.62f);
 			uiScrollList.renderCamera = viewCamera;
 		}
-		int num = 6;
-		int num2 = 0;
-		for (int i = 0; i < num; i++)
+		int candidateMax = 6;
+		int addedCount = 0;
+		for (int i = 0; i < candidateMax; i++)
 		{
 			mAddList[i] = -1;
 		}
-		var value = CrazyTowerDatabaseHelper.Instance.SelectInfoOpenMonsters();
-		if (value != null && mData.evolCandidates != null)
+		var openMonsters = CrazyTowerDatabaseHelper.Instance.SelectInfoOpenMonsters();
+		if (openMonsters != null && mData.evolCandidates != null)
 		{
 			for (int j = 0; j < mData.evolCandidates.Length; j++)
 			{
-				if (value.ContainsKey(mData.evolCandidates[j]))
+				if (openMonsters.ContainsKey(mData.evolCandidates[j]))
 				{
 					mData.flags.open[j] = true;
 				}
@@ -76,57 +76,57 @@ public class UIPictureBookEvolvedList : UISubController
 			MonsterData data = MonsterLibrary.GetData(Constants.Monster.FinalMonsterId);
 			if (data != null)
 			{
-				GameObject gameObject = Object.Instantiate(Resources.Load("UIRes/EvolvedItem")) as GameObject;
-				if (gameObject != null)
+				GameObject finalItem = Object.Instantiate(Resources.Load("UIRes/EvolvedItem")) as GameObject;
+				if (finalItem != null)
 				{
-					UIEvolvedItem component = gameObject.GetComponent<UIEvolvedItem>();
-					if (component != null)
+					UIEvolvedItem finalEvolvedItem = finalItem.GetComponent<UIEvolvedItem>();
+					if (finalEvolvedItem != null)
 					{
 						bool isOpen = false;
-						if (value != null && value.ContainsKey(Constants.Monster.FinalMonsterId))
+						if (openMonsters != null && openMonsters.ContainsKey(Constants.Monster.FinalMonsterId))
 						{
 							isOpen = true;
 						}
-						component.InitSetting(num2, data, isOpen, this);
+						finalEvolvedItem.InitSetting(addedCount, data, isOpen, this);
 					}
-					uiScrollList.AddItem(gameObject);
+					uiScrollList.AddItem(finalItem);
 					isFinalPet = true;
 				}
 			}
 		}
 		else if (uiScrollList.Count <= 0)
 		{
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < candidateMax; i++)
 			{
-				int num3 = mData.evolCandidates[i];
-				bool flag = true;
-				for (int k = 0; k < num; k++)
+				int candidateId = mData.evolCandidates[i];
+				bool isNew = true;
+				for (int k = 0; k < candidateMax; k++)
 				{
-					if (mAddList[k] == num3)
+					if (mAddList[k] == candidateId)
 					{
-						flag = false;
+						isNew = false;
 						break;
 					}
 				}
-				if (!flag)
+				if (!isNew)
 				{
 					continue;
 				}
-				MonsterData data2 = MonsterLibrary.GetData(num3);
-				if (data2 != null)
+				MonsterData candidateData = MonsterLibrary.GetData(candidateId);
+				if (candidateData != null)
 				{
-					GameObject gameObject2 = Object.Instantiate(Resources.Load("UIRes/EvolvedItem")) as GameObject;
-					if (gameObject2 != null)
+					GameObject item = Object.Instantiate(Resources.Load("UIRes/EvolvedItem")) as GameObject;
+					if (item != null)
 					{
-						UIEvolvedItem component2 = gameObject2.GetComponent<UIEvolvedItem>();
-						if (component2 != null)
+						UIEvolvedItem evolvedItem = item.GetComponent<UIEvolvedItem>();
+						if (evolvedItem != null)
 						{
-							component2.InitSetting(num2, data2, mData.IsOpenFlag(i), this);
+							evolvedItem.InitSetting(addedCount, candidateData, mData.IsOpenFlag(i), this);
 						}
-						uiScrollList.AddItem(gameObject2);
+						uiScrollList.AddItem(item);
 					}
-					mAddList[num2] = num3;
-					num2++;
+					mAddList[addedCount] = candidateId;
+					addedCount++;
 				}
 			}
 		}
@@ -161,10 +161,10 @@ public class UIPictureBookEvolvedList : UISubController
 	{
 		for (int i = 0; i < 6; i++)
 		{
-			int num = mData.evolCandidates[i];
-			if (num == mAddList[mSelectIndex] && mSelectItem != null)
+			int candidateId = mData.evolCandidates[i];
+			if (candidateId == mAddList[mSelectIndex] && mSelectItem != null)
 			{
-				MonsterData data = MonsterLibrary.GetData(num);
+				MonsterData data = MonsterLibrary.GetData(candidateId);
 				mSelectItem.InitSetting(mSelectIndex, data, mData.IsOpenFlag(i), this);
 				break;
 			}
@@ -197,11 +197,11 @@ public class UIPictureBookEvolvedList : UISubController
 					{
 						for (int i = 0; i < 6; i++)
 						{
-							int num = mData.evolCandidates[i];
-							if (num == mAddList[mSelectIndex])
+							int candidateId = mData.evolCandidates[i];
+							if (candidateId == mAddList[mSelectIndex])
 							{
 								mData.flags.open[i] = true;
-								CrazyTowerDatabaseHelper.Instance.UnlockMonsterInfo(num);
+								CrazyTowerDatabaseHelper.Instance.UnlockMonsterInfo(candidateId);
 							}
 						}
 						ApplicationDataManager.AppData.AddJewel(-mNeedJewel, 401, true);
