@@ -59,13 +59,13 @@ public class UIEditWindow : MonoBehaviour
 
 	public void Setup(string key, string initText, int maxLength)
 	{
-		string text = string.Empty;
-		string text2 = string.Empty;
+		string message = string.Empty;
+		string title = string.Empty;
 		PopUpData data = PopUpLibrary.GetData(key);
 		if (data != null)
 		{
-			text2 = LanguageLibrary.GetText(data.Title);
-			text = LanguageLibrary.GetText(data.Text);
+			title = LanguageLibrary.GetText(data.Title);
+			message = LanguageLibrary.GetText(data.Text);
 			if (icon != null)
 			{
 				icon.spriteId = icon.GetSpriteIdByName(data.Icon);
@@ -78,15 +78,15 @@ public class UIEditWindow : MonoBehaviour
 			{
 				icon.Hide(true);
 			}
-			text = key;
+			message = key;
 		}
-		if (titleLabel != null && !string.IsNullOrEmpty(text2))
+		if (titleLabel != null && !string.IsNullOrEmpty(title))
 		{
-			titleLabel.Text = text2;
+			titleLabel.Text = title;
 		}
-		if (messageLabel != null && !string.IsNullOrEmpty(text))
+		if (messageLabel != null && !string.IsNullOrEmpty(message))
 		{
-			messageLabel.Text = text;
+			messageLabel.Text = message;
 		}
 		if (textField != null)
 		{
