@@ -96,60 +96,60 @@ public class UIAvatarItemMenu : MonoBehaviour
             {
                 uiAvatar.Setting(_avatarId);
             }
-            for (int index2 = 0; index2 < 4; index2++)
+            for (int statusIndex = 0; statusIndex < 4; statusIndex++)
             {
-                SpriteText spriteText = status[index2];
+                SpriteText spriteText = status[statusIndex];
                 if (spriteText == null)
                 {
                     continue;
                 }
-                string text = string.Empty;
+                string abilityText = string.Empty;
                 Color color = Color.white;
-                switch (index2)
+                switch (statusIndex)
                 {
                 case 0:
                     color = Constants.IndustryColor.Food;
-                    text = mAvatarData.Food.ToString();
+                    abilityText = mAvatarData.Food.ToString();
                     break;
                 case 1:
                     color = Constants.IndustryColor.Entertainment;
-                    text = mAvatarData.Entertainment.ToString();
+                    abilityText = mAvatarData.Entertainment.ToString();
                     break;
                 case 2:
                     color = Constants.IndustryColor.Service;
-                    text = mAvatarData.Service.ToString();
+                    abilityText = mAvatarData.Service.ToString();
                     break;
                 case 3:
                     color = Constants.IndustryColor.Retail;
-                    text = mAvatarData.Retail.ToString();
+                    abilityText = mAvatarData.Retail.ToString();
                     break;
                 }
                 spriteText.Hide(false);
                 spriteText.color = color;
-                if (!string.IsNullOrEmpty(text))
+                if (!string.IsNullOrEmpty(abilityText))
                 {
-                    spriteText.Text = text;
+                    spriteText.Text = abilityText;
                 }
             }
             if (favorite != null)
             {
-                Transform transform = null;
+                Transform favoriteParent = null;
                 switch (mAvatarData.FavoriteIndustry)
                 {
                 case 1:
-                    transform = status[0].transform;
+                    favoriteParent = status[0].transform;
                     break;
                 case 2:
-                    transform = status[1].transform;
+                    favoriteParent = status[1].transform;
                     break;
                 case 3:
-                    transform = status[2].transform;
+                    favoriteParent = status[2].transform;
                     break;
                 case 4:
-                    transform = status[3].transform;
+                    favoriteParent = status[3].transform;
                     break;
                 }
-                favorite.transform.parent = transform;
+                favorite.transform.parent = favoriteParent;
                 favorite.transform.localPosition = new Vector3(0f, -0.01f, 0.05f);
                 favorite.Hide(false);
             }
@@ -161,20 +161,19 @@ public class UIAvatarItemMenu : MonoBehaviour
             methodName = "AddAvatar";
             hireIcon.Hide(false);
             boundaryLine.Hide(true);
-            string text2 = LanguageLibrary.GetText("AaAddPeople");
+            string nameFormat = LanguageLibrary.GetText("AaAddPeople");
             avatarName.SetCharacterSize(0.1f);
-            avatarName.Text = string.Format(text2, index + 1);
+            avatarName.Text = string.Format(nameFormat, index + 1);
             avatarName.Hide(false);
             Vector3 localPosition = myAvatarNameTransform.localPosition;
             localPosition.y = 0f;
             myAvatarNameTransform.localPosition = localPosition;
             shopName.Hide(true);
-            SpriteText[] array = status;
-            foreach (SpriteText spriteText2 in array)
+            foreach (SpriteText spriteText in status)
             {
-                if (spriteText2 != null)
+                if (spriteText != null)
                 {
-                    spriteText2.Hide(true);
+                    spriteText.Hide(true);
                 }
             }
             tension.Hide(true);
@@ -207,7 +206,7 @@ public class UIAvatarItemMenu : MonoBehaviour
     {
         if (!mAvatarData.IsJobless())
         {
-            bool flag = true;
+            bool isBackButton = true;
             string title = string.Empty;
             string emptymes = string.Empty;
             PopUpData data = null;
@@ -220,7 +219,7 @@ public class UIAvatarItemMenu : MonoBehaviour
                     data = PopUpLibrary.GetData("EmproySameFloorText");
                     emptymes = LanguageLibrary.GetText(data.Text);
                     emptymes = string.Format(emptymes, colorName);
-                    flag = false;
+                    isBackButton = false;
                 }
                 else
                 {
@@ -233,7 +232,7 @@ public class UIAvatarItemMenu : MonoBehaviour
             if (data != null)
             {
                 title = LanguageLibrary.GetText(data.Title);
-                popup = UIController.Instance.CallPopUp(title, emptymes, data.Icon, this, flag);
+                popup = UIController.Instance.CallPopUp(title, emptymes, data.Icon, this, isBackButton);
             }
         }
         else
@@ -244,17 +243,17 @@ public class UIAvatarItemMenu : MonoBehaviour
 
     private void DecideEmploy()
     {
-        int num = FloorManager.Instance.EmployAvatar(floor, avatarId);
-        if (num < 0)
+        int employResult = FloorManager.Instance.EmployAvatar(floor, avatarId);
+        if (employResult < 0)
         {
             parent.Invoke("DisableListCamera", 0f);
             PopUpData data = PopUpLibrary.GetData("EmproyErrorDelivering");
             if (data != null)
             {
                 string title = LanguageLibrary.GetText(data.Title);
-                string text = LanguageLibrary.GetText(data.Text);
-                text = string.Format(text, mAvatarData.AvatarName);
-                popup = UIController.Instance.CallPopUp(title, text, data.Icon, this, false, 1);
+                string message = LanguageLibrary.GetText(data.Text);
+                message = string.Format(message, mAvatarData.AvatarName);
+                popup = UIController.Instance.CallPopUp(title, message, data.Icon, this, false, 1);
             }
         }
         else
