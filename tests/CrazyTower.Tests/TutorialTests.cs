@@ -102,9 +102,19 @@ namespace CrazyTower.Tests
 			Tap(lucky);
 			Read("t_LuckyTime2");
 			Read("t_LuckyTime3");
+			Assert.True(EngineHost.RunUntil(() => TutorialManager.Instance.IsCurrentHelp("t_LuckyTime4") && !popup.IsHidden, 3000));
 			double coin = app.CurrentCoin;
 			int jewel = app.CurrentJewel;
-			Read("t_LuckyTime4");
+			popup.nextButton.button.Tap();
+			Assert.True(EngineHost.RunUntil(() =>	// the sales go on meanwhile: the coins are read against the frame before the reward
+			{
+				if (app.CurrentJewel != jewel)
+				{
+					return true;
+				}
+				coin = app.CurrentCoin;
+				return false;
+			}, 600));
 
 			Assert.Equal("TutorialEndMenuPanel", UIController.Instance.CurrentPanel);
 			Assert.Equal(coin + 5000, app.CurrentCoin);
